@@ -1,0 +1,50 @@
+using TV_Universal.DataModel;
+
+namespace TV_Universal
+{
+    class gestionweb
+    {
+        public static gestionweb Instancia
+        {
+            get
+            {
+                if (inst == null)
+                {
+                    inst = new gestionweb();
+                }
+                return inst;
+            }
+        }
+        private static gestionweb inst;
+
+        string idweb = "";
+        public void AjustarID(string id)    
+        {
+            idweb = id;
+        }
+        public string ID()
+        {
+            return idweb;
+        }
+
+        plugin pl;
+        public async void reproducir(string url)
+        {
+            if (pl == null)
+            {
+                pl = new plugin();
+            }
+            await pl.liberar();
+            int flags = plugin.CanalEspecial(await pl.procesar(url), 0);
+
+            if ((flags == 2) || (flags == 3) || (flags == 1))
+            {
+                 Utilidades.enviarVideo(idweb, url);
+            }
+            else
+            {
+                Utilidades.ShowDialog(PrineTor.Resx.AppResources.noescompatible, "");
+            }
+        }
+    }
+}

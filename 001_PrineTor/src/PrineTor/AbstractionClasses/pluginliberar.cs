@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace Xamarin.Helpers
+{
+    interface pluginliberar
+    {
+        void stop();
+    }
+}

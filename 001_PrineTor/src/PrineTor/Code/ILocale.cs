@@ -1,0 +1,13 @@
+using System;
+
+namespace PrineTor
+{
+    public interface ILocale
+    {
+        string GetCurrent();
+        void SetLocale();
+        String obtenerIdioma();
+
+        string obtenerPais();
+    }
+}

@@ -1,0 +1,14 @@
+namespace PrineTor
+{
+    public enum Orientation
+    {
+        Undefined,
+        Landscape,
+        Portrait
+    }
+
+    public interface IOrientacion
+    {
+        Orientation getOrientation();
+    }
+}

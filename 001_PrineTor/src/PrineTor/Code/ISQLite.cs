@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace PrineTor
+{
+    public interface ISQLite
+    {
+        SQLiteAsyncConnection GetConnection(string archivo);
+    }
+}

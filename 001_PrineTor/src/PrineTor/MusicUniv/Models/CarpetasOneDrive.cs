@@ -1,0 +1,14 @@
+using SQLite;
+
+namespace PrineTor.MusicUniv.Models
+{
+    public class CarpetasOneDrive
+    {
+        [PrimaryKey]
+        [MaxLength(2000)]
+        public string ID { get; set; }
+        [MaxLength(2000)]
+        public string Ruta { get; set; }
+        public bool isRoot { get; set; }
+    }
+}

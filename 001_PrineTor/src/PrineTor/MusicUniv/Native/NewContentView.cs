@@ -1,0 +1,8 @@
+namespace PrineTor.MusicUniv.Native
+{
+    interface NewContentView
+    {
+        void OnLoad();
+        void OnUnLoad();
+    }
+}

@@ -1,0 +1,8 @@
+namespace TV_Universal
+{
+    public class mensajeAnuncio
+    {
+        public string NombreDispositivo { get; set; }
+        public string direccion { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TV_Universal
+{
+    public class mensajeP2P
+    {
+        public string peticion { get; set; }
+        public int tipo { get; set; }
+        public object otherContent { get; set; }
+        public Xamarin.DataModel.canListas canal { get; set; }
+        public PrineTor.MusicUniv.Models.Cancion cancion { get; set; }
+    }
+}

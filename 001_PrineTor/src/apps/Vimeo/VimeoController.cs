@@ -1,0 +1,11 @@
+using System.Net.Http;
+
+namespace VimeoDownloader
+{
+    public enum VideoQuality
+    {
+        Low,
+        Medium,
+        High
+    }
+}
