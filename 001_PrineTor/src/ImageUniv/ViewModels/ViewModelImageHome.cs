@@ -13,7 +13,6 @@ using PrineTor.ImageUniv.Services;
 using PrineTor.ImageUniv.Views;
 using PrineTor.MusicUniv.Models;
 using PrineTor.MusicUniv.ViewModels;
-using PrineTor.MVVMHelpers;
 using PrineTor.PageXaml;
 using PrineTor.Resx;
 using Unosquare.Labs.EmbedIO.Modules;

@@ -6,7 +6,6 @@ namespace PrineTor.Droid {
 	/// <summary>
 	///  Application and Library resources
 	/// </summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
 	public partial class Resource {
 		
 		public partial class Color {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using PrineTor.MusicUniv.Models;
-using PrineTor.MusicUniv.PageCs;
 using PrineTor.MusicUniv.Services;
 using PrineTor.PageXaml;
 using Xamarin.DataModel;

@@ -1,11 +1,5 @@
 namespace PrineTor.MusicUniv.Models
 {
-    public enum MenuItemType
-    {
-       
-        SincronizarDeUnidad,
-        
-    }
     public class HomeMenuItem
     {
         public MenuItemType Id { get; set; }

@@ -18,7 +18,6 @@ using static Xamarin.DataModel.Constantes;
 using static PrineTor.Constantes;
 using static TV_Universal.Utilidades;
 using Xamarin.Essentials;
-using UtilidadesNetstandard;
 using static TV_Universal.ComandConstants;
 
 namespace TVOnlinePlatform.DataModel

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PrineTor.AnunciosNuevo;
 using PrineTor.Resx;
 using TV_Universal;
 using Xamarin;

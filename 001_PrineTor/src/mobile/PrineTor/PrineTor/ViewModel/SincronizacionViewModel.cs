@@ -8,7 +8,6 @@ using Xamarin.DataModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Server;
-using Xamarin.ViewModel;
 
 namespace PrineTor.ViewModel
 {

@@ -5,7 +5,6 @@ using TVOnlinePlatform.DataModel;
 using TVOnlinePlatform.Model;
 using TVOnlinePlatform.ViewModel;
 using PrineTor.Resx;
-using Xamarin.ViewModel;
 using Xamarin.Forms;
 
 namespace PrineTor.ViewModel

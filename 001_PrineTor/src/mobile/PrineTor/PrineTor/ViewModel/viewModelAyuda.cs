@@ -1,6 +1,5 @@
 using TVOnlinePlatform.ViewModel;
 using Xamarin.Forms;
-using Xamarin.ViewModel;
 
 
 namespace PrineTor.ViewModel

@@ -1,8 +1,5 @@
-using PrineTor.LiveTV;
 using PrineTor.MusicUniv.Native;
 using PrineTor.MusicUniv.ViewModels;
-using PrineTor.TDT;
-using PrineTor.Utils.ImageBackground;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

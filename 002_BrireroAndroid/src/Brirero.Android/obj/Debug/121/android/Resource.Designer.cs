@@ -11,7 +11,6 @@ namespace PrineTor.Droid
 	/// be used in projects that are using newer versions of Xamarin.Android.
 	/// Update the Xamarin.Android.Build.Tasks NuGet package to get the newer version.
 	/// </summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
 	public partial class Resource
 	{
 		static Resource()

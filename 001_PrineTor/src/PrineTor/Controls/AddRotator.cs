@@ -1,0 +1,30 @@
+using MarcTron.Plugin.Controls;
+using Xamarin.Forms;
+
+namespace PrineTor.Controls
+{
+    /// <summary>
+    /// The ad banner at the foot of the pages.
+    /// </summary>
+    public class AddRotator : ContentView
+    {
+        readonly MTAdView banner = new MTAdView();
+
+        public AddRotator()
+        {
+            Content = banner;
+            activar();
+        }
+
+        public void activar()
+        {
+            banner.AdsId = DependencyService.Get<dataphone>()?.admobGeneral();
+            banner.IsVisible = true;
+        }
+
+        public void desactivar()
+        {
+            banner.IsVisible = false;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using Xamarin.Forms;
+
+namespace PrineTor.Controls
+{
+    /// <summary>
+    /// A popup with one text entry and its buttons, shown by the platform's IEntryPopupLoader.
+    /// </summary>
+    public class EntryPopup
+    {
+        public EntryPopup(string title, string text, string[] buttons)
+        {
+            Title = title;
+            Text = text;
+            Buttons = buttons;
+        }
+
+        public string Title { get; }
+        public string Text { get; }
+        public string[] Buttons { get; }
+
+        public event EventHandler<EntryPopupClosedArgs> PopupClosed;
+
+        public void Show()
+        {
+            DependencyService.Get<IEntryPopupLoader>().ShowPopup(this);
+        }
+
+        public void OnPopupClosed(EntryPopupClosedArgs args)
+        {
+            PopupClosed?.Invoke(this, args);
+        }
+    }
+
+    public class EntryPopupClosedArgs : EventArgs
+    {
+        public string Text { get; set; }
+        public string Button { get; set; }
+    }
+}

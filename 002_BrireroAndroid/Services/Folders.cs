@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+
+namespace PrineTor.Droid.Services
+{
+    /// <summary>
+    /// The app's data folder: $PRINETOR_HOME, else ~/.prinetor; files, music and pictures below it.
+    /// </summary>
+    public static class Folders
+    {
+        public static string Home
+        {
+            get
+            {
+                var home = Environment.GetEnvironmentVariable("PRINETOR_HOME");
+                if (string.IsNullOrEmpty(home)) home = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".prinetor");
+                Directory.CreateDirectory(home);
+                return home;
+            }
+        }
+
+        public static string Files => Xamarin.Essentials.FileSystem.AppDataDirectory;
+
+        public static string Sub(string name)
+        {
+            var path = Path.Combine(Home, name);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+}
