@@ -298,11 +298,11 @@ namespace Xamarin.Essentials
 
     public static class FilePicker
     {
-        // No file chooser here: the request is printed and the picker comes back as dismissed.
-        public static Task<FileResult> PickAsync(PickOptions options)
+        // The host asks for the path of the file the user would pick; an empty answer or Cancel dismisses the picker.
+        public static async Task<FileResult> PickAsync(PickOptions options)
         {
-            Xamarin.Forms.TextHost.Print("pick: " + options?.PickerTitle);
-            return Task.FromResult<FileResult>(null);
+            var path = await Xamarin.Forms.Application.Current.MainPage.DisplayPromptAsync("pick", options?.PickerTitle);
+            return string.IsNullOrWhiteSpace(path) ? null : new FileResult(path.Trim());
         }
     }
 }
