@@ -173,7 +173,7 @@ namespace Xamarin.Forms
                 case InputView input: return string.IsNullOrEmpty(input.Text) ? "(" + input.Placeholder + ")" : input.Text;
                 case Switch sw: return sw.IsToggled ? "on" : "off";
                 case CheckBox c: return c.IsChecked ? "[x]" : "[ ]";
-                case Picker p: return p.Title + " = " + (p.SelectedIndex >= 0 ? p.TextAt(p.SelectedIndex) : "") + " {" + string.Join("|", Enumerable.Range(0, p.Count).Select(p.TextAt)) + "}";
+                case Picker p: return p.Title + " = " + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Count ? p.TextAt(p.SelectedIndex) : "") + " {" + string.Join("|", Enumerable.Range(0, p.Count).Select(p.TextAt)) + "}";
                 case DatePicker d: return d.Date.ToString("yyyy-MM-dd");
                 case TimePicker t: return t.Time.ToString("hh\\:mm");
                 case Slider sl: return sl.Value.ToString(CultureInfo.InvariantCulture) + " (" + sl.Minimum + ".." + sl.Maximum + ")";
@@ -237,7 +237,7 @@ namespace Xamarin.Forms
 
         static string RowText(Element content)
         {
-            return content == null ? "" : string.Join(" | ", Visible(content).Where(e => !(e is Span)).Select(Text).Where(t => !string.IsNullOrEmpty(t)));
+            return content == null ? "" : string.Join(" | ", Visible(content).Where(e => !(e is Span) && !(e is MenuItem)).Select(Text).Where(t => !string.IsNullOrEmpty(t)));
         }
     }
 }

@@ -173,8 +173,9 @@ namespace Xamarin.Forms.Xaml
             else throw new InvalidOperationException("Unknown xmlns " + ns);
             var candidates = new List<string> { clr + "." + name + generic, clr + "." + name + "Extension" };
             if (ns == X || ns.NamespaceName == FormsNs) candidates.Add("Xamarin.Forms.Xaml." + name + "Extension");
+            var named = ns.NamespaceName.Split(';').Select(p => p.Trim()).FirstOrDefault(p => p.StartsWith("assembly="))?.Substring(9);
             foreach (var full in candidates)
-                foreach (var a in Assemblies())
+                foreach (var a in Assemblies(named))
                 {
                     var t = a.GetType(full);
                     if (t != null) return t;
@@ -182,9 +183,10 @@ namespace Xamarin.Forms.Xaml
             throw new InvalidOperationException("Unknown type " + clr + "." + name);
         }
 
-        IEnumerable<Assembly> Assemblies()
+        IEnumerable<Assembly> Assemblies(string named)
         {
             yield return assembly;
+            if (named != null) yield return Assembly.Load(named);
             yield return typeof(XamlLoader).Assembly;
             foreach (var name in assembly.GetReferencedAssemblies())
             {

@@ -539,7 +539,7 @@ namespace PrineTor.Helpers
             }
         }
 
-        private const string OcultarURLPrivadasKey = "VisibilidadAutomaticaPublicos";//Lo uso para uso interno
+        private const string OcultarURLPrivadasKey = "OcultarURLPrivadas";//Lo uso para uso interno
         private static readonly bool OcultarURLPrivadasDefault = false;
         public static bool OcultarURLPrivadas//Modo seguridad de los canales pasa a url privada pone canal en privado
         {

@@ -13,7 +13,7 @@ namespace PrineTor.PageXaml
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GestorPrivadas : ContentPage
     {
-        public ObservableCollection<canList> Items
+        public ObservableCollection<CanList> Items
         {
             get;
             set;
@@ -27,7 +27,7 @@ namespace PrineTor.PageXaml
 
         public GestorPrivadas()
         {
-            Items = new ObservableCollection<canList>();
+            Items = new ObservableCollection<CanList>();
             description = Resx.AppResources.descriptionChangePosition;
             InitializeComponent();
             Title = Resx.AppResources.GestorCanalesPrivados;
@@ -41,7 +41,7 @@ namespace PrineTor.PageXaml
             var a = await DatosBBDD.getListaServidor();
             foreach (CanList o in lista)
             {
-                canList p = new canList();
+                CanList p = new CanList();
                 p.Alias = o.Alias;
                 p.ID = o.ID;
                 p.IDLista = o.IDLista;
@@ -66,7 +66,7 @@ namespace PrineTor.PageXaml
 
         private void Lista_ItemTap(object sender, ItemTappedEventArgs e)
         {
-            int posOld = (e.Item as canList).ID;
+            int posOld = (e.Item as CanList).ID;
             Controls.EntryPopup popup = new Controls.EntryPopup(Resx.AppResources.changeNumber, posOld.ToString(), new string[] { Resx.AppResources.OK, Resx.AppResources.Cancelar });
             popup.PopupClosed += (o, closedArgs) =>
             {
@@ -77,7 +77,7 @@ namespace PrineTor.PageXaml
                         int pos =Convert.ToInt32(closedArgs.Text);
                         if (pos > 0 && pos <= Items.Count)
                         {
-                            (e.Item as canList).ID = pos;
+                            (e.Item as CanList).ID = pos;
                             refreshUI(posOld, pos);
                         }
                         else
@@ -98,7 +98,7 @@ namespace PrineTor.PageXaml
 
         private void refreshUI(int oldpos, int newpos)
         {
-            canList element = Items[oldpos - 1];
+            CanList element = Items[oldpos - 1];
             Items.RemoveAt(oldpos - 1);
             Items.Insert(newpos - 1, element);
             for (int i = 0; i < Items.Count; i++)
@@ -114,7 +114,7 @@ namespace PrineTor.PageXaml
             List<CanList> lista = new List<CanList>();
             var original = await DatosBBDD.getCanListas();
             int cont = 1;
-            foreach (canList b in Items)
+            foreach (CanList b in Items)
             {
                 foreach (CanList linkOriginal in original)
                 {
@@ -142,7 +142,7 @@ namespace PrineTor.PageXaml
 
         private void btdesactivar_Click(object sender, EventArgs e)
         {
-            foreach (canList a in Items)
+            foreach (CanList a in Items)
             {
                 a.Visibilidad = false;
             }

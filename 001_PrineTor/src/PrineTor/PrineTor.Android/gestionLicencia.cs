@@ -6,6 +6,7 @@ using Unosquare.Net;
 using Xamarin.Helpers;
 using Microsoft.Identity.Client;
 using Xamarin.DataModel;
+using PrineTor.MusicUniv.Models;
 using PrineTor.Resx;
 using PrineTor.Helpers;
 using TVOnlinePlatform.DataModel;

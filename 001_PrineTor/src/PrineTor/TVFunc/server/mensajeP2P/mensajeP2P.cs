@@ -5,7 +5,7 @@ namespace TV_Universal
         public string peticion { get; set; }
         public int tipo { get; set; }
         public object otherContent { get; set; }
-        public Xamarin.DataModel.canListas canal { get; set; }
+        public Xamarin.DataModel.CanList canal { get; set; }
         public PrineTor.MusicUniv.Models.Cancion cancion { get; set; }
     }
 }

@@ -11,7 +11,7 @@ using Xamarin.Server;
 using RedP2P = TV_Universal.RedP2P;
 using Utilidades = TV_Universal.Utilidades;
 using mensajeP2P = TV_Universal.mensajeP2P;
-using canListas = Xamarin.DataModel.canListas;
+using canListas = Xamarin.DataModel.CanList;
 using AppResources = PrineTor.Resx.AppResources;
 
 

@@ -260,10 +260,10 @@ namespace PrineTor.PageXaml
                 {
                     cajaliclistas.Text = Resx.AppResources.nohaylicencia;
                 }
-                var estados = new System.Collections.Generic.List<Xamarin.DataModel.CuentaUsuario>();
-                foreach (Xamarin.DataModel.CuentaUsuario item in TV_Universal.gestionLicencia.listaUI)
+                var estados = new System.Collections.Generic.List<PrineTor.MusicUniv.Models.CuentaUsuario>();
+                foreach (PrineTor.MusicUniv.Models.CuentaUsuario item in TV_Universal.gestionLicencia.listaUI)
                 {
-                    estados.Add(new Xamarin.DataModel.CuentaUsuario() { NombreExtra = item.NombreExtra + " " + Resx.AppResources.validohasta + " " + item.FechaExpiracion.ToString() });
+                    estados.Add(new PrineTor.MusicUniv.Models.CuentaUsuario() { NombreExtra = item.NombreExtra + " " + Resx.AppResources.validohasta + " " + item.FechaExpiracion.ToString() });
                 }
                 listaLicenciasLista.ItemsSource = estados;
                 listaLicenciasLista.HeightRequest = (estados.Count * 18) + (estados.Count * 10);

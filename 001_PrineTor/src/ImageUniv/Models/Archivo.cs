@@ -1,0 +1,17 @@
+using System.IO;
+using Microsoft.Graph.Models;
+
+namespace PrineTor.ImageUniv.Models
+{
+    /// <summary>
+    /// Foto o video encontrado en una carpeta local (file) o en OneDrive (fileOnedrive).
+    /// </summary>
+    public class Archivo
+    {
+        public string Name { get; set; }
+        public FileInfo file { get; set; }
+        public DriveItem fileOnedrive { get; set; }
+        public string Lugar { get; set; }
+        public bool IsImage { get; set; }
+    }
+}
