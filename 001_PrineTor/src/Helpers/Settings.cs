@@ -840,6 +840,34 @@ namespace PrineTor.Helpers
             }
         }
 
+        private const string EPGPagadosKey = "EPGPagados";
+        private static readonly long EPGPagadosDefault = 0;
+        public static long EPGPagados //fecha (ticks UTC) hasta la que esta pagada la licencia de EPG, 0 si no hay licencia
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault(EPGPagadosKey, EPGPagadosDefault);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(EPGPagadosKey, value);
+            }
+        }
+
+        private const string AnunciosPagadosKey = "AnunciosPagados";
+        private static readonly long AnunciosPagadosDefault = 0;
+        public static long AnunciosPagados //fecha (ticks UTC) hasta la que esta pagada la licencia sin anuncios, 0 si no hay licencia
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault(AnunciosPagadosKey, AnunciosPagadosDefault);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(AnunciosPagadosKey, value);
+            }
+        }
+
         #endregion
 
 
