@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 
 namespace PrineTor.Droid.Services
@@ -8,16 +7,7 @@ namespace PrineTor.Droid.Services
     /// </summary>
     public static class Folders
     {
-        public static string Home
-        {
-            get
-            {
-                var home = Environment.GetEnvironmentVariable("PRINETOR_HOME");
-                if (string.IsNullOrEmpty(home)) home = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".prinetor");
-                Directory.CreateDirectory(home);
-                return home;
-            }
-        }
+        public static string Home => Directory.GetParent(Files).FullName;
 
         public static string Files => Xamarin.Essentials.FileSystem.AppDataDirectory;
 

@@ -272,11 +272,11 @@ namespace Xamarin.Forms.Xaml
                     foreach (var item in ce.Elements()) AddOrSet(obj, member, item, ce);
                     continue;
                 }
-                if (obj is IDictionary || obj is ResourceDictionary)
+                if (obj is IDictionary dictionary)
                 {
                     var value = Create(ce);
                     var key = ce.Attribute(X + "Key")?.Value ?? (value as Style)?.TargetType?.FullName;
-                    ((IDictionary)obj)[key] = value;
+                    dictionary[key] = value;
                     continue;
                 }
                 if (contentName != null) AddOrSet(obj, contentName, ce, node);

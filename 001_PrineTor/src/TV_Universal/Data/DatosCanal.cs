@@ -142,12 +142,7 @@ namespace TV_Universal.Data
         /// </summary>
         public double Longitud
         {
-            get
-            {
-                if (HoraFin <= HoraInicio) return 0;
-                double hecho = (double)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - HoraInicio) / (HoraFin - HoraInicio);
-                return Math.Max(0, Math.Min(1, hecho));
-            }
+            get { return EPGFull.Progreso(HoraInicio, HoraFin); }
         }
 
         private bool Set<T>(ref T campo, T valor, [CallerMemberName] string propiedad = null)

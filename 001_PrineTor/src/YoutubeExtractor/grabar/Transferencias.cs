@@ -22,18 +22,6 @@ namespace Xamarin.DataModel
             }
         }
 
-        private double progreso;
-        public double Progreso
-        {
-            get { return progreso; }
-            set
-            {
-                if (progreso == value) return;
-                progreso = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Progreso)));
-            }
-        }
-
         public CancellationTokenSource token { get; set; }
     }
 }

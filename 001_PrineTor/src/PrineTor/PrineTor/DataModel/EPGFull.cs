@@ -28,12 +28,17 @@ namespace Xamarin.DataModel
         /// </summary>
         public double Longitud
         {
-            get
-            {
-                if (HoraFin <= HoraInicio) return 0;
-                double hecho = (double)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - HoraInicio) / (HoraFin - HoraInicio);
-                return Math.Max(0, Math.Min(1, hecho));
-            }
+            get { return Progreso(HoraInicio, HoraFin); }
+        }
+
+        /// <summary>
+        /// Parte ya emitida, de 0 a 1, de un programa de inicio a fin (segundos desde 1970).
+        /// </summary>
+        public static double Progreso(Int64 inicio, Int64 fin)
+        {
+            if (fin <= inicio) return 0;
+            double hecho = (double)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - inicio) / (fin - inicio);
+            return Math.Max(0, Math.Min(1, hecho));
         }
 
         /// <summary>
