@@ -14,6 +14,7 @@ using PrineTor.MusicUniv.Models;
 using Xamarin.DataModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Application = Xamarin.Forms.Application;
 
 namespace PrineTor.MusicUniv.Services
 {

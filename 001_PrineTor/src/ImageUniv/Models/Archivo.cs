@@ -12,6 +12,8 @@ namespace PrineTor.ImageUniv.Models
         public FileInfo file { get; set; }
         public DriveItem fileOnedrive { get; set; }
         public string Lugar { get; set; }
+        /// <summary>Archivo de OneDrive del que ya hay copia local</summary>
+        public bool IsDescargado { get; set; }
         public bool IsImage { get; set; }
     }
 }

@@ -31,7 +31,7 @@ namespace TV_Universal
                     TimeSpan dias2 = actual - fechaEPG;
                     bool activadoAds = false;
                     bool activadoEPG = false;
-                    bool estaAds = false, estaEPG = false, estaTV = true;
+                    bool estaAds = false, estaEPG = false, estaTV = false;
                     if (dias.TotalDays > 1)
                     {
                         activadoAds = false;

@@ -11,5 +11,7 @@ namespace PrineTor.MusicUniv.Models
         public string file { get; set; }
         public DriveItem fileOnedrive { get; set; }
         public string Lugar { get; set; }
+        /// <summary>Archivo de OneDrive del que ya hay copia local</summary>
+        public bool IsDescargado { get; set; }
     }
 }

@@ -14,11 +14,8 @@ using PrineTor;
 using Xamarin.DataModel;
 using Xamarin.Forms;
 using static PrineTor.Resx.AppResources;
-using static Xamarin.DataModel.Constantes;
-using static PrineTor.Constantes;
 using static TV_Universal.Utilidades;
 using Xamarin.Essentials;
-using static TV_Universal.ComandConstants;
 
 namespace TVOnlinePlatform.DataModel
 {
