@@ -88,7 +88,7 @@ namespace Xamarin.DataModel
                 foreach (var item in items.Value)
                 {
                    string s= item.Name;
-                    if (item.SpecialFolder != null && item.SpecialFolder.Name.Equals(key))
+                    if (item.Folder != null && item.Name.Equals(key))
                     {
                         id = item.Id;
                         folder = item.Id;
@@ -592,6 +592,7 @@ namespace Xamarin.DataModel
             }
             try
             {
+                if (folder == null) await searchFolder();
                 Drive drive = await graphClient.Me.Drive.GetAsync();
                 string userDriveId = drive.Id;
 
@@ -679,6 +680,7 @@ namespace Xamarin.DataModel
             }
             try
             {
+                if (folder == null) await searchFolder();
                 Drive drive = await graphClient.Me.Drive.GetAsync();
                 string userDriveId = drive.Id;
 
@@ -772,7 +774,7 @@ namespace Xamarin.DataModel
             }
             catch (Exception e)
             {
-                return e.Message.Contains("itemNotFound") ? new List<DevicesForWeb>() : null;
+                return (e as ODataError)?.Error?.Code == "itemNotFound" ? new List<DevicesForWeb>() : null;
             }
         }
 
@@ -1264,7 +1266,7 @@ namespace Xamarin.DataModel
                         }
                     }
                 }
-                var listFold = await BBDD.Instance.getListarOneDrive();
+                var listFold = await PrineTor.ImageUniv.Services.BBDDImage.Instance.getListarOneDrive();
                 foreach (var item in listFold)
                 {
                     if (item.isRoot)

@@ -75,6 +75,13 @@ namespace MediaManager.Library
             }
         }
 
+        internal MediaItem(string uri)
+        {
+            MediaUri = uri;
+            DisplayTitle = uri;
+            Artist = "";
+        }
+
         internal string MediaUri { get; }
         public string DisplayTitle { get; }
         public string Artist { get; }
@@ -126,7 +133,9 @@ namespace MediaManager
         NotificationManager Notification { get; }
 
         Task<MediaItem> Play(FileInfo file);
+        Task<MediaItem> Play(string uri);
         Task Play();
+        Task Stop();
         Task Pause();
         Task SeekTo(TimeSpan position);
     }
@@ -178,6 +187,35 @@ namespace MediaManager
             StartClock();
             SetState(MediaPlayerState.Playing);
             return Task.FromResult(item);
+        }
+
+        public Task<MediaItem> Play(string uri)
+        {
+            MediaItem item = new MediaItem(uri);
+            lock (gate)
+            {
+                StopClock();
+                Queue.Items.Clear();
+                Queue.Items.Add(item);
+                Queue.Current = item;
+                position = TimeSpan.Zero;
+            }
+            Xamarin.Forms.TextHost.Print("play: " + uri);
+            StartClock();
+            SetState(MediaPlayerState.Playing);
+            return Task.FromResult(item);
+        }
+
+        public Task Stop()
+        {
+            if (State == MediaPlayerState.Stopped)
+            {
+                return Task.CompletedTask;
+            }
+            StopClock();
+            Xamarin.Forms.TextHost.Print("stop: " + Queue.Current?.MediaUri);
+            SetState(MediaPlayerState.Stopped);
+            return Task.CompletedTask;
         }
 
         // Goes on with the current item (from the start when it had finished).
@@ -297,5 +335,24 @@ namespace MediaManager
             }
             StateChanged?.Invoke(this, new StateChangedEventArgs(state));
         }
+    }
+}
+
+namespace MediaManager.Video
+{
+    public enum VideoAspectMode
+    {
+        None,
+        AspectFit,
+        AspectFill,
+        Fill
+    }
+}
+
+namespace MediaManager.Forms
+{
+    public class VideoView : Xamarin.Forms.View
+    {
+        public MediaManager.Video.VideoAspectMode VideoAspect { get => Get(MediaManager.Video.VideoAspectMode.AspectFit); set => Set(value); }
     }
 }

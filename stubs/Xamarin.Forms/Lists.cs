@@ -130,6 +130,7 @@ namespace Xamarin.Forms
             set { if (Set(value)) ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(value, IndexOf(value))); }
         }
         public bool HasUnevenRows { get; set; }
+        public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
         public int RowHeight { get; set; } = -1;
         public SeparatorVisibility SeparatorVisibility { get; set; }
         public Color SeparatorColor { get; set; }

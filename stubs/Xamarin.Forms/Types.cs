@@ -149,6 +149,7 @@ namespace Xamarin.Forms
             return Uri.TryCreate(s, UriKind.Absolute, out var uri) && uri.Scheme.StartsWith("http") ? FromUri(uri) : FromFile(s);
         }
         public static implicit operator ImageSource(string source) { return source == null ? null : FromString(source); }
+        public static implicit operator ImageSource(Uri uri) { return uri == null ? null : FromUri(uri); }
         public virtual bool IsEmpty => false;
     }
 

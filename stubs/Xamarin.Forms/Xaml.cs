@@ -170,6 +170,7 @@ namespace Xamarin.Forms.Xaml
             if (ns.NamespaceName == FormsNs) clr = "Xamarin.Forms";
             else if (ns == X) clr = "System";
             else if (ns.NamespaceName.StartsWith("clr-namespace:")) clr = ns.NamespaceName.Substring(14).Split(';')[0];
+            else if (ns.NamespaceName.StartsWith("using:")) clr = ns.NamespaceName.Substring(6);
             else throw new InvalidOperationException("Unknown xmlns " + ns);
             var candidates = new List<string> { clr + "." + name + generic, clr + "." + name + "Extension" };
             if (ns == X || ns.NamespaceName == FormsNs) candidates.Add("Xamarin.Forms.Xaml." + name + "Extension");

@@ -206,6 +206,21 @@ namespace PrineTor.Helpers
             }
         }
 
+        private const string ServidorAppKey = "ServidorApp";
+        private static readonly string ServidorAppDefault = null;
+
+        public static string ServidorApp//Direccion base del servidor de la app (listas publicas, EPG, logos, tienda); InicializarApp la guarda en Servidores
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault(ServidorAppKey, ServidorAppDefault);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(ServidorAppKey, value);
+            }
+        }
+
         public static string ServerLogs
         {
             get
@@ -729,6 +744,42 @@ namespace PrineTor.Helpers
             set
             {
                 AppSettings.AddOrUpdateValue("TiempoOnedrive", value);
+            }
+        }
+
+        public static string UrlGraph//direccion base de Microsoft Graph (OneDrive), la pone el arranque
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault("UrlGraph", (string)null);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue("UrlGraph", value);
+            }
+        }
+
+        public static string UrlLogin//autoridad del inicio de sesion de la cuenta Microsoft, la pone el arranque
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault("UrlLogin", (string)null);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue("UrlLogin", value);
+            }
+        }
+
+        public static string IdRemoto//identificador de este dispositivo en el control remoto por la nube
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault("IdRemoto", (string)null);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue("IdRemoto", value);
             }
         }
 

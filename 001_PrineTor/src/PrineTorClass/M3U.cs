@@ -19,6 +19,11 @@ namespace Xamarin.DataModel
             this.titulo = titulo;
         }
 
+        public string getCategoria()
+        {
+            return categoria;
+        }
+
         public string getTitulo()
         {
             return titulo;

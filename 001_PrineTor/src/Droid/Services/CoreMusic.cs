@@ -360,8 +360,8 @@ namespace PrineTor.MusicUniv.Services
             List<Archivo> lisTemp = new List<Archivo>();
             if(dirInfo.Exists)
             {
-                audiofiles = dirInfo.GetFiles(path);
-                foreach(DirectoryInfo r in dirInfo.GetDirectories(path))
+                audiofiles = dirInfo.GetFiles();
+                foreach(DirectoryInfo r in dirInfo.GetDirectories())
                 {
                     lisTemp.AddRange(await getCancionesFolder(r));
                 }

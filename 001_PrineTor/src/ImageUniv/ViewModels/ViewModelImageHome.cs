@@ -18,7 +18,6 @@ using PrineTor.Resx;
 using Unosquare.Labs.EmbedIO.Modules;
 using Xamarin.Forms;
 using Xamarin.Server;
-using Xamarin.Server.Models;
 
 namespace PrineTor.ImageUniv.ViewModel
 {

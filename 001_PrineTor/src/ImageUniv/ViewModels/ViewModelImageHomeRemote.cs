@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using Xamarin.Server;
 using TV_Universal;
 using PrineTor.ImageUniv.Views;
-using Xamarin.Server.Models;
 using PrineTor.ImageUniv.Services;
 using PrineTor.MusicUniv.ViewModels;
 using PrineTor.PageXaml;

@@ -2,7 +2,6 @@ using Microsoft.AppCenter.Analytics;
 using System.Net.NetworkInformation;
 using TV_Universal;
 using PrineTor.Resx;
-using PrineTor.Utils;
 using PrineTor.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DataModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TV_Universal;

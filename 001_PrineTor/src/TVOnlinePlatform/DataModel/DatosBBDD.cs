@@ -71,7 +71,7 @@ namespace TVOnlinePlatform.DataModel
                     canalpublica.AppendChild(epg);
                     
                     XmlElement urlcarta = dom.CreateElement("urlcarta");
-                    if (item.EPG != null)
+                    if (item.UrlCarta != null)
                     {
                         urlcarta.InnerText = item.UrlCarta.ToString();
                     }
@@ -82,7 +82,7 @@ namespace TVOnlinePlatform.DataModel
                     canalpublica.AppendChild(urlcarta);
 
                     XmlElement desccarta = dom.CreateElement("desccarta");
-                    if (item.EPG != null)
+                    if (item.DescCarta != null)
                     {
                         desccarta.InnerText = item.DescCarta.ToString();
                     }
@@ -214,7 +214,7 @@ namespace TVOnlinePlatform.DataModel
 
 
                 XmlElement urlcarta = dom.CreateElement("urlcarta");
-                if (item.Tipo != null)
+                if (item.UrlCarta != null)
                 {
                     urlcarta.InnerText = item.UrlCarta.ToString();
                 }
@@ -225,7 +225,7 @@ namespace TVOnlinePlatform.DataModel
                 canalprivada.AppendChild(urlcarta);
 
                 XmlElement desccarta = dom.CreateElement("desccarta");
-                if (item.Tipo != null)
+                if (item.DescCarta != null)
                 {
                     desccarta.InnerText = item.DescCarta.ToString();
                 }
@@ -367,7 +367,7 @@ namespace TVOnlinePlatform.DataModel
                 canalprivada.AppendChild(tipo);
 
                 XmlElement urlcarta = dom.CreateElement("urlcarta");
-                if (item.EPG != null)
+                if (item.UrlCarta != null)
                 {
                     urlcarta.InnerText = item.UrlCarta.ToString();
                 }
@@ -378,7 +378,7 @@ namespace TVOnlinePlatform.DataModel
                 canalprivada.AppendChild(urlcarta);
 
                 XmlElement desccarta = dom.CreateElement("desccarta");
-                if (item.EPG != null)
+                if (item.DescCarta != null)
                 {
                     desccarta.InnerText = item.DescCarta.ToString();
                 }
@@ -464,7 +464,7 @@ namespace TVOnlinePlatform.DataModel
                 {
                     foreach (var item in lista)
                     {
-                        var url = new Uri(item.Nombre.Replace("http", "https").Replace("/appTV/", "/engine/") + "?v=" + getVersion());
+                        var url = new Uri(item.Nombre.Replace("http:", "https:").Replace("/appTV/", "/engine/") + "?v=" + getVersion());
                         try
                         {
                             if (PrineTor.Helpers.Settings.accesoListaPublica)

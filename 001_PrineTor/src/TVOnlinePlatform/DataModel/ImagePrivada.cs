@@ -1,3 +1,5 @@
+using SQLite;
+
 namespace Xamarin.DataModel
 {
     /// <summary>
@@ -5,6 +7,8 @@ namespace Xamarin.DataModel
     /// </summary>
     public class ImagePrivada
     {
+        [PrimaryKey]
+        public string Nombre { get; set; }
         public string RutaFile { get; set; }
     }
 }

@@ -8,5 +8,6 @@ namespace Xamarin.DataModel
         public string Title { get; set; }
         public string Description { get; set; }
         public string Imagen { get; set; }
+        public string Url { get; set; }
     }
 }

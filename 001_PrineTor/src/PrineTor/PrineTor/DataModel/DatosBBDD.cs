@@ -249,6 +249,7 @@ namespace TVOnlinePlatform.DataModel
                 guia.NombrePrograma = reg.NombrePrograma;
                 guia.NombreCanal = reg.NombreCanal;
                 guia.originalhora = reg.HoraInicio;
+                guia.originalhoraFin = reg.HoraFin;
                 DateTime dt = Utilidades.CalcularHora(Convert.ToInt64(reg.HoraInicio));
                 guia.Fecha = dt.ToString("d");
                 guia.Hora = dt.TimeOfDay.ToString();
@@ -270,6 +271,8 @@ namespace TVOnlinePlatform.DataModel
                     EPGCanal guia = new EPGCanal();
                     guia.NombrePrograma = reg.NombrePrograma;
                     guia.NombreCanal = reg.NombreCanal;
+                    guia.originalhora = reg.HoraInicio;
+                    guia.originalhoraFin = reg.HoraFin;
                     DateTime dt = Utilidades.CalcularHora(Convert.ToInt64(reg.HoraInicio));
                     guia.Fecha = dt.ToString("d");
                     guia.Hora = dt.TimeOfDay.ToString();
@@ -424,7 +427,7 @@ namespace TVOnlinePlatform.DataModel
                     horaInicio = Utilidades.CalcularHora(Convert.ToInt64(programa.HoraInicio));
                     horaFin = Utilidades.CalcularHora(Convert.ToInt64(programa.HoraFin));
 
-                    evento.Items.Add(new DetalleEPGForTV() { Nombre = programa.NombrePrograma, Inicio = horaInicio.TimeOfDay.ToString(), Fin = horaFin.TimeOfDay.ToString(), Imagen = programa.Imagen, Progreso = Convert.ToInt32((tsNow.TotalSeconds * 100) / ts.TotalSeconds) });
+                    evento.Items.Add(new DetalleEPGForTV() { Nombre = programa.NombrePrograma, Inicio = horaInicio.TimeOfDay.ToString(), Fin = horaFin.TimeOfDay.ToString(), Imagen = programa.Imagen, Progreso = Convert.ToInt32(EPGFull.Progreso(programa.HoraInicio, programa.HoraFin) * 100) });
                 }
                 GuiaCanal.Add(evento);
             }
@@ -450,7 +453,7 @@ namespace TVOnlinePlatform.DataModel
                     horaInicio = Utilidades.CalcularHora(Convert.ToInt64(programa.HoraInicio));
                     horaFin = Utilidades.CalcularHora(Convert.ToInt64(programa.HoraFin));
 
-                    evento.Items.Add(new DetalleEPGForTV() { Nombre = programa.NombrePrograma, Inicio = horaInicio.TimeOfDay.ToString(), Fin = horaFin.TimeOfDay.ToString(), Imagen = "", Progreso = Convert.ToInt32((tsNow.TotalSeconds * 100) / ts.TotalSeconds) });
+                    evento.Items.Add(new DetalleEPGForTV() { Nombre = programa.NombrePrograma, Inicio = horaInicio.TimeOfDay.ToString(), Fin = horaFin.TimeOfDay.ToString(), Imagen = "", Progreso = Convert.ToInt32(EPGFull.Progreso(programa.HoraInicio, programa.HoraFin) * 100) });
                 }
                 GuiaCanal.Add(evento);
             }
@@ -518,9 +521,9 @@ namespace TVOnlinePlatform.DataModel
                 else
                 {
                     SQLiteAsyncConnection db = getDbEPG();
-                    await db.CreateTableAsync<EPG>().ConfigureAwait(false);
-                    string consulta = "Select * from EPGExternoXMLTV where HoraInicio>=?";
-                    List<EPGExternoXMLTV> resultado = await db.QueryAsync<EPGExternoXMLTV>(consulta, start).ConfigureAwait(false);
+                    await db.CreateTableAsync<EPGExternoXMLTV>().ConfigureAwait(false);
+                    string consulta = "Select * from EPGExternoXMLTV where NombreCanal=? and HoraInicio>=? order by HoraInicio";
+                    List<EPGExternoXMLTV> resultado = await db.QueryAsync<EPGExternoXMLTV>(consulta, canal, start).ConfigureAwait(false);
                     EPGDetalle regreso = new EPGDetalle();
                     if(resultado.Count > 0)
                     {

@@ -20,5 +20,10 @@ namespace Xamarin.DataModel
         public Int64 HoraFin { get; set; }
         public string Imagen { get; set; }
         public string Descripcion { get; set; }
+        /// <summary>
+        /// Url de la guia externa (EPGExterno.Url) de la que sale el programa.
+        /// </summary>
+        [Indexed]
+        public string Origen { get; set; }
     }
 }

@@ -10,9 +10,6 @@ using Xamarin.Forms.Xaml;
 using System.Linq;
 using Xamarin.DataModel;
 using TVOnlinePlatform.DataModel;
-using TV_Universal.Settings.AppCenter;
-using TV_Universal.RedP2P;
-using TV_Universal.Fav;
 
 namespace PrineTor.PageXaml
 {

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PrineTor.Model;
 using PrineTor.ViewModel;
 using PrineTor.Resx;
 using PrineTor.Controls;

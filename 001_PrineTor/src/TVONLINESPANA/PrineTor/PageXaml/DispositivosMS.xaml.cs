@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PrineTor.MusicUniv.Models;
 using PrineTor.Resx;
 using TV_Universal;
 using Xamarin;

@@ -35,7 +35,7 @@ namespace TVOnlinePlatform.DataModel
 
                     foreach (var est in lista) //Por cada servidor lo comprobamos.
                     {
-                        var url = new Uri(est.Nombre.Replace("http", "https") + "?v=" + getVersion());
+                        var url = new Uri(est.Nombre.Replace("http:", "https:") + "?v=" + getVersion());
 
                         try
                         {

@@ -38,6 +38,7 @@ namespace PrineTor.MusicUniv.Views
             {
                 TV_Universal.RedP2P.minombre = DeviceInfo.Name +" " + DeviceInfo.Model + " "  + DeviceInfo.Manufacturer;
                 TV_Universal.RedP2P.ActivarAnuncio();
+                Xamarin.controlRemotoNube.escuchar();
             }
             catch (Exception)
             {

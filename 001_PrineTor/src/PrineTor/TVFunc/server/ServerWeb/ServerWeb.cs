@@ -13,6 +13,7 @@ namespace TV_Universal
         private WebServer server;
         internal static List<string> allowed = new List<string>();
         internal const int puerto = 11003;
+        internal System.Threading.CancellationTokenSource parar = new System.Threading.CancellationTokenSource();
         internal async Task Run()
         {
             try
@@ -23,7 +24,7 @@ namespace TV_Universal
 
                 server.RegisterModule(new WebApiModule());
                 server.Module<WebApiModule>().RegisterController<server.PathIA>();
-                await server.RunAsync();
+                await server.RunAsync(parar.Token);
             }
             catch (Exception)
             {

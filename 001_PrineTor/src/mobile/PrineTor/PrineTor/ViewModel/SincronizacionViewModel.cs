@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using TVOnlinePlatform.DataModel;
-using TVOnlinePlatform.Model;
 using TVOnlinePlatform.ViewModel;
 using Xamarin.DataModel;
 using Xamarin.Essentials;
@@ -214,7 +213,7 @@ namespace PrineTor.ViewModel
 
                 var id = await NubeOneDrive.Instance.share();
 
-                id = "tvonlineuniv://share/" + TV_Universal.Utilidades.CifrarUrl(id, "SHARE_KEY_PLACEHOLDER", "SHARE_SALT_PLACEHOLDER");
+                id = "tvonlineuniv://share/" + TV_Universal.Utilidades.CifrarUrl(id, "YOUR_SHARE_KEY", "YOUR_SHARE_SALT");
 
                 await Xamarin.Essentials.Share.RequestAsync(id);
             }
@@ -233,7 +232,7 @@ namespace PrineTor.ViewModel
 
                 var id = await NubeOneDrive.Instance.share();
 
-                id = "tvonlineuniv://share/" + TV_Universal.Utilidades.CifrarUrl(id, Pass, "SHARE_SALT_PLACEHOLDER");
+                id = "tvonlineuniv://share/" + TV_Universal.Utilidades.CifrarUrl(id, Pass, "YOUR_SHARE_SALT");
 
                 await Xamarin.Essentials.Share.RequestAsync(id);
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using TVOnlinePlatform.DataModel;
-using TVOnlinePlatform.Model;
 using TVOnlinePlatform.ViewModel;
 using PrineTor.Resx;
 using Xamarin.Forms;

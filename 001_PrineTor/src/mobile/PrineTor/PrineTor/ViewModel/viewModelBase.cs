@@ -6,6 +6,13 @@ namespace TVOnlinePlatform.ViewModel
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        bool isBusy;
+        public bool IsBusy
+        {
+            get { return isBusy; }
+            set { isBusy = value; OnPropertyChanged(nameof(IsBusy)); }
+        }
+
         protected void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
