@@ -1,4 +1,4 @@
-// Stand-in for the servers the app talks to that can't be had here (the app's back end; later OneDrive and Microsoft sign-in):
+// Stand-in for the servers the app talks to that can't be had here (the app's back end, OneDrive and Microsoft sign-in):
 // one HTTPS program on 127.0.0.1, run as `dotnet run --project stubs/Servers -- --port P --data DIR`, or started in-process by tests.
 using System;
 using System.IO;
@@ -49,17 +49,26 @@ namespace Servers
             return app;
         }
 
-        /// <summary>A self-signed certificate for 127.0.0.1 and localhost, trusted through the current user's Root store
-        /// (older ones with the same subject are taken out first).</summary>
+        /// <summary>A self-signed certificate for 127.0.0.1 and localhost, kept in the current user's My store so that every
+        /// run uses the same one, and trusted through the current user's Root store (older ones with the same subject are taken out first).</summary>
         static X509Certificate2 CrearCertificado()
         {
+            using X509Store mios = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            mios.Open(OpenFlags.ReadWrite);
+            foreach (X509Certificate2 guardado in mios.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, Sujeto, false))
+            {
+                if (guardado.HasPrivateKey && guardado.NotAfter > DateTime.Now.AddDays(1)) return guardado;
+            }
             using RSA rsa = RSA.Create(2048);
             CertificateRequest peticion = new CertificateRequest(Sujeto, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             SubjectAlternativeNameBuilder nombres = new SubjectAlternativeNameBuilder();
             nombres.AddIpAddress(IPAddress.Loopback);
             nombres.AddDnsName("localhost");
             peticion.CertificateExtensions.Add(nombres.Build());
-            X509Certificate2 cert = peticion.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+            X509Certificate2 nuevo = peticion.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+            X509Certificate2 cert = X509CertificateLoader.LoadPkcs12(nuevo.Export(X509ContentType.Pfx), null, X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.Exportable);
+            mios.RemoveRange(mios.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, Sujeto, false));
+            mios.Add(cert);
             using (X509Store raices = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 raices.Open(OpenFlags.ReadWrite);

@@ -14,7 +14,7 @@ namespace Xamarin.Forms
             ["show"] = a => Show(),
             ["tap"] = a => Tap(Find(string.Join(" ", a), true)),
             ["type"] = a => TypeText(Named<InputView>(a[0]), a.Length > 1 ? string.Join(" ", a.Skip(1)) : ""),
-            ["toggle"] = a => Toggle(Find(a[0], false)),
+            ["toggle"] = a => Toggle(a.Length > 1 ? Visible(Named<ItemsViewBase>(a[0]).Rows()[int.Parse(a[1])].Content).FirstOrDefault(e => e is Switch || e is CheckBox) : Find(a[0], false)),
             ["pick"] = a => Named<Picker>(a[0]).SelectedIndex = int.Parse(a[1]),
             ["date"] = a => Named<DatePicker>(a[0]).Date = DateTime.ParseExact(a[1], "yyyy-MM-dd", CultureInfo.InvariantCulture),
             ["time"] = a => Named<TimePicker>(a[0]).Time = TimeSpan.ParseExact(a[1], "hh\\:mm", CultureInfo.InvariantCulture),
