@@ -14,7 +14,7 @@ namespace Xamarin.Forms
             ["show"] = a => Show(),
             ["tap"] = a => Tap(Find(string.Join(" ", a), true)),
             ["type"] = a => TypeText(Named<InputView>(a[0]), a.Length > 1 ? string.Join(" ", a.Skip(1)) : ""),
-            ["toggle"] = a => Toggle(a.Length > 1 ? Visible(Named<ItemsViewBase>(a[0]).Rows()[int.Parse(a[1])].Content).FirstOrDefault(e => e is Switch || e is CheckBox) : Find(a[0], false)),
+            ["toggle"] = a => Toggle(a.Length == 2 && int.TryParse(a[1], out int row) && Find(a[0], false) is ItemsViewBase list ? Visible(list.Rows()[row].Content).FirstOrDefault(e => e is Switch || e is CheckBox) : Find(string.Join(" ", a), false)),
             ["pick"] = a => Named<Picker>(a[0]).SelectedIndex = int.Parse(a[1]),
             ["date"] = a => Named<DatePicker>(a[0]).Date = DateTime.ParseExact(a[1], "yyyy-MM-dd", CultureInfo.InvariantCulture),
             ["time"] = a => Named<TimePicker>(a[0]).Time = TimeSpan.ParseExact(a[1], "hh\\:mm", CultureInfo.InvariantCulture),
@@ -29,7 +29,7 @@ namespace Xamarin.Forms
         public static void Run(string verb, string rest)
         {
             if (!actions.TryGetValue(verb, out var action)) { TextHost.Print("unknown command: " + verb); return; }
-            try { action(verb == "type" ? rest.Split(new[] { ' ' }, 2) : rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); }
+            try { action(verb != "type" ? rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : rest.StartsWith("\"") ? rest.Substring(1).Split(new[] { "\" " }, 2, StringSplitOptions.None) : rest.Split(new[] { ' ' }, 2)); }
             catch (HostException ex) { TextHost.Print(ex.Message); }
             catch (IndexOutOfRangeException) { TextHost.Print("usage: " + verb + " ..."); }
             catch (ArgumentOutOfRangeException) { TextHost.Print("no such row or index"); }
@@ -76,6 +76,8 @@ namespace Xamarin.Forms
             {
                 var all = Visible(root).ToList();
                 var hit = all.FirstOrDefault(e => e.StyleId == key)
+                    ?? all.FirstOrDefault(e => e.StyleId == null && e is InputView i && string.Equals(i.Placeholder, key, StringComparison.OrdinalIgnoreCase))
+                    ?? all.FirstOrDefault(e => e.StyleId == null && (e is Switch || e is CheckBox) && e.Parent.LogicalElements().Any(l => l is Label && string.Equals(Text(l), key, StringComparison.OrdinalIgnoreCase)))
                     ?? (byText ? all.FirstOrDefault(e => string.Equals(Text(e), key, StringComparison.OrdinalIgnoreCase) && Tappable(e) != null) : null);
                 if (hit != null) return hit;
             }
