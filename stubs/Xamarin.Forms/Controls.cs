@@ -126,6 +126,7 @@ namespace Xamarin.Forms
     public class Editor : InputView
     {
         [TwoWayDefault] public new string Text { get => base.Text; set => base.Text = value; }
+        public EditorAutoSizeOption AutoSize { get; set; }
         public event EventHandler Completed;
         public void SendCompleted() { Completed?.Invoke(this, EventArgs.Empty); }
     }

@@ -36,6 +36,8 @@ namespace Xamarin.Forms
         public static void LoadApplication(Application application)
         {
             quit = false;
+            // a new app: the old one's open dialogs are dismissed, and what waited on them ends first
+            for (Dialog open; (open = Pending()) != null; Settle()) Post(() => open.Answer(""));
             Post(() => application.SendStart());
             Settle();
         }
@@ -93,6 +95,16 @@ namespace Xamarin.Forms
             lock (dialogs) dialogs.Add(dialog);
             Print(kind + ": " + string.Join(" - ", new[] { title, message, initial }.Where(s => !string.IsNullOrEmpty(s))) + "  [" + string.Join("] [", choices) + "]");
             return dialog.Result.Task;
+        }
+
+        static Dialog Pending()
+        {
+            lock (dialogs)
+            {
+                var open = dialogs.FirstOrDefault();
+                dialogs.Remove(open);
+                return open;
+            }
         }
 
         sealed class Dialog

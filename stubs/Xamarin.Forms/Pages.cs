@@ -198,20 +198,22 @@ namespace Xamarin.Forms
             while (Stack.Count > 1) await Pop();
         }
 
-        /// <summary>Puts PAGE below BEFORE; a page already in the stack is moved there.</summary>
+        /// <summary>Puts PAGE below BEFORE; as in Forms, PAGE must not be in the stack already.</summary>
         internal void Insert(Page page, Page before)
         {
             int at = Stack.IndexOf(before);
             if (at < 0) throw new ArgumentException("before must be a child of the NavigationPage", nameof(before));
-            Stack.Remove(page);
+            if (Stack.Contains(page)) throw new ArgumentException("Cannot insert page which is already in the navigation stack", nameof(page));
             page.Parent = this;
             Stack.Insert(Stack.IndexOf(before), page);
         }
 
         internal void Remove(Page page)
         {
+            if (!Stack.Contains(page)) throw new ArgumentException("Page to remove must be contained on this Navigation Page", nameof(page));
             if (page == CurrentPage) { Pop(); return; }
-            if (Stack.Remove(page)) page.SendDisappearing();
+            Stack.Remove(page);
+            page.SendDisappearing();
         }
     }
 

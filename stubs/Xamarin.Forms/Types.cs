@@ -24,6 +24,7 @@ namespace Xamarin.Forms
     public enum LayoutAlignment { Start, Center, End, Fill }
     public enum ScrollToPosition { MakeVisible, Start, Center, End }
     public enum FlyoutLayoutBehavior { Default, SplitOnLandscape, Split, Popover, SplitOnPortrait }
+    public enum EditorAutoSizeOption { Disabled, TextChanges }
 
     public struct Color
     {

@@ -1,5 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using PrineTor.Helpers;
 using Xamarin.Forms;
 using Xunit;
 
@@ -16,7 +23,27 @@ namespace PrineTor.Tests
         {
             Environment.SetEnvironmentVariable("PRINETOR_HOME", Home);
             TextHost.Out = TextWriter.Null;
+            // what a new process would not remember: the channels loaded, the OneDrive session, the open databases, the first-start country question and the TV section,
+            // the device chosen and the LAN listeners
+            Forget(typeof(TV_Universal.Data.SampleDataSource), "canales");
+            Forget(typeof(Xamarin.DataModel.NubeOneDrive), "nubestatic");
+            Forget(typeof(PrineTor.ImageUniv.Services.BBDDImage), "item");
+            Forget(typeof(PrineTor.MusicUniv.Services.BBDD), "item");
+            Forget(typeof(PrineTor.PageXaml.HubPage), "ConfigurarPais");
+            Forget(typeof(App), "main");
+            Forget(typeof(TV_Universal.RedP2P), "servidor");
+            Forget(typeof(TV_Universal.RedP2P), "escuchaUDP", o => ((UdpClient)o).Close());
+            Forget(typeof(TV_Universal.RedP2P), "escuchaTCP", o => ((TcpListener)o).Stop());
+            Forget(typeof(TV_Universal.RedP2P), "web", o => ((TV_Universal.ServerWeb)o).parar.Cancel());
             PrineTor.Droid.MainActivity.OnCreate();
+        }
+
+        static void Forget(Type type, string name, Action<object> stop = null)
+        {
+            var field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+            object value = field.GetValue(null);
+            if (value != null && stop != null) stop(value);
+            field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
         }
 
         /// <summary>Starts an application whose main page is a NavigationPage on the page that ROOT makes.</summary>
@@ -25,10 +52,59 @@ namespace PrineTor.Tests
             TextHost.LoadApplication(new Application { MainPage = new NavigationPage(root()) });
         }
 
+        /// <summary>Starts the app as the start does (its Loading page) and accepts the consent when ACCEPT, landing on Home.</summary>
+        public void StartApp(bool accept = true)
+        {
+            TextHost.LoadApplication(new App());
+            if (accept) Do("tap Aceptar");
+        }
+
+        /// <summary>The Servers stand-in on a free 127.0.0.1 port with a copy of its data files in this device's folder, and this device's settings pointed at it.</summary>
+        public async Task<WebApplication> Servers()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            Settings.ServidorApp = "https://127.0.0.1:" + port + "/";
+            Settings.UrlGraph = "https://127.0.0.1:" + port + "/v1.0";
+            Settings.UrlLogin = "https://127.0.0.1:" + port + "/common";
+            string data = Path.Combine(Home, "servers");
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"), "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "data"), file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return await global::Servers.Servidor.Start(port, data);
+        }
+
         public string Do(string command) { return TextHost.Execute(command); }
+
+        /// <summary>Runs the start as a user does, in a process of its own on this device's data folder (and settings),
+        /// typing COMMANDS, and returns all it printed.</summary>
+        public string Run(params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "PrineTor.Droid.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false
+            };
+            start.Environment["PRINETOR_HOME"] = Home;
+            using (var app = Process.Start(start))
+            {
+                app.StandardInput.Write(string.Join("\n", commands) + "\n");
+                app.StandardInput.Close();
+                string printed = app.StandardOutput.ReadToEnd();
+                app.WaitForExit();
+                return printed;
+            }
+        }
 
         public void Dispose()
         {
+            TextHost.LoadApplication(new Application());//ends this app: its open dialogs dismissed while its data folder is still there
             try { Directory.Delete(Home, true); } catch (IOException) { }
         }
     }

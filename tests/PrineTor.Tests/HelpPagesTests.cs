@@ -1,4 +1,5 @@
 using PrineTor.PageXaml;
+using PrineTor.Resx;
 using Xunit;
 
 namespace PrineTor.Tests
@@ -44,6 +45,40 @@ namespace PrineTor.Tests
                 Assert.Contains("(Ayuda)", device.Do("show"));
                 Assert.Contains("nothing to go back to", device.Do("back"));
                 Assert.Contains("not found: Enviar", device.Do("tap Enviar"));
+            }
+        }
+
+        [Fact]
+        public void Sobre_shows_the_version_mails_support_and_its_Privacidad_link_opens_the_policy()
+        {
+            using (var device = new Device())
+            {
+                device.Start(() => new Sobre());
+                Assert.Contains("mensaje Label: TV Online Univ, versión 1.0.0.0", device.Do("show"));
+                Assert.Contains("mail: to=soporte@tvapp.example subject=TV Online", device.Do("tap Enviar"));
+                device.Do("Aceptar");
+                device.Do("tap Privacidad");
+                Assert.Contains("(Privacidad)", device.Do("show"));
+                Assert.Contains("open: https://policies.google.com/privacy", device.Do("tap Admob"));
+            }
+        }
+
+        [Fact]
+        public void Contacto_refuses_an_empty_message_then_mails_the_chosen_subject_and_closes()
+        {
+            using (var device = new Device())
+            {
+                device.Start(() => new Ayuda());
+                Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new Contacto());
+                var refused = device.Do("tap Enviar");
+                Assert.Contains(AppResources.ExplicarProblema, refused);
+                Assert.DoesNotContain("mail:", refused);
+                device.Do("Aceptar");
+                device.Do("pick asunto 2");
+                device.Do("type cuerpo La 2 no se ve");
+                Assert.Contains("mail: to=support@tvapp.example subject=Problema con la EPG body=La 2 no se ve", device.Do("tap Enviar"));
+                device.Do("Aceptar");
+                Assert.Contains("(Ayuda)", device.Do("show"));
             }
         }
     }

@@ -34,7 +34,6 @@ namespace PrineTor.Tests
             Settings.UrlLogin = "https://127.0.0.1:" + puerto + "/common";
             DependencyService.Register<ICustomWebUi, MicrosoftAccount>();
             App.PCA = MicrosoftAccount.Build();
-            typeof(NubeOneDrive).GetField("nubestatic", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             return await Servidor.Start(puerto, Path.Combine(d.Home, "servidor"));
         }
 

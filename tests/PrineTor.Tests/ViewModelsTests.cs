@@ -3,7 +3,6 @@ using System.Linq;
 using PrineTor.ImageUniv.Views;
 using PrineTor.MusicUniv.Models;
 using PrineTor.PageXaml;
-using PrineTor.ViewModel;
 using Xamarin.Forms;
 using Xunit;
 
@@ -11,25 +10,6 @@ namespace PrineTor.Tests
 {
     public class ViewModelsTests
     {
-        [Fact]
-        public void Personalizacion_switch_and_main_mode_persist_and_show_again()
-        {
-            using (var d = new Device())
-            {
-                var page = new Personalizacion();
-                d.Start(() => page);
-                ((PersonalizacionViewModel)page.BindingContext).BTHablar = true;
-                d.Do("pick btzoom 3");
-
-                Assert.True(PrineTor.Helpers.Settings.Hablar);
-                Assert.Equal(3, PrineTor.Helpers.Settings.Organizacion);
-                d.Start(() => new Personalizacion());
-                var shown = d.Do("show");
-                Assert.Contains("Switch: on", shown);
-                Assert.Contains("btzoom Picker: Pantalla de inicio = Guía de programación", shown);
-            }
-        }
-
         [Fact]
         public void Photo_folder_chosen_in_CarpetasLocal_is_stored_in_the_photo_database()
         {

@@ -186,7 +186,7 @@ namespace PrineTor.PageXaml
             {
                 HubPage.item.goRecording(null, new EventArgs());
             }
-            else if (data.titulo.Equals(Resx.AppResources.VoD))
+            else if (data.titulo.Equals(Resx.AppResources.VoDSeccion))
             {
                 HubPage.item.goVod(null, new EventArgs());
             }

@@ -211,7 +211,7 @@ namespace PrineTor.PageXaml
             {
                 
                     var query = from item in SampleDataSource.GetItemsList()
-                                group item by item.Grupo into itemGroup
+                                group item by item.Categoria into itemGroup
                                 select new Grouping<string, DatosCanal>(itemGroup.Key, itemGroup);
                     itemlista.Clear();
                     itemlista.AddRange(query);

@@ -33,9 +33,7 @@ namespace PrineTor.PageXaml
             Home home = new Home();
             await App.mainNav.Navigation.PushAsync(home);
             bool ask = false;
-            while (ask == false) try { App.mainNav.Navigation.InsertPageBefore(home, this); ask = true; } catch (Exception) { await Task.Delay(300); }
             ask = false;
-            while (ask == false) try { await App.mainNav.Navigation.PopToRootAsync(); ask = true; } catch (Exception) { await Task.Delay(300); }
             ask = false;
             while (ask == false) try { App.mainNav.Navigation.RemovePage(this); ask = true; } catch (Exception) { await Task.Delay(300); }
         }

@@ -130,7 +130,7 @@ namespace TVOnlinePlatform.DataModel
             canal.Pais = pais;
             canal.EPG = string.IsNullOrWhiteSpace(epg) ? "null" : epg;//El selector de guias empieza por " "
             canal.Tipo = tipo;
-            canal.UrlCarta = urlCarta ?? "";
+            canal.UrlCarta = Utilidades.Base64Encode(urlCarta ?? "");
             canal.IDLista = 0;
             await db.InsertAsync(canal).ConfigureAwait(false);
             await subirCambios();

@@ -48,6 +48,7 @@ namespace TVOnlinePlatform.DataModel
             await db.InsertOrReplaceAsync(new Servidores { Nombre = servidor + "appTV/" }).ConfigureAwait(false);
             Settings.ServerEPG = servidor + "epg/";
             Settings.WebTV = servidor + "webtv/";
+            PrineTor.PageXaml.HubPage.setGoPais(true);//primer inicio: el usuario elige sus paises
         }
 
         /// <summary>
@@ -184,6 +185,7 @@ namespace TVOnlinePlatform.DataModel
             await db.CreateTableAsync<Paises>().ConfigureAwait(false);
             await db.UpdateAllAsync(lista).ConfigureAwait(false);
             Estadisticas.setLastUpdateDB(0);
+            Estadisticas.updateUltimaFecha(0);//las listas publicas de los nuevos paises se descargan al volver a la parrilla
         }
 
         /// <summary>

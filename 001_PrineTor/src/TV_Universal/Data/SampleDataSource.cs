@@ -16,11 +16,14 @@ namespace TV_Universal.Data
         private static List<DatosCanal> canales;
 
         /// <summary>
-        /// Actualiza las listas (publicas si el servidor lo indica, y las privadas) y recarga los canales.
+        /// Actualiza las listas (publicas si el servidor lo indica, y las privadas) y recarga los canales; falla si no se pudieron descargar.
         /// </summary>
         public static async Task Actualizar()
         {
-            await DatosBBDD.ActualizarListaPublica();
+            if (!await DatosBBDD.ActualizarListaPublica() && PrineTor.Helpers.Settings.accesoListaPublica)
+            {
+                throw new System.Net.Http.HttpRequestException(PrineTor.Resx.AppResources.HubpageDescarga);
+            }
             await Actualizar2();
         }
 

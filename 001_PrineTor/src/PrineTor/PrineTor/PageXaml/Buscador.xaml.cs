@@ -28,6 +28,7 @@ namespace PrineTor.PageXaml
             if (e.SelectedItem == null)
                 return;
             var navigationService = (TV_Universal.Data.DatosCanal)e.SelectedItem;
+            ((ListView)sender).SelectedItem = null;
             Navigation.PushAsync(new ItemPage(navigationService.UniqueId, null, null));
         }
     }

@@ -21,7 +21,7 @@ namespace PrineTor.PageXaml
             Xamarin.Forms.NavigationPage.SetHasBackButton(this,false);
             InitializeComponent();
 
-            this.Title = AppResources.Configuracion;
+            this.Title = AppResources.Titulo;
 
 
             List<PrineTor.PageXaml.menuitem> mn = new List<menuitem>();
