@@ -23,7 +23,7 @@ namespace Xamarin.Forms
             ["menu"] = a => RowMenu(Named<ItemsViewBase>(a[0]), int.Parse(a[1]), string.Join(" ", a.Skip(2))),
             ["refresh"] = a => Refresh(Named<ItemsViewBase>(a[0])),
             ["back"] = a => Back(),
-            ["flyout"] = a => { var f = Pages().OfType<FlyoutPage>().Last(); f.IsPresented = !f.IsPresented; },
+            ["flyout"] = a => { var f = Pages().OfType<FlyoutPage>().LastOrDefault() ?? throw new HostException("no side menu here"); f.IsPresented = !f.IsPresented; },
         };
 
         public static void Run(string verb, string rest)
