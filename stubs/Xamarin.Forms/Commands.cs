@@ -77,7 +77,7 @@ namespace Xamarin.Forms
                 var all = Visible(root).ToList();
                 var hit = all.FirstOrDefault(e => e.StyleId == key)
                     ?? all.FirstOrDefault(e => e.StyleId == null && e is InputView i && string.Equals(i.Placeholder, key, StringComparison.OrdinalIgnoreCase))
-                    ?? all.FirstOrDefault(e => e.StyleId == null && e is InputView i && string.IsNullOrEmpty(i.Placeholder) && e.GetType().Name == key)
+                    ?? all.FirstOrDefault(e => e.StyleId == null && (e is InputView i && string.IsNullOrEmpty(i.Placeholder) || e is ItemsViewBase) && e.GetType().Name == key)
                     ?? all.FirstOrDefault(e => e.StyleId == null && (e is Switch || e is CheckBox) && e.Parent.LogicalElements().Any(l => l is Label && string.Equals(Text(l), key, StringComparison.OrdinalIgnoreCase)))
                     ?? (byText ? all.FirstOrDefault(e => string.Equals(Text(e), key, StringComparison.OrdinalIgnoreCase) && Tappable(e) != null) : null);
                 if (hit != null) return hit;

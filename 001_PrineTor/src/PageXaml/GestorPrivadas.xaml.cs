@@ -43,7 +43,7 @@ namespace PrineTor.PageXaml
             {
                 CanList p = new CanList();
                 p.Alias = o.Alias;
-                p.ID = o.ID;
+                p.ID = cont;
                 p.IDLista = o.IDLista;
                 if (o.Public)
                 {

@@ -232,7 +232,7 @@ namespace PrineTor.PageXaml
                 }
                 if (!esta) return;
 
-                TVOnlinePlatform.DataModel.DatosBBDD.deleteListas(listaB.ID);
+                await TVOnlinePlatform.DataModel.DatosBBDD.deleteListas(listaB.ID);
                 await SampleDataSource.Actualizar2();
                 HubPage.actualizarVista();
             }

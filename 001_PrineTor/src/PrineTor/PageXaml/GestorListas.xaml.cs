@@ -47,7 +47,7 @@ namespace PrineTor.PageXaml
             {
                 barra.IsRunning = true;
                 barra.IsVisible = true;
-                DatosBBDD.deleteListas(objeto.ID);
+                await DatosBBDD.deleteListas(objeto.ID);
                 Utilidades.ShowDialog(AppResources.Eliminarlista1+": " + objeto.Nombre + " " + AppResources.Eliminarlista2, "");
                 Items.Remove(objeto);
 

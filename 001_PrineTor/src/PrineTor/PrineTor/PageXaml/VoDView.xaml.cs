@@ -164,7 +164,7 @@ namespace PrineTor.PageXaml
             barra.IsRunning = true;
             barra.IsVisible = true;
 
-            if (url.Contains("youtube") && url.Contains("youtube.com/user/"))
+            if (url.Contains("youtube") && (url.Contains("youtube.com/user/") || url.Contains("youtube.com/channel/")))
             {
                 await Task.Run(async () =>
                 {

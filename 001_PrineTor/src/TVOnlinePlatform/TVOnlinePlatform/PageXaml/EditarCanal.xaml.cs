@@ -158,13 +158,15 @@ namespace PrineTor.PageXaml
             if ((canal.EPG.Equals(selectorEPG.SelectedItem.ToString()) == false))
             {
                 String epg = selectorEPG.SelectedItem.ToString();
-                if (epg.Equals(""))
+                if (epg.Equals(" "))
                 {
                     epg = "null";
                 }
                 canal.EPG = epg;
             }
 
+            if (!string.IsNullOrEmpty(urllogo.Text) && urllogo.Text != (canal.UrlLogo ?? canal.Imagen)) canal.Imagen = canal.UrlLogo = urllogo.Text;
+            else canal.Imagen = (await DatosBBDD.getCanListas(canal.ID)).Imagen;
             canal.Tipo = (String)selectorTipo.SelectedItem;
             await DatosBBDD.ActualizarCanalPrivado(canal);
             await SampleDataSource.Actualizar2();

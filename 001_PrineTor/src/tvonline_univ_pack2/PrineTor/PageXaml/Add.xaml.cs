@@ -144,7 +144,7 @@ namespace PrineTor.PageXaml
 
                         if (filtro.Contains(".prinetor"))
                         {
-                            await DatosBBDD.cargarCopia(text);
+                            if (!await DatosBBDD.cargarCopia(text)) throw new FormatException();
                             HubPage.loadTax = true;
                             await TV_Universal.Data.SampleDataSource.Actualizar2();
                             HubPage.actualizarVista();
@@ -303,6 +303,7 @@ namespace PrineTor.PageXaml
                         {
                             return await DatosBBDD.GuardarLista(Nombre.Text, URI.Text);
                         });
+                        if (!result) throw new FormatException();
                     }
                     else if (asunto.SelectedIndex == 4)
                     {
@@ -318,7 +319,6 @@ namespace PrineTor.PageXaml
                             if (result)
                             {
                                 HubPage.actualizarVista();
-                                await this.Navigation.PopAsync();
                             }
                             else
                             {

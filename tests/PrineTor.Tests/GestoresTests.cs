@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading.Tasks;
+using PrineTor.Resx;
+using TVOnlinePlatform.DataModel;
+using Xamarin.DataModel;
+using Xunit;
+
+namespace PrineTor.Tests
+{
+    /// <summary>The managers of lists, channels and icons, each run in a start of its own on the channel grid.</summary>
+    public class GestoresTests
+    {
+        const string M3u = "#EXTM3U\n#EXTINF:-1 group-title=\"Noticias\",Canal Uno\nhttp://tv/uno.m3u8\n#EXTINF:-1,Canal Dos\nhttp://tv/dos.m3u8\n";
+        static readonly string[] ToHub = { "tap Aceptar", "row listado 0", "Aceptar", "back" };
+
+        static string Grid(string printed) => printed.Substring(printed.LastIndexOf("(HubPage)"));
+
+        static async Task Pack(string name, params string[] icons)
+        {
+            var ms = new MemoryStream();
+            using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+                foreach (var icon in icons)
+                    using (var w = new StreamWriter(zip.CreateEntry(icon).Open())) w.Write("img");
+            ms.Position = 0;
+            await DatosBBDD.SaveNewPackageFotos(new ZipArchive(ms), name);
+        }
+
+        [Fact]
+        public async Task GestorListas_shares_hides_converts_and_deletes_a_list_with_its_channels()
+        {
+            using var d = new Device();
+            await using var s = await d.Servers();
+            await DatosBBDD.guardarListaM3UFile("mi.m3u", M3u);
+            await DatosBBDD.GuardarShare(new List<CanList> { new CanList { Nombre = "Canal Web", Alias = "Canal Web", Url = "http://tv/web", Categoria = "Web", EPG = "null", Visibilidad = true } }, "web", "http://listas/web.m3u");
+
+            string printed = d.Run(ToHub.Concat(new[] { "flyout", "row listado 10",
+                "row listado 1", AppResources.MenuFlyOcultarLista, "row listado 1", AppResources.MenuFlyConvert2LocalList,
+                "row listado 0", AppResources.CompartirCorreo, "row listado 0", AppResources.BotonEliminar, "Aceptar", "back", "show" }).ToArray());
+
+            Assert.Contains(AppResources.Compartir3 + "mi.m3u", printed);
+            Assert.DoesNotContain("Canal", Grid(printed));
+            Listas web = Assert.Single(await DatosBBDD.getListas());
+            Assert.Equal(("web", "file"), (web.Nombre, web.Url));
+            Assert.False(Assert.Single(await DatosBBDD.getCanListas()).Visibilidad);
+        }
+
+        [Fact]
+        public async Task EditarCanal_saves_the_fields_no_guide_as_null_the_icon_picked_and_a_logo_url()
+        {
+            using var d = new Device();
+            await using var s = await d.Servers();
+            await DatosBBDD.GuardarCanal("Mio", "http://tv/mio", "Cine", "Spain", "la1", "tv", "");
+            await Pack("espana", "icono.png");
+            string[] editar = { "menu listado 0 menu.png", AppResources.Editar };
+
+            string printed = d.Run(ToHub.Concat(editar).Concat(new[] { "type Alias Mi canal", "type cat Noticias", "pick selectorEPG 0",
+                "tap " + AppResources.BTLogo, "row listado 0", "tap " + AppResources.save, "show" }).ToArray());
+
+            Assert.Contains("icono.png | Mi canal", Grid(printed));
+            CanList canal = Assert.Single(await DatosBBDD.getCanListas());
+            Assert.Equal(("Mi canal", "Noticias", "null", "icono.png"), (canal.Alias, canal.Categoria, canal.EPG, canal.Imagen));
+
+            Assert.Contains("http://logos/mio.png | Mi canal", Grid(d.Run(new[] { "row listado 0" }.Concat(editar).Concat(new[] { "type urllogo http://logos/mio.png", "tap " + AppResources.save, "show" }).ToArray())));
+        }
+
+        [Fact]
+        public async Task GestorPrivadas_moves_a_channel_hides_one_then_all_and_the_grid_follows()
+        {
+            using var d = new Device();
+            await using var s = await d.Servers();
+            await DatosBBDD.guardarListaM3UFile("vieja.m3u", M3u);
+            await DatosBBDD.guardarListaM3UFile("mi.m3u", M3u);
+            await DatosBBDD.deleteListas((await DatosBBDD.getListas())[0].ID);//the channels' IDs are no longer their positions
+            string[] gestor = { "menu listado 0 menu.png", AppResources.GestorCanalesPrivados };
+
+            string printed = d.Run(ToHub.Concat(gestor).Concat(new[] { "row ListView 1", "1", AppResources.OK, "toggle ListView 1", "tap " + AppResources.save, "show" }).ToArray());
+
+            Assert.Contains("Canal Dos", Grid(printed));
+            Assert.DoesNotContain("Canal Uno", Grid(printed));
+            Assert.Equal(new[] { "Canal Dos|True", "Canal Uno|False" }, (await DatosBBDD.getCanListas()).Select(c => c.Nombre + "|" + c.Visibilidad));
+
+            Assert.Contains("FlowListView (0 rows)", Grid(d.Run(new[] { "row listado 0" }.Concat(gestor).Concat(new[] { "tap " + AppResources.BotonDesactivarTodos, "tap " + AppResources.save, "show" }).ToArray())));
+        }
+
+        [Fact]
+        public async Task GestorFotos_lists_packs_and_their_icons_and_deletes_an_icon_then_the_pack()
+        {
+            using var d = new Device();
+            await Pack("espana", "la1.png", "la2.png");
+
+            string printed = d.Run("tap Aceptar", "row listado 0", "Aceptar", "flyout", "row listado 12", "row listado 7", "show",
+                "row listado 0", AppResources.MenuDetalle, "show", "row listado 0", AppResources.MenuEliminar, "Aceptar", "show",
+                "back", "row listado 0", AppResources.MenuEliminar, "Aceptar", "show");
+
+            Assert.Contains("[0] privadas.png | espana", printed);
+            Assert.Contains("| la2.png | espana", printed);
+            Assert.Contains(AppResources.Eliminarfotos1 + ": la1.png", printed);
+            Assert.Contains(AppResources.Eliminarpackfotos1 + ": espana", printed);
+            Assert.Empty(await DatosBBDD.ReadPacksFotos());
+            Assert.False(File.Exists(Xamarin.Forms.DependencyService.Get<IFile>().rutaIconPrivado("la2.png")));
+        }
+    }
+}
