@@ -43,7 +43,7 @@ namespace PrineTor.Droid.Services
         /// <summary>Writes the programme as an iCalendar event in the calendar folder.</summary>
         public void crearCitaCalendario(string Programa, string Canal, string fecha, string hora)
         {
-            var inicio = DateTime.Parse(fecha + " " + hora, new CultureInfo("es-ES"));
+            var inicio = DateTime.Parse(fecha + " " + hora, CultureInfo.CurrentCulture);
             var nombre = string.Join("_", (Programa + " " + inicio.ToString("yyyyMMddHHmm")).Split(Path.GetInvalidFileNameChars()));
             File.WriteAllLines(Path.Combine(Folders.Sub("calendar"), nombre + ".ics"), new[]
             {

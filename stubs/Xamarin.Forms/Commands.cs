@@ -141,6 +141,8 @@ namespace Xamarin.Forms
             var action = (content as Cell)?.ContextActions.FirstOrDefault(m => string.Equals(m.Text, text, StringComparison.OrdinalIgnoreCase));
             if (action != null) { action.Activate(); return; }
             var target = Visible(content).FirstOrDefault(e => (e.StyleId == text || string.Equals(Text(e), text, StringComparison.OrdinalIgnoreCase)) && Tappable(e) != null);
+            var inner = Visible(content).OfType<CollectionView>().SelectMany(c => c.Rows().Select(r => (c, r))).FirstOrDefault(x => target == null && Visible(x.r.Content).Any(e => string.Equals(Text(e), text, StringComparison.OrdinalIgnoreCase)));
+            if (inner.c != null) { inner.c.TapRow(inner.r.Index); return; }//an item of a collection inside the row
             Tap(target ?? throw new HostException("no menu entry: " + text));
         }
 

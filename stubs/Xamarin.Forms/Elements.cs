@@ -41,10 +41,12 @@ namespace Xamarin.Forms
     }
 
     /// <summary>An observable list that makes its owner the parent of what it holds.</summary>
-    public class ElementCollection<T> : ObservableCollection<T>
+    public class ElementCollection<T> : ObservableCollection<T>, ICollection<T>
     {
         readonly Element owner;
         public ElementCollection(Element owner) { this.owner = owner; }
+
+        bool ICollection<T>.Remove(T item) { return Remove(item ?? throw new ArgumentNullException(nameof(item))); }//as Forms' ObservableWrapper
 
         protected override void InsertItem(int index, T item)
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Threading;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -23,7 +25,7 @@ namespace PrineTor.Tests
         {
             Environment.SetEnvironmentVariable("PRINETOR_HOME", Home);
             TextHost.Out = TextWriter.Null;
-            // what a new process would not remember: the channels loaded, the OneDrive session, the open databases, the first-start country question and the TV section,
+            // what a new process would not remember: the channels loaded, the OneDrive session, the open databases, the first-start country question and the TV section, the timers and recordings running,
             // the device chosen and the LAN listeners
             Forget(typeof(TV_Universal.Data.SampleDataSource), "canales");
             Forget(typeof(Xamarin.DataModel.NubeOneDrive), "nubestatic");
@@ -31,11 +33,20 @@ namespace PrineTor.Tests
             Forget(typeof(PrineTor.MusicUniv.Services.BBDD), "item");
             Forget(typeof(PrineTor.PageXaml.HubPage), "ConfigurarPais");
             Forget(typeof(App), "main");
+            Cancel(typeof(TVOnlinePlatform.DataModel.DatosBBDD), "timersGrabacion");
+            Cancel(typeof(TV_Universal.grabar.GestorGrabaciones), "enCurso");
             Forget(typeof(TV_Universal.RedP2P), "servidor");
             Forget(typeof(TV_Universal.RedP2P), "escuchaUDP", o => ((UdpClient)o).Close());
             Forget(typeof(TV_Universal.RedP2P), "escuchaTCP", o => ((TcpListener)o).Stop());
             Forget(typeof(TV_Universal.RedP2P), "web", o => ((TV_Universal.ServerWeb)o).parar.Cancel());
             PrineTor.Droid.MainActivity.OnCreate();
+        }
+
+        static void Cancel(Type type, string name)
+        {
+            var running = (ConcurrentDictionary<string, CancellationTokenSource>)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            foreach (var cancel in running.Values) cancel.Cancel();
+            running.Clear();
         }
 
         static void Forget(Type type, string name, Action<object> stop = null)

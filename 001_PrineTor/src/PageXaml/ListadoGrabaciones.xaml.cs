@@ -52,7 +52,7 @@ namespace PrineTor.PageXaml
 			}
 
 			barra.IsRunning = false;
-			barra.IsVisible = false;
+			barra.IsVisible = refrescar = listado.IsRefreshing = false;
 
 		}
 		async void Listado_ItemSelected(object sender, SelectedItemChangedEventArgs e)

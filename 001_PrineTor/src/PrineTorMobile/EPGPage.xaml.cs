@@ -81,7 +81,7 @@ namespace PrineTor.PageXaml
                     parri.canaldetalles -= parri_canaldetalles;
                     parri.canalpulsado -= parri_canalpulsado;
                     this.EPGExtra.Children.Remove(parri);
-                    this.parri = null;
+                    
                     await Navigation.PushAsync(new ItemPage(info));
                 }
                 else
@@ -240,7 +240,7 @@ namespace PrineTor.PageXaml
                     {
                         if (horalocalnow < dt2 || relojgrabar.Time.TotalSeconds == 0)
                         {
-                            GestorGrabaciones.PrepararURLGrabar(programaGrabar.canal,relojgrabar.Time);
+                            GestorGrabaciones.PrepararURLGrabar(programaGrabar.canal,dt2-horalocalnow);
                         }
                         else
                         {

@@ -39,7 +39,7 @@ namespace PrineTor.PageXaml
                     return;
                 }
                 string url = await DatosBBDD.buscarCanal(epgAhora.NombreCanal);
-                epgahora.SelectedItem = -1;
+                epgahora.SelectedItem = null;
                 await Navigation.PushAsync(new ItemPage(url, null,null));
             }
             else

@@ -32,7 +32,7 @@ namespace PrineTor.PageXaml
 			(this.listado as ListView).SelectedItem = null;
 			var action = await DisplayActionSheet(AppResources.opciones, AppResources.Cancelar, AppResources.Cancelar, AppResources.BotonEliminar);
 
-			if (action.Equals(AppResources.BotonEliminar))
+			if (action == AppResources.BotonEliminar)
 			{
 				barra.IsRunning = true;
 				barra.IsVisible = true;

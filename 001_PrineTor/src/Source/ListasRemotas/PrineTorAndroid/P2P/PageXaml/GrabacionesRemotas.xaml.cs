@@ -76,6 +76,7 @@ namespace PrineTor.PageXaml
 
             barra.IsRunning = false;
             barra.IsVisible = false;
+            listado.IsRefreshing = false;
         }
 
         private void Listado_ItemSelected(object sender, SelectedItemChangedEventArgs e)
