@@ -192,11 +192,6 @@ namespace TV_Universal
             return WebPost(post, new Uri(Estadisticas.leerServerEPG() + "?v=" + DatosBBDD.getVersion()));
         }
 
-        public static Task<string> WebPostPromo(string datos, string url)
-        {
-            return WebPostPromo(datos, new Uri(url));
-        }
-
         /// <summary>Envia un cupon (en base64) al servidor; responde con la promocion en XML.</summary>
         public static Task<string> WebPostPromo(string datos, Uri url)
         {
