@@ -111,6 +111,11 @@ namespace PrineTor.PageXaml
             t13.imagen = "info.png";
             datos.Add(t13);
 
+            menuitem t14 = new menuitem();
+            t14.titulo = Resx.AppResources.ProgramEPG;
+            t14.imagen = "list.png";
+            datos.Add(t14);
+
 
             listado.ItemsSource = datos;
 
@@ -189,6 +194,10 @@ namespace PrineTor.PageXaml
             else if (data.titulo.Equals(Resx.AppResources.VoDSeccion))
             {
                 HubPage.item.goVod(null, new EventArgs());
+            }
+            else if (data.titulo.Equals(Resx.AppResources.ProgramEPG))
+            {
+                HubPage.item.Navigation.PushAsync(new ListaEPG());
             }
 
 
