@@ -16,8 +16,10 @@ namespace PrineTor.Droid
         public static void OnCreate()
         {
             Forms.Init();
-            // as on Android, the app's local application data is its own files folder
+            // as on Android, the app's local application data and its documents (Personal) are its own files folder
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folders.Files);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Folders.Files);
+            Environment.SetEnvironmentVariable("XDG_MUSIC_DIR", Folders.Sub("Music"));//and its music (MyMusic) the folder where songs are received (dataphone.GetMusicFolder)
             DependencyService.Register<ISQLite, SQLiteService>();
             DependencyService.Register<IFile, FileService>();
             DependencyService.Register<ILocale, LocaleService>();

@@ -1241,7 +1241,7 @@ namespace Xamarin.DataModel
                     }
                     else
                     {
-                        string extension = "." + itemEmpty.Name.Split('.').Last();
+                        string extension = "." + itemEmpty.Name.Split('.').Last().ToLower();
                         if ((PrineTor.ImageUniv.Services.CoreImage.fotoExtensions).Contains(extension))
                         {
                             PrineTor.ImageUniv.Models.Archivo archivoFile = new PrineTor.ImageUniv.Models.Archivo()
@@ -1281,7 +1281,7 @@ namespace Xamarin.DataModel
                             }
                             else
                             {
-                                string extension = "." + item2.Name.Split('.').Last();
+                                string extension = "." + item2.Name.Split('.').Last().ToLower();
                                 if ((PrineTor.ImageUniv.Services.CoreImage.fotoExtensions).Contains(extension))
                                 {
                                     PrineTor.ImageUniv.Models.Archivo archivoFile = new PrineTor.ImageUniv.Models.Archivo()
@@ -1342,7 +1342,7 @@ namespace Xamarin.DataModel
                     }
                     else
                     {//archivo
-                        string extension = "." + itemEmpty.Name.Split('.').Last();
+                        string extension = "." + itemEmpty.Name.Split('.').Last().ToLower();
                         if ((PrineTor.ImageUniv.Services.CoreImage.fotoExtensions).Contains(extension))
                         {
                             PrineTor.ImageUniv.Models.Archivo archivoFile = new PrineTor.ImageUniv.Models.Archivo()

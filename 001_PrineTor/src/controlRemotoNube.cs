@@ -80,7 +80,9 @@ namespace Xamarin
         /// <summary>
         /// Este dispositivo se deja controlar mientras haya sesion en OneDrive: se anuncia y atiende sus peticiones
         /// </summary>
-        public static async void escuchar()
+        public static void escuchar() { Task.Run(escucharNube); }//fuera del hilo de la interfaz, que el bucle no ocupa
+
+        static async Task escucharNube()
         {
             if (escuchando || !Estadisticas.leerOneDrive())
             {
@@ -108,7 +110,7 @@ namespace Xamarin
                             var reader = new StreamReader(await peticion.Content.GetAsync());
                             string command = await reader.ReadToEndAsync();
                             await peticion.DeleteAsync();
-                            ejecutar(command);
+                            MainThread.BeginInvokeOnMainThread(() => ejecutar(command));
                         }
                     }
                     catch (Exception)//sin peticiones todavia

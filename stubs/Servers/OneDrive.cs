@@ -217,8 +217,29 @@ public static class OneDrive
             folder = folder ? new { childCount = Directory.EnumerateFileSystemEntries(full).Count() } : null,
             file = folder ? null : new { mimeType = "application/octet-stream" },
             specialFolder = specialName == null ? null : new { name = specialName },
+            audio = folder ? null : Audio(full),
             root = path == "" ? new { } : null
         };
+    }
+
+    // A music file's audio facet, from its tags (duration in milliseconds); none for other files.
+    static object Audio(string full)
+    {
+        try
+        {
+            using (var file = TagLib.File.Create(full))
+            {
+                return file.Properties.MediaTypes != TagLib.MediaTypes.Audio ? null : new
+                {
+                    title = file.Tag.Title, artist = file.Tag.FirstPerformer, album = file.Tag.Album, genre = file.Tag.FirstGenre,
+                    duration = (long)file.Properties.Duration.TotalMilliseconds
+                };
+            }
+        }
+        catch (Exception)
+        {
+            return null;
+        }
     }
 
     // Ids and paths: "root" is "", any other id is the base64url of its path ('/' between names).

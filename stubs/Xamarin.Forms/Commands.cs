@@ -12,10 +12,10 @@ namespace Xamarin.Forms
         static readonly Dictionary<string, Action<string[]>> actions = new Dictionary<string, Action<string[]>>
         {
             ["show"] = a => Show(),
-            ["tap"] = a => Tap(Find(string.Join(" ", a), true)),
+            ["tap"] = a => Tap(a.Length > 1 && int.TryParse(a[^1], out int n) && Same(string.Join(" ", a.SkipLast(1))).Count() > 1 ? Same(string.Join(" ", a.SkipLast(1))).ElementAt(n) : Find(string.Join(" ", a), true)),
             ["type"] = a => TypeText(Named<InputView>(a[0]), a.Length > 1 ? string.Join(" ", a.Skip(1)) : ""),
             ["toggle"] = a => Toggle(a.Length == 2 && int.TryParse(a[1], out int row) && Find(a[0], false) is ItemsViewBase list ? Visible(list.Rows()[row].Content).FirstOrDefault(e => e is Switch || e is CheckBox) : Find(string.Join(" ", a), false)),
-            ["pick"] = a => Named<Picker>(a[0]).SelectedIndex = int.Parse(a[1]),
+            ["pick"] = a => Named<Picker>(string.Join(" ", a.SkipLast(1))).SelectedIndex = int.Parse(a.Last()),
             ["date"] = a => Named<DatePicker>(a[0]).Date = DateTime.ParseExact(a[1], "yyyy-MM-dd", CultureInfo.InvariantCulture),
             ["time"] = a => Named<TimePicker>(a[0]).Time = TimeSpan.ParseExact(a[1], "hh\\:mm", CultureInfo.InvariantCulture),
             ["slide"] = a => Named<Slider>(a[0]).Drag(double.Parse(a[1], CultureInfo.InvariantCulture)),
@@ -77,6 +77,7 @@ namespace Xamarin.Forms
                 var all = Visible(root).ToList();
                 var hit = all.FirstOrDefault(e => e.StyleId == key)
                     ?? all.FirstOrDefault(e => e.StyleId == null && e is InputView i && string.Equals(i.Placeholder, key, StringComparison.OrdinalIgnoreCase))
+                    ?? all.FirstOrDefault(e => e.StyleId == null && e is Picker p && string.Equals(p.Title, key, StringComparison.OrdinalIgnoreCase))
                     ?? all.FirstOrDefault(e => e.StyleId == null && (e is InputView i && string.IsNullOrEmpty(i.Placeholder) || e is ItemsViewBase) && e.GetType().Name == key)
                     ?? all.FirstOrDefault(e => e.StyleId == null && (e is Switch || e is CheckBox) && e.Parent.LogicalElements().Any(l => l is Label && string.Equals(Text(l), key, StringComparison.OrdinalIgnoreCase)))
                     ?? (byText ? all.FirstOrDefault(e => string.Equals(Text(e), key, StringComparison.OrdinalIgnoreCase) && Tappable(e) != null) : null);
@@ -85,6 +86,12 @@ namespace Xamarin.Forms
             var tab = Pages().OfType<TabbedPage>().SelectMany(t => t.Children).FirstOrDefault(p => byText && p.Title == key);
             if (tab != null) return tab;
             throw new HostException("not found: " + key);
+        }
+
+        /// <summary>The tappable views that show TEXT, in order: where several do, `tap TEXT N` taps the N-th (from 0).</summary>
+        static IEnumerable<Element> Same(string text)
+        {
+            return Scope().SelectMany(Visible).Where(e => string.Equals(Text(e), text, StringComparison.OrdinalIgnoreCase) && Tappable(e) != null);
         }
 
         static T Named<T>(string name) where T : class

@@ -77,8 +77,11 @@ namespace Xamarin.Forms
             return values.TryGetValue(name, out var v) ? (T)v : defaultValue;
         }
 
+        internal void ClearValue(string name) { if (values.Remove(name)) OnPropertyChanged(name); }
+
         protected bool Set<T>(T value, [CallerMemberName] string name = null)
         {
+            if (bindings.TryGetValue(name, out var b) && b.ClearedBySet) { b.Detach(); bindings.Remove(name); }//as Forms: a value set in code replaces a OneWay binding
             if (values.TryGetValue(name, out var old) && Equals(old, value)) return false;
             values[name] = value;
             OnPropertyChanged(name);
@@ -135,6 +138,7 @@ namespace Xamarin.Forms
         readonly PropertyInfo property;
         readonly Binding binding;
         readonly List<INotifyPropertyChanged> watched = new List<INotifyPropertyChanged>();
+        readonly HashSet<string> names = new HashSet<string>();
         object leafOwner;
         PropertyInfo leafProperty;
         bool updating;
@@ -154,6 +158,8 @@ namespace Xamarin.Forms
             }
         }
 
+        internal bool ClearedBySet => !updating && Mode == BindingMode.OneWay;
+
         public void Detach()
         {
             Unwatch();
@@ -164,9 +170,10 @@ namespace Xamarin.Forms
         {
             foreach (var n in watched) n.PropertyChanged -= SourceChanged;
             watched.Clear();
+            names.Clear();
         }
 
-        void SourceChanged(object sender, PropertyChangedEventArgs e) { Apply(); }
+        void SourceChanged(object sender, PropertyChangedEventArgs e) { if (string.IsNullOrEmpty(e.PropertyName) || names.Contains(e.PropertyName) || e.PropertyName == "Item[]") Apply(); }//as Forms: only a change of a property on the path
 
         public void Apply()
         {
@@ -174,9 +181,10 @@ namespace Xamarin.Forms
             object current = binding.Source ?? target.BindingContext;
             leafOwner = null; leafProperty = null;
             var parts = (binding.Path ?? ".").Trim() == "." ? new string[0] : binding.Path.Trim().Split('.');
-            for (int i = 0; i < parts.Length && current != null; i++)
+            int i = 0;
+            for (; i < parts.Length && current != null; i++)
             {
-                if (current is INotifyPropertyChanged npc && Mode != BindingMode.OneTime) { npc.PropertyChanged += SourceChanged; watched.Add(npc); }
+                if (current is INotifyPropertyChanged npc && Mode != BindingMode.OneTime) { npc.PropertyChanged += SourceChanged; watched.Add(npc); names.Add(parts[i].Trim().Split('[')[0]); }
                 var name = parts[i].Trim();
                 object next = null;
                 int bracket = name.IndexOf('[');
@@ -190,7 +198,7 @@ namespace Xamarin.Forms
                 else
                 {
                     var p = current.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-                    if (p == null) { current = null; break; }
+                    if (p == null) { target.ClearValue(property.Name); return; }//as Forms: a property not on the source gives the target its default value
                     if (i == parts.Length - 1) { leafOwner = current; leafProperty = p; }
                     next = p.GetValue(current);
                 }
@@ -198,7 +206,7 @@ namespace Xamarin.Forms
             }
             if (Mode == BindingMode.OneWayToSource) return;
             object value = current;
-            if (binding.Converter != null) value = binding.Converter.Convert(value, property.PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
+            if (binding.Converter != null && i == parts.Length) value = binding.Converter.Convert(value, property.PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
             if (binding.StringFormat != null && value != null) value = string.Format(binding.StringFormat, value);
             updating = true;
             try { property.SetValue(target, ValueConverter.Convert(value, property.PropertyType)); }

@@ -46,6 +46,22 @@ namespace PrineTor.Tests
         }
 
         [Fact]
+        public async Task A_video_for_a_web_TV_reaches_the_back_end_whatever_this_devices_web_server_does()
+        {
+            using var d = new Device();
+            await using var servidor = await BackEnd();
+            await DatosBBDD.InicializarApp();
+            DatosBBDD.updateWebStateIP(false);//as Home does at each start
+
+            Utilidades.enviarVideo("tele1", "https://tv.example/es/la1.m3u8");
+
+            string url = null;
+            using var http = new HttpClient();
+            for (int i = 0; i < 50 && url == null; i++) try { url = await http.GetStringAsync(Settings.ServidorApp + "webtv/tele1"); } catch (HttpRequestException) { await Task.Delay(100); }
+            Assert.Equal("https://tv.example/es/la1.m3u8", url);
+        }
+
+        [Fact]
         public async Task Guide_from_the_back_end_tells_what_is_on_now()
         {
             using var d = new Device();

@@ -26,11 +26,12 @@ namespace PrineTor.Tests
             Environment.SetEnvironmentVariable("PRINETOR_HOME", Home);
             TextHost.Out = TextWriter.Null;
             // what a new process would not remember: the channels loaded, the OneDrive session, the open databases, the first-start country question and the TV section, the timers and recordings running,
-            // the device chosen and the LAN listeners
+            // the device chosen, the LAN listeners and transfers
             Forget(typeof(TV_Universal.Data.SampleDataSource), "canales");
             Forget(typeof(Xamarin.DataModel.NubeOneDrive), "nubestatic");
             Forget(typeof(PrineTor.ImageUniv.Services.BBDDImage), "item");
             Forget(typeof(PrineTor.MusicUniv.Services.BBDD), "item");
+            Forget(typeof(PrineTor.MusicUniv.Services.CoreMusic), "item");
             Forget(typeof(PrineTor.PageXaml.HubPage), "ConfigurarPais");
             Forget(typeof(App), "main");
             Cancel(typeof(TVOnlinePlatform.DataModel.DatosBBDD), "timersGrabacion");
@@ -39,6 +40,7 @@ namespace PrineTor.Tests
             Forget(typeof(TV_Universal.RedP2P), "escuchaUDP", o => ((UdpClient)o).Close());
             Forget(typeof(TV_Universal.RedP2P), "escuchaTCP", o => ((TcpListener)o).Stop());
             Forget(typeof(TV_Universal.RedP2P), "web", o => ((TV_Universal.ServerWeb)o).parar.Cancel());
+            TV_Universal.RedP2P.transferencias.Clear();
             PrineTor.Droid.MainActivity.OnCreate();
         }
 

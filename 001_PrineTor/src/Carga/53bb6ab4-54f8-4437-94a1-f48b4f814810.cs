@@ -23,7 +23,7 @@ namespace PrineTor.PageXaml {
             Title = AppResources.dispositivosTitle;
             RedP2P.minombre = DependencyService.Get<dataphone>().deviceName();
             RedP2P.listado = new ObservableCollection<mensajeAnuncio>();
-            listado.ItemsSource = RedP2P.listado;
+            listado.ItemsSource = RedP2P.listado; RedP2P.ActivarAnuncio();
             load();
         }
 
@@ -47,7 +47,7 @@ namespace PrineTor.PageXaml {
                         }
                     }
 
-                    listado.ItemsSource = temp;
+                    foreach (var i in temp) RedP2P.listado.Add(new mensajeAnuncio { NombreDispositivo = i.Name, direccion = i.Ip });
                 }
             } catch (System.Exception) {
             }
@@ -96,11 +96,11 @@ namespace PrineTor.PageXaml {
         }
 
         private void Listado_ItemSelected(object sender, SelectedItemChangedEventArgs e) {
-            var foto = e.SelectedItem as DevicesForWeb;
+            var foto = e.SelectedItem as mensajeAnuncio;
             if (foto == null)
                 return;
             RedP2P.servidor = new mensajeAnuncio {
-                direccion = foto.Ip, NombreDispositivo = foto.Name
+                direccion = foto.direccion, NombreDispositivo = foto.NombreDispositivo
             };
             Utilidades.setLastDevice();
             if (RedP2P.itemSendShare != null)
@@ -125,7 +125,7 @@ namespace PrineTor.PageXaml {
                     CoreImage.Instance.origenPosition = "list";
                     App.mainNav.Navigation.PopAsync();
                     App.mainNav.PushAsync(new ViewImgVideos());
-                    RedP2P.conectarFoto(RedP2P.itemSendShare2);
+                    RedP2P.conectarFoto(RedP2P.itemSendShare2); return;
                 } catch (Exception) {
                 }
             }

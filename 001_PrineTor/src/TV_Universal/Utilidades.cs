@@ -267,7 +267,7 @@ namespace TV_Universal
         {
             try
             {
-                await WebPost("id=" + Uri.EscapeDataString(idweb) + "&url=" + Uri.EscapeDataString(url), new Uri(Settings.WebTV));
+                await WebPost("id=" + Uri.EscapeDataString(idweb) + "&url=" + Uri.EscapeDataString(url), await DatosBBDD.UrlServidor("webtv/"));
             }
             catch (Exception)
             {
@@ -287,6 +287,7 @@ namespace TV_Universal
                 Settings.RecordarUltimoRemotoN = RedP2P.servidor.NombreDispositivo;
                 Settings.RecordarUltimoRemotoD = RedP2P.servidor.direccion;
                 Settings.RecordarUltimoRemotoWeb = gestionweb.Instancia.ID();
+                _ = DatosBBDD.addDispositivo(RedP2P.servidor.NombreDispositivo);
             }
         }
 

@@ -304,7 +304,7 @@ namespace PrineTor.MusicUniv.Services
                 }
                 else
                 {
-                    positionNext = random.Next(canciones.Count);
+                    positionNext = (position + 1 + random.Next(canciones.Count - 1)) % canciones.Count;
                     siguiente = canciones[positionNext];
                     if(!siguiente.Origen.Equals("Local"))
                         siguienteArchivo = await NubeOneDrive.Instance.getItem(siguiente.PathCloud, siguiente.NombreArchivo);
@@ -340,7 +340,7 @@ namespace PrineTor.MusicUniv.Services
             {
                 if(positionNext != -1)
                     limpiarOnedrive(siguiente, siguienteArchivo);
-                position--;
+                positionNext = position--;
                 siguiente = actual;
                 siguienteArchivo = actualArchivo;
                 actual = canciones[position];
@@ -396,7 +396,7 @@ namespace PrineTor.MusicUniv.Services
             if(ConectarOneDrive)
             {
                 var list = await NubeOneDrive.Instance.getListFiles();
-                foreach(Archivo item in list)
+                foreach(Archivo item in list ?? new List<Archivo>())
                 {
                     if(lisTemp.Where(x => x.Name.Equals(item.Name)).ToList().Count > 0)
                     {
@@ -537,7 +537,7 @@ namespace PrineTor.MusicUniv.Services
                 var l = ll.FindAll(x => x.Name.Equals(item.NombreArchivo));
                 if(l.Count == 0)
                 {
-                    if(item.Path == null)
+                    if(item.Path == null || item.Origen.Equals("Local"))
                     {
                         await BBDD.Instance.RemoveCancion(item);
                     }
@@ -600,7 +600,7 @@ namespace PrineTor.MusicUniv.Services
                             c.Genero = item.fileOnedrive.Audio.Genre;
 
                         if(item.fileOnedrive.Audio.Duration != null)
-                            c.Duration = item.fileOnedrive.Audio.Duration.Value;
+                            c.Duration = item.fileOnedrive.Audio.Duration.Value / 1000d;
                         c.isLocal = false;
                         c.PathCloud = item.fileOnedrive.Id;
                     }
@@ -831,7 +831,7 @@ namespace PrineTor.MusicUniv.Services
             {
                 while(listaCancionesEnviar.Count != 0)
                 {
-                    listaCancionesDescargar[0].Status = Resx.AppResources.MusicEnviando;
+                    listaCancionesEnviar[0].Status = Resx.AppResources.MusicEnviando;
                     TV_Universal.RedP2P.conectarTransferencia(listaCancionesEnviar[0]);
                     listaCancionesEnviar.Remove(listaCancionesEnviar[0]);
                     await Task.Delay(1500);

@@ -44,13 +44,13 @@ namespace PrineTor.ImageUniv.Services
         {
             try
             {
-                await getSQL().InsertAllAsync(canciones, true).ConfigureAwait(false);
+                await getSQL().InsertAllAsync(canciones, "OR REPLACE").ConfigureAwait(false);
             }
             catch (Exception e)
             {
                 try
                 {
-                    await db.DropTableAsync<Foto>().ConfigureAwait(false);
+
                     await db.CreateTableAsync<Foto>().ConfigureAwait(false);
                     await db.InsertAllAsync(canciones, true).ConfigureAwait(false);
                 }
@@ -147,7 +147,7 @@ namespace PrineTor.ImageUniv.Services
         {
             var db = getSQL();
             await db.CreateTableAsync<CarpetasOneDrive>().ConfigureAwait(false);
-            await db.InsertAsync(canciones).ConfigureAwait(false);
+            await db.InsertOrReplaceAsync(canciones).ConfigureAwait(false);
         }
         public async Task<List<CarpetasOneDrive>> getListarOneDrive()
         {

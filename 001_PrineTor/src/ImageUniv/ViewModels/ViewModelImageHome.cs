@@ -111,7 +111,7 @@ namespace PrineTor.ImageUniv.ViewModel
                         if (update)
                         {
                             await Task.Delay(1000);
-                           
+                            CoreImage.Instance.fotosBuscador.Clear();
                         }
                     }
                     catch (Exception e)
@@ -161,7 +161,7 @@ namespace PrineTor.ImageUniv.ViewModel
             
             if (!tmp.isLocal && (!tmp.Origen.Equals("Local")))
             {
-                acciones.Add(AppResources.MusicDownload);
+
                         
             }
 
@@ -170,7 +170,7 @@ namespace PrineTor.ImageUniv.ViewModel
             var deviceaction = acciones.ToArray();
             var r = await App.Current.MainPage.DisplayActionSheet(AppResources.MusicOptions, AppResources.Cancelar, null, deviceaction);
 
-            if (r.Equals(AppResources.reproduciren))
+            if (AppResources.reproduciren.Equals(r))
             {
                 try
                 {
@@ -209,7 +209,7 @@ namespace PrineTor.ImageUniv.ViewModel
                 var actualItem = CoreImage.Instance.fotosBuscador.IndexOf(olditem);
                 if (this.posSelected != actualItem)
                 {
-                    this.posSelected = actualItem;
+                    ItemSelected = null;
                     CoreImage.Instance.position = actualItem;
                     CoreImage.Instance.origenPosition = "list";
                     CoreImage.Instance.sendFoto=false;

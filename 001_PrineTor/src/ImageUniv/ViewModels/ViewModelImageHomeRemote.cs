@@ -63,7 +63,7 @@ namespace PrineTor.ImageUniv.ViewModel
         List<Models.Foto> original = new List<Models.Foto>();
         public ViewModelImageHomeRemote()
         {
-            Actualizar = new Command(() => { _ = load(); });
+            Actualizar = new Command(() => { Items.Clear(); _ = load(); });
             FiltroShow = new Command(() => { ChangeFilter(); });
 
             ListOrden.Add(AppResources.MusicOrdenDeAdiccion);
@@ -83,9 +83,9 @@ namespace PrineTor.ImageUniv.ViewModel
             IsBusy = true;
             try
             {
-                if (RedP2P.servidor == null)
+                await Utilidades.getLastDevice(); if (RedP2P.servidor == null)
                 {
-                    App.mainNav.PushAsync(new AllDevicesRemotes());
+                    if (iniciado) App.mainNav.PopAsync(); else App.mainNav.PushAsync(new AllDevicesRemotes()); iniciado = true;
                     IsBusy = false;
                     return;
                 }
@@ -144,7 +144,7 @@ namespace PrineTor.ImageUniv.ViewModel
                     }
                     else
                     {
-                        App.mainNav.PushAsync(new AllDevicesRemotes());
+                        if (iniciado) App.mainNav.PopAsync(); else App.mainNav.PushAsync(new AllDevicesRemotes()); iniciado = true;
 
                     }
                     
@@ -171,7 +171,7 @@ namespace PrineTor.ImageUniv.ViewModel
                 var actualItem = Items.IndexOf(olditem);
                 if (-1 != actualItem)
                 {
-
+                    ItemSelected = null;
 
                     CoreImage.Instance.fotosRemote = Items.ToList();
                     CoreImage.Instance.position = actualItem;

@@ -37,7 +37,7 @@ namespace PrineTor.MusicUniv.Views
                 {
                     try
                     {
-                        if (!arc.Status.Equals("Pending")) { return; }
+                        if (!arc.Status.Equals(AppResources.MusicPending)) { return; }
                         Services.CoreMusic.Instance.listaCancionesEnviar.Remove(arc);
                     }
                     catch (Exception ex)

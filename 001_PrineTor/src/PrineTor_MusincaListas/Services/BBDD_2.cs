@@ -245,7 +245,7 @@ namespace PrineTor.MusicUniv.Services
             var db = getSQL();
             await db.CreateTableAsync<ItemLista>().ConfigureAwait(false);
 
-            var res = await db.Table<ItemLista>().Where(x => x.IDLista.Equals(ll.ID) && x.ID.Equals(can.ID)).ToListAsync().ConfigureAwait(false);
+            var res = await db.Table<ItemLista>().Where(x => x.IDLista.Equals(ll.ID) && x.IDCancion.Equals(can.ID)).ToListAsync().ConfigureAwait(false);
 
             if (res.Count == 0)
             {

@@ -293,6 +293,14 @@ namespace TVOnlinePlatform.DataModel
             return await db.QueryAsync<DipositivosConocidosdb>("select * from DipositivosConocidosdb").ConfigureAwait(false);
         }
 
+        public async static Task addDispositivo(string nombre)
+        {
+            SQLiteAsyncConnection db = getDb();
+            await db.CreateTableAsync<DipositivosConocidosdb>().ConfigureAwait(false);
+            if (await db.ExecuteScalarAsync<int>("select count(*) from DipositivosConocidosdb where Nombre = ?", nombre).ConfigureAwait(false) == 0)
+                await db.InsertAsync(new DipositivosConocidosdb { Nombre = nombre }).ConfigureAwait(false);
+        }
+
         public async static Task delDispositivo(DipositivosConocidosdb item)
         {
             SQLiteAsyncConnection db = getDb();

@@ -47,7 +47,6 @@ namespace TVOnlinePlatform.DataModel
             await db.CreateTableAsync<Servidores>().ConfigureAwait(false);
             await db.InsertOrReplaceAsync(new Servidores { Nombre = servidor + "appTV/" }).ConfigureAwait(false);
             Settings.ServerEPG = servidor + "epg/";
-            Settings.WebTV = servidor + "webtv/";
             PrineTor.PageXaml.HubPage.setGoPais(true);//primer inicio: el usuario elige sus paises
         }
 

@@ -48,7 +48,7 @@ namespace PrineTor.MusicUniv.ViewModel
         }
         internal async Task loadCarpetaLocalNext(ArchivosLocales aa)
         {
-            if (Rutas.IndexOf(aa) != 0)
+            if (Rutas.IndexOf(aa) != 0 || caminos.Count == 0)
             {
                 Rutas.Clear();
                 caminos.Add(aa.Ruta);

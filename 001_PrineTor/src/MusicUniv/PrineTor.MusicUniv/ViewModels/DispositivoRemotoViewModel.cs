@@ -92,12 +92,12 @@ namespace PrineTor.MusicUniv.ViewModels
         {
             if (IsBusy) return;
             IsBusy = true;
-            await App.mainNav.Navigation.PushAsync(new AllDevicesRemotes());
+            var elegir = new AllDevicesRemotes(); elegir.Disappearing += (s, e) => refresh(); await App.mainNav.Navigation.PushAsync(elegir);
             IsBusy = false;
         }
         internal async void pause()
         {
-            if (IsBusy) return;
+            if (Busy) return;
             Busy = true;
             await Xamarin.controlRemotoNube.sendRequest("pausa");
 
@@ -105,7 +105,7 @@ namespace PrineTor.MusicUniv.ViewModels
         }
         internal async void atras()
         {
-            if (IsBusy) return;
+            if (Busy) return;
             Busy = true;
             await Xamarin.controlRemotoNube.sendRequest("atras");
 
@@ -114,7 +114,7 @@ namespace PrineTor.MusicUniv.ViewModels
 
         internal async void siguientes()
         {
-            if (IsBusy) return;
+            if (Busy) return;
             Busy = true;
             await Xamarin.controlRemotoNube.sendRequest("siguiente");
 
@@ -123,7 +123,7 @@ namespace PrineTor.MusicUniv.ViewModels
 
         internal async void play()
         {
-            if (IsBusy) return;
+            if (Busy) return;
             Busy = true;
             await Xamarin.controlRemotoNube.sendRequest("play");
 
@@ -132,9 +132,9 @@ namespace PrineTor.MusicUniv.ViewModels
 
         internal async void repetir()
         {
-            if (IsBusy) return;
+            if (Busy) return;
             Busy = true;
-            if (repe)
+            if (repe = !repe)
             {
                 await Xamarin.controlRemotoNube.sendRequest("repetiron");
             }
@@ -147,9 +147,9 @@ namespace PrineTor.MusicUniv.ViewModels
 
         internal async void aleatorio()
         {
-            if (IsBusy) return;
+            if (Busy) return;
             Busy = true;
-            if (alea)
+            if (alea = !alea)
             {
                 await Xamarin.controlRemotoNube.sendRequest("aleatorioon");
             }

@@ -39,11 +39,11 @@ namespace PrineTor.MusicUniv.ViewModels
             string action = await App.Current.MainPage.DisplayActionSheet(AppResources.MusicOptions, AppResources.Cancelar, null, options);
             if (action.Equals(AppResources.MusicSubir))
             {
-                MoverArriba();
+                MoverArriba(); await savedItems();
             }
             else if (action.Equals(AppResources.MusicBajar))
             {
-                MoverAbajo();
+                MoverAbajo(); await savedItems();
             }
             else if (action.Equals(AppResources.MusicBorrar))
             {

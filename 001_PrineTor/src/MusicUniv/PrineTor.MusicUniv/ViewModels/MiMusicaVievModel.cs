@@ -62,7 +62,7 @@ namespace PrineTor.MusicUniv.ViewModels
 
         public MiMusicaVievModel()
         {
-            Actualizar = new Command(() => { _ = load(); });
+            Actualizar = new Command(() => { CoreMusic.Instance.Sincronizar = true; _ = load(); });
             FiltroShow = new Command(() => { HideFilters = !HideFilters; });
 
             //en el orden de los filtros de CoreMusic.getListado
@@ -93,6 +93,7 @@ namespace PrineTor.MusicUniv.ViewModels
                     {
                         //las canciones nuevas se guardan sin esperar
                         await Task.Delay(1000);
+                        CoreMusic.Instance.cancionesBuscador.Clear();
                     }
                 }
 

@@ -35,7 +35,6 @@ namespace PrineTor.MusicUniv.Views
                 {
                     try
                     {
-                        if (!arc.Status.Equals("Pending")) return;
                         if (!arc.Status.Equals(AppResources.MusicPending)) return;
                         CoreMusic.Instance.listaCancionesDescargar.Remove(arc);
                     }

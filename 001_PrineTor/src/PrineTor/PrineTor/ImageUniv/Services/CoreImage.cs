@@ -124,7 +124,7 @@ namespace PrineTor.ImageUniv.Services
         }
         internal Archivo GetArchivo(Foto item)
         {
-            return Instance.listaFotos[searchArchivo(item)];
+            int p = searchArchivo(item); return p < 0 ? null : listaFotos[p];
 
         }
         private ObservableCollection<Archivo> listaFotos = new ObservableCollection<Archivo>();
@@ -271,11 +271,11 @@ namespace PrineTor.ImageUniv.Services
             }
             foreach (var item in fotosfiles)
             {
-                if (fotoExtensions.Contains(item.Extension))
+                if (fotoExtensions.Contains(item.Extension.ToLower()))
                 {
                     lis.Add(new Archivo() { Name = item.Name, file = item, Lugar = "Local", IsImage = true });
                 }
-                else if (videoExtensions.Contains(item.Extension))
+                else if (videoExtensions.Contains(item.Extension.ToLower()))
                 {
                     lis.Add(new Archivo() { Name = item.Name, file = item, Lugar = "Local", IsImage = false });
                 }

@@ -24,7 +24,7 @@ namespace PrineTor.MusicUniv.Views
             CrossMediaManager.Current.StateChanged += Current_StateChanged;
           
             Instance = frame;
-            frame.Content = new MiMusica();
+            MiMusica mm = new MiMusica(); mm.OnLoad(); frame.Content = mm;
 
             try
             {

@@ -45,7 +45,7 @@ namespace PrineTor.ImageUniv.ViewModel
 
         internal async Task loadOneDriveNext(DriveItem aa)
         {
-            if (Rutas.IndexOf(aa) != 0)
+            if (Rutas.IndexOf(aa) != 0 || caminos.Count == 0)
             {
                 Rutas.Clear();
                 caminos.Add(aa);

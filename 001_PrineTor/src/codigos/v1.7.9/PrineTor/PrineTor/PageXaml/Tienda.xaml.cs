@@ -163,7 +163,7 @@ namespace PrineTor.PageXaml
             {
                 string base64EncodedBytes = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(codCupon.Text));
                 var url = TV_Universal.Estadisticas.leerServerEPG() + "?v=" + TVOnlinePlatform.DataModel.DatosBBDD.getVersion();
-                if (url != null)
+                if (TV_Universal.Estadisticas.leerServerEPG() != null)
                 {
 
                     System.Uri uri = new Uri(url);
@@ -216,7 +216,7 @@ namespace PrineTor.PageXaml
         private void btCerrar_Clicked(object sender, EventArgs e)
         {
             TV_Universal.gestionLicencia.cerrarSesion();
-            
+            updateUISync();
         }
         private async void btCleanAll_Clicked(object sender, EventArgs e)
         {

@@ -1,0 +1,194 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using PrineTor.Droid.Services;
+using PrineTor.Helpers;
+using PrineTor.ImageUniv.Models;
+using PrineTor.ImageUniv.Services;
+using PrineTor.ImageUniv.Views;
+using PrineTor.MusicUniv.Models;
+using PrineTor.MusicUniv.Services;
+using PrineTor.MusicUniv.Views;
+using PrineTor.PageXaml;
+using PrineTor.Resx;
+using TV_Universal;
+using TVOnlinePlatform.DataModel;
+using Xamarin.DataModel;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PrineTor.Tests
+{
+    /// <summary>Devices: this one (A) is 127.0.0.2; the other (B, "tele") is 127.0.0.3, a start of its own with remote control on, kept alive by its waits.</summary>
+    public class DispositivosTests : IDisposable
+    {
+        static readonly string[] Canales = { "tap Aceptar", "row listado 0", "Aceptar", "toggle listado 1", "tap Guardar", "Aceptar" };
+
+        public DispositivosTests() { Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.2"); }
+
+        public void Dispose() { Environment.SetEnvironmentVariable("PRINETOR_IP", null); }
+
+        static void En(Device d) { Environment.SetEnvironmentVariable("PRINETOR_HOME", d.Home); }
+
+        // B on the same back end as A, answering requests once its TV section has started
+        static async Task<Task<string>> Tele(Device b, Device a, int segundos)
+        {
+            En(a);
+            string servidor = Settings.ServidorApp;
+            En(b);
+            Settings.ServidorApp = servidor;
+            Settings.controlRemoto = true;
+            Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.3");
+            var tele = Task.Run(() => b.Run("tap Aceptar", "row listado 0", "Aceptar", "Aceptar", "wait " + segundos, "show"));
+            for (int i = 0; i < 100; i++)
+            {
+                try { using (var prueba = new TcpClient()) { await prueba.ConnectAsync("127.0.0.3", 11001); break; } }
+                catch (SocketException) { await Task.Delay(200); }
+            }
+            Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.2");
+            En(a);
+            return tele;
+        }
+
+        [Fact]
+        public async Task Conectividad_stores_its_switches_shows_this_code_and_a_typed_code_becomes_a_known_device_that_can_be_deleted()
+        {
+            using var d = new Device();
+            await using var s = await d.Servers();
+            string printed = d.Run(Canales.Concat(new[] { "flyout", "row listado 12", "row listado 0", "toggle Permitir control remoto", "toggle Usar datos móviles", "show",
+                "type \"Escriba el código\" tvonlineunivlocal127.0.0.3#tele", "tap Guardar", "Aceptar", "tap Dispositivos conocidos", "show", "row listado 0", "Aceptar", "wait 1", "show" }).ToArray());
+            Assert.Contains("Label: tvonlineunivlocal127.0.0.2#", printed);
+            Assert.Contains("] icon.png | tele", printed);
+            Assert.EndsWith("listado ListView (0 rows)", printed.Substring(0, printed.LastIndexOf("publi")).Trim());
+            Assert.True(Settings.controlRemoto);
+            Assert.False(Settings.Conexion);
+            Assert.Equal("127.0.0.3", Settings.RecordarUltimoRemotoD);
+        }
+
+        [Fact]
+        public async Task The_device_picker_lists_the_account_and_LAN_devices_and_a_channel_sent_to_one_plays_there()
+        {
+            using var b = new Device();
+            using var a = new Device();
+            await using var s = await a.Servers();
+            Directory.CreateDirectory(Path.Combine(a.Home, "servers", "onedrive", "TVOnlineUniv"));
+            File.WriteAllText(Path.Combine(a.Home, "servers", "onedrive", "TVOnlineUniv", "devices.prinetor"),
+                "<devices><device><name>salon</name><ip>127.0.0.2</ip><lastdate>1700000000</lastdate></device></devices>");
+            App.PCA = MicrosoftAccount.Build();
+            var tele = await Tele(b, a, 15);
+            a.StartApp();
+            foreach (string orden in Canales.Skip(1)) a.Do(orden);
+            a.Do("menu listado 0 menu.png");
+            a.Do(AppResources.playremote);
+            string lista = "";
+            for (int i = 0; i < 100 && !(lista.Contains("salon | 127.0.0.2") && lista.Contains("| 127.0.0.3")); i++) { await Task.Delay(100); lista = a.Do("show"); }
+            string fila = lista.Split('\n').First(l => l.Contains("| 127.0.0.3"));
+            a.Do("row listado " + fila.Substring(fila.IndexOf('[') + 1, fila.IndexOf(']') - fila.IndexOf('[') - 1));
+
+            Assert.Contains("play: https://tv.example/pt/rtp1.m3u8", await tele);
+            Assert.Equal("127.0.0.3", Settings.RecordarUltimoRemotoD);
+        }
+
+        [Fact]
+        public async Task Play_on_another_device_from_the_tile_menu_goes_to_the_remembered_device()
+        {
+            using var b = new Device();
+            using var a = new Device();
+            await using var s = await a.Servers();
+            Settings.RecordarUltimoRemotoN = "tele";
+            Settings.RecordarUltimoRemotoD = "127.0.0.3";
+            var tele = await Tele(b, a, 12);
+            string printed = a.Run(Canales.Concat(new[] { "menu listado 1 menu.png", AppResources.playremote, "wait 2" }).ToArray());
+
+            Assert.DoesNotContain("(DispositivosCloud)", printed);
+            Assert.Contains("play: https://tv.example/pt/rtp2.m3u8", await tele);
+        }
+
+        [Fact]
+        public async Task A_recording_sent_to_a_device_shows_its_progress_and_lands_in_its_recordings()
+        {
+            using var b = new Device();
+            using var a = new Device();
+            await using var s = await a.Servers();
+            Directory.CreateDirectory(Path.Combine(a.Home, "files", "grabaciones"));
+            using (var grabacion = File.Create(Path.Combine(a.Home, "files", "grabaciones", "noticias.ts"))) grabacion.SetLength(400_000_000);
+            await DatosBBDD.ActualizarGrabacion(new ArchivosVideo { NameFile = "noticias.ts", Alias = "Noticias" });
+            var tele = await Tele(b, a, 20);
+            string printed = a.Run(Canales.Concat(new[] { "flyout", "row listado 12", "row listado 0", "type \"Escriba el código\" tvonlineunivlocal127.0.0.3#tele", "tap Guardar", "Aceptar",
+                "back", "back", "flyout", "row listado 13", "menu listado 0 Transferir", "tap Transferencias de grabaciones", "show", "wait 5" }).ToArray());
+            await tele;
+
+            Assert.Matches(@"\| Noticias \d+%", printed);
+            Assert.Equal(400_000_000, new FileInfo(Path.Combine(b.Home, "files", "grabaciones", "noticias.ts")).Length);
+            En(b);
+            Assert.Single(await DatosBBDD.getDb().Table<ArchivosVideo>().ToListAsync(), g => g.Alias == "Noticias");
+        }
+
+        [Fact]
+        public async Task Backup_sent_to_the_remembered_device_and_its_backup_brought_back()
+        {
+            using var b = new Device();
+            await DatosBBDD.GuardarCanal("Canal de B", "http://127.0.0.1:9/b.m3u8", "Private", "Unknown", "null", "tv", "Private");
+            using var a = new Device();
+            await using var s = await a.Servers();
+            Settings.RecordarUltimoRemotoN = "tele";
+            Settings.RecordarUltimoRemotoD = "127.0.0.3";
+            var tele = await Tele(b, a, 25);
+            string printed = a.Run(Canales.Concat(new[] { "flyout", "row listado 12", "row listado 1", "tap Recibir copia de seguridad", "Aceptar" }).ToArray());
+            Assert.Contains(AppResources.OperacionCorrecta, printed);
+            Assert.Contains(await DatosBBDD.getCanListas(), c => c.Nombre == "Canal de B");
+
+            await DatosBBDD.GuardarCanal("Canal de A", "http://127.0.0.1:9/a.m3u8", "Private", "Unknown", "null", "tv", "Private");
+            printed = a.Run("row listado 0", "flyout", "row listado 12", "row listado 1", "tap Enviar copia de seguridad", "Aceptar");
+            Assert.Contains(AppResources.OperacionCorrecta, printed);
+            await tele;
+            En(b);
+            Assert.Contains(await DatosBBDD.getCanListas(), c => c.Nombre == "Canal de A");
+        }
+
+        [Fact]
+        public async Task Songs_queued_for_a_device_are_sent_in_turn_and_a_pending_one_can_be_cancelled()
+        {
+            Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.3");
+            using var d = new Device();
+            RedP2P.ActivarServidor();
+            foreach (string tema in new[] { "uno", "dos" })
+            {
+                File.WriteAllBytes(Path.Combine(d.Home, tema + ".mp3"), new byte[100_000]);
+                CoreMusic.Instance.listaCancionesEnviar.Add(new SendCancion { cancion = new Cancion { Path = Path.Combine(d.Home, tema + ".mp3"), NombreArchivo = tema + ".mp3", Titulo = tema }, IP = "127.0.0.3", Status = AppResources.MusicPending });
+            }
+            d.Start(() => new SendSong());
+            Assert.Contains("dos | " + AppResources.MusicPending, d.Do("show"));
+
+            _ = CoreMusic.Instance.ProcesarSend();
+            d.Do("row lista 0");
+            d.Do(AppResources.si);
+            await Task.Delay(2500);
+
+            string musica = DependencyService.Get<PrineTor.Controls.dataphone>().GetMusicFolder();
+            Assert.True(File.Exists(Path.Combine(musica, "uno.mp3")));
+            Assert.False(File.Exists(Path.Combine(musica, "dos.mp3")));
+            Assert.Empty(CoreMusic.Instance.listaCancionesEnviar);
+        }
+
+        [Fact]
+        public void A_photo_sent_through_the_device_picker_stays_shown_here()
+        {
+            using var d = new Device();
+            d.Start(() => new ContentPage());
+            App.mainNav = (NavigationPage)Application.Current.MainPage;
+            var foto = new Foto { ID = "1", NombreArchivo = "foto.png", Path = Path.Combine(d.Home, "foto.png") };
+            CoreImage.Instance.fotosBuscador.Clear();
+            CoreImage.Instance.fotosBuscador.Add(foto);
+            RedP2P.itemSendShare2 = foto;
+            App.mainNav.PushAsync(new AllDevicesRemotes());
+            RedP2P.listado.Insert(0, new mensajeAnuncio { NombreDispositivo = "tele", direccion = "127.0.0.2" });
+
+            d.Do("row listado 0");
+
+            Assert.IsType<ViewImgVideos>(App.mainNav.CurrentPage);
+        }
+    }
+}
