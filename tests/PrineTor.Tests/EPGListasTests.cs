@@ -75,16 +75,18 @@ namespace PrineTor.Tests
             await db.InsertAsync(new EPGExterno { Name = "Mi guia", Url = "http://127.0.0.1:1/guia.xml" });
             await db.InsertAsync(new EPGExterno { Name = "Otra", Url = "http://127.0.0.1:1/otra.xml" });
             d.Start(() => new GestorEPG());
-            Assert.Contains("Mi guia | http://127.0.0.1:1/guia.xml", d.Do("show"));
+            Assert.Contains("Mi guia | http://127.0.0.1:1/guia.xml", Ver(d, "Mi guia"));
 
             d.Do("row listado 0");
             Assert.DoesNotContain("crash", d.Do("back"));//dismissed: both stay
             d.Do("row listado 0");
             d.Do(AppResources.BotonEliminar);
             d.Do("Aceptar");
+            string despues = d.Do("show");
+            for (int i = 0; i < 50 && despues.Contains("Mi guia"); i++) despues = d.Do("wait 0.2") + d.Do("show");
 
+            Assert.DoesNotContain("Mi guia", despues);
             Assert.Equal("Otra", Assert.Single(await DatosBBDD.ReadEPGExterno()).Name);
-            Assert.DoesNotContain("Mi guia", d.Do("show"));
         }
 
         [Fact]
