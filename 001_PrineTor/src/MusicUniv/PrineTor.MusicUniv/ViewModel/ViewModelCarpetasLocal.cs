@@ -13,7 +13,7 @@ namespace PrineTor.MusicUniv.ViewModel
 {
     public class ViewModelCarpetasLocal : BaseViewModel
     {
-        List<String> caminos = new List<String>();
+        protected List<String> caminos = new List<String>();
         public ObservableCollection<ArchivosLocales> Rutas = new ObservableCollection<ArchivosLocales>();
         public ViewModelCarpetasLocal()
         {
@@ -80,7 +80,7 @@ namespace PrineTor.MusicUniv.ViewModel
 
 
         }
-        internal async Task guardarCarpeta()
+        internal virtual async Task guardarCarpeta()
         {
 
             if (caminos.Count == 0)
