@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Identity.Client.Extensibility;
 using PrineTor.Controls;
 using PrineTor.Droid.Services;
@@ -26,6 +27,11 @@ namespace PrineTor.Droid
             DependencyService.Register<dataphone, DataPhone>();
             DependencyService.Register<IEntryPopupLoader, EntryPopupLoader>();
             DependencyService.Register<ICustomWebUi, MicrosoftAccount>();
+            DependencyService.Register<IToast, ToastService>();
+            // como en Android, la cultura del proceso es la del telefono
+            CultureInfo idioma = new CultureInfo(DependencyService.Get<ILocale>().GetCurrent());
+            CultureInfo.DefaultThreadCurrentCulture = idioma;
+            CultureInfo.DefaultThreadCurrentUICulture = idioma;
             Leer("PRINETOR_SERVER", v => Settings.ServidorApp = v);
             Leer("PRINETOR_GRAPH", v => Settings.UrlGraph = v);
             Leer("PRINETOR_LOGIN", v => Settings.UrlLogin = v);

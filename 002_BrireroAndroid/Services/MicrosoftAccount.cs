@@ -22,6 +22,7 @@ namespace PrineTor.Droid.Services
         {
             var pca = PublicClientApplicationBuilder.Create(ClientId)
                 .WithAuthority(Settings.UrlLogin)
+                .WithInstanceDiscovery(false)
                 .WithRedirectUri("msal" + ClientId + "://auth")
                 .Build();
             string cache = Path.Combine(Folders.Files, "msal.cache");

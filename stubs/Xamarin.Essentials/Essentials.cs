@@ -214,6 +214,15 @@ namespace Xamarin.Essentials
         }
     }
 
+    public static class TextToSpeech
+    {
+        public static Task SpeakAsync(string text)
+        {
+            Xamarin.Forms.TextHost.Print("speak: " + text);
+            return Task.CompletedTask;
+        }
+    }
+
     public static class DeviceInfo
     {
         public static string Name

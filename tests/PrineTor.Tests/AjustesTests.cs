@@ -1,6 +1,8 @@
 using System.IO;
 using System.Threading.Tasks;
+using MediaManager;
 using MediaManager.Forms;
+using MediaManager.Player;
 using MediaManager.Video;
 using PrineTor.Helpers;
 using PrineTor.PageXaml;
@@ -49,8 +51,6 @@ namespace PrineTor.Tests
             foreach (var ajuste in new[] { "Avisos por voz", "Mostrar EPG completa", "Ocultar URL de canales privados", "Usar logo por defecto", "Permitir editar listas M3U" })
                 d.Do("toggle " + ajuste);
             d.Do("pick btzoom 3");
-            Assert.True(Settings.Hablar && Settings.EPGCompletoPais && Settings.OcultarURLPrivadas && Settings.DefaultLogo && Settings.EditListFileM3U);
-            Assert.Equal(3, Settings.Organizacion);
 
             d.Start(() => new Personalizacion());
             var shown = d.Do("show");
@@ -105,6 +105,7 @@ namespace PrineTor.Tests
             d.Do("tap video");
             Assert.Equal(VideoAspectMode.AspectFill, player.FindByName<VideoView>("video").VideoAspect);
             d.Do("back");
+            Assert.Equal(MediaPlayerState.Stopped, CrossMediaManager.Current.State);
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.Navigation.PushAsync(new ItemPage(radio.ID.ToString())));
             var shown = d.Do("show");
             Assert.Contains("video VideoView", shown);

@@ -3,9 +3,11 @@ using System.Collections.Concurrent;
 using System.Threading;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using PrineTor.Helpers;
@@ -20,6 +22,9 @@ namespace PrineTor.Tests
     public sealed class Device : IDisposable
     {
         public string Home { get; } = Path.Combine(Path.GetTempPath(), "prinetor-" + Guid.NewGuid().ToString("N"));
+
+        public const string M3u = "#EXTM3U\n#EXTINF:-1 tvg-logo=\"http://logos/uno.png\" group-title=\"Noticias\",Canal Uno\nhttp://tv/uno.m3u8\n#EXTINF:-1,Canal Dos\nhttp://tv/dos.m3u8\n";
+        public const string W3u = "{\"name\":\"Radios\",\"groups\":[{\"name\":\"Musica\",\"stations\":[{\"name\":\"Radio A\",\"url\":\"http://radio/a\",\"image\":\"\"}]}]}";
 
         public Device()
         {
@@ -75,10 +80,7 @@ namespace PrineTor.Tests
         /// <summary>The Servers stand-in on a free 127.0.0.1 port with a copy of its data files in this device's folder, and this device's settings pointed at it.</summary>
         public async Task<WebApplication> Servers()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = FreePort();
             Settings.ServidorApp = "https://127.0.0.1:" + port + "/";
             Settings.UrlGraph = "https://127.0.0.1:" + port + "/v1.0";
             Settings.UrlLogin = "https://127.0.0.1:" + port + "/common";
@@ -90,6 +92,62 @@ namespace PrineTor.Tests
                 File.Copy(file, copy);
             }
             return await global::Servers.Servidor.Start(port, data);
+        }
+
+        /// <summary>The back end's guide (the Servers' epg.xml): each (channel, programme) on air all day, so what is on now never depends on the hour.</summary>
+        public void Guide(params (string channel, string programme)[] guide)
+        {
+            File.WriteAllText(Path.Combine(Home, "servers", "epg.xml"), "<epg>" + string.Concat(guide.Select(p => "<programa><canal>" + p.channel + "</canal><nombre>" + p.programme
+                + "</nombre><inicio>00:00</inicio><fin>24:00</fin><imagen>rtp1.png</imagen><descripcion>Todo el dia.</descripcion></programa>")) + "</epg>");
+        }
+
+        public static int FreePort()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
+        }
+
+        /// <summary>A small HTTP server on a free 127.0.0.1 port, its base address in URL: a path gets the page that PAGE gives for it, or 404 when none;
+        /// with STREAM, a path with no page gets that text again and again, as a live channel, until the client goes.</summary>
+        public static HttpListener Serve(out string url, Func<string, string> page, string stream = null)
+        {
+            url = "http://127.0.0.1:" + FreePort() + "/";
+            var http = new HttpListener();
+            http.Prefixes.Add(url);
+            http.Start();
+            _ = Task.Run(async () =>
+            {
+                while (http.IsListening)
+                {
+                    var ctx = await http.GetContextAsync();
+                    _ = Task.Run(async () =>
+                    {
+                        try
+                        {
+                            string body = page(ctx.Request.Url.AbsolutePath);
+                            if (body != null) await ctx.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(body));
+                            else if (stream == null) ctx.Response.StatusCode = 404;
+                            while (body == null && stream != null)
+                            {
+                                await ctx.Response.OutputStream.WriteAsync(Encoding.ASCII.GetBytes(stream));
+                                await Task.Delay(50);
+                            }
+                            ctx.Response.Close();
+                        }
+                        catch (Exception) { }
+                    });
+                }
+            });
+            return http;
+        }
+
+        /// <summary>An XMLTV time: T at the offset of HOURS from UTC.</summary>
+        public static string Xmltv(DateTimeOffset t, double hours = 0)
+        {
+            return t.ToOffset(TimeSpan.FromHours(hours)).ToString("yyyyMMddHHmmss zzz").Replace(":", "");
         }
 
         public string Do(string command) { return TextHost.Execute(command); }

@@ -168,9 +168,10 @@ namespace PrineTor.Tests
             await Task.Delay(2500);
 
             string musica = DependencyService.Get<PrineTor.Controls.dataphone>().GetMusicFolder();
-            Assert.True(File.Exists(Path.Combine(musica, "uno.mp3")));
+            Assert.Equal(100_000, new FileInfo(Path.Combine(musica, "uno.mp3")).Length);
             Assert.False(File.Exists(Path.Combine(musica, "dos.mp3")));
             Assert.Empty(CoreMusic.Instance.listaCancionesEnviar);
+            Assert.Empty(RedP2P.transferencias);
         }
 
         [Fact]

@@ -2,11 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using PrineTor.Resx;
 using TVOnlinePlatform.DataModel;
+using Xamarin.DataModel;
+using Xamarin.Forms;
 using Xunit;
 
 namespace PrineTor.Tests
@@ -17,51 +17,37 @@ namespace PrineTor.Tests
         static readonly string[] Paises = { "tap Aceptar", "row listado 0", "Aceptar", "toggle listado 1", "tap Guardar", "Aceptar" };
         static readonly string[] Parrilla = { "tap menu.png", "row listado 3", "wait 1" };
 
-        /// <summary>The back end's guide: RTP 1 (a channel of the chosen country) with one programme all day.</summary>
-        static void GuiaServidor(Device d, string programa)
-        {
-            File.WriteAllText(Path.Combine(d.Home, "servers", "epg.xml"), "<epg><programa><canal>RTP 1</canal><nombre>" + programa
-                + "</nombre><inicio>00:00</inicio><fin>24:00</fin><imagen>rtp1.png</imagen><descripcion>Todo el dia.</descripcion></programa></epg>");
-        }
-
         /// <summary>An external XMLTV source on a local server: dos.es (in no list) airs "Cine" now; VECES counts its downloads.</summary>
         static HttpListener Xmltv(out string url, int[] veces)
         {
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            url = "http://127.0.0.1:" + ((IPEndPoint)libre.LocalEndpoint).Port + "/guia.xml";
-            libre.Stop();
             var ahora = DateTimeOffset.UtcNow;
             string xml = "<?xml version=\"1.0\"?><tv><channel id=\"dos.es\"><display-name>Canal Dos</display-name></channel>"
-                + $"<programme start=\"{ahora.AddMinutes(-30):yyyyMMddHHmmss} +0000\" stop=\"{ahora.AddMinutes(60):yyyyMMddHHmmss} +0000\" channel=\"dos.es\"><title>Cine</title><desc>De dos</desc></programme></tv>";
-            var http = new HttpListener();
-            http.Prefixes.Add(url.Replace("guia.xml", ""));
-            http.Start();
-            _ = Task.Run(async () =>
+                + $"<programme start=\"{Device.Xmltv(ahora.AddMinutes(-30))}\" stop=\"{Device.Xmltv(ahora.AddMinutes(60))}\" channel=\"dos.es\"><title>Cine</title><desc>De dos</desc></programme></tv>";
+            var http = Device.Serve(out url, ruta =>
             {
-                while (http.IsListening)
-                {
-                    var ctx = await http.GetContextAsync();
-                    veces[0]++;
-                    await ctx.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(xml));
-                    ctx.Response.Close();
-                }
+                veces[0]++;
+                return xml;
             });
+            url += "guia.xml";
             return http;
         }
 
         [Fact]
-        public async Task The_guide_is_refreshed_at_most_once_a_day_from_the_server_and_each_external_source()
+        public async Task The_guide_is_refreshed_at_most_once_a_day_from_the_server_and_each_external_source_a_dead_one_passed_over()
         {
             using var d = new Device();
             await using var s = await d.Servers();
             var veces = new int[1];
             using var http = Xmltv(out string url, veces);
+            using var rota = Device.Serve(out string muerta, ruta => null);
+            var epg = DependencyService.Get<ISQLite>().GetConnection("epg.bbdd");
+            await epg.CreateTableAsync<EPGExterno>();
+            await epg.InsertAsync(new EPGExterno { Name = "Rota", Url = muerta + "guia.xml" });//a source that answers 404, read first
             Assert.True(await DatosBBDD.AddEPGExterno("Mi guia", url));
-            GuiaServidor(d, "Programa de dia");
+            d.Guide(("RTP 1", "Programa de dia"));
 
             Assert.Matches(@"RTP 1 \| menu.png \| \d+% \| Programa de dia", d.Run(Paises.Append("show").ToArray()));
-            GuiaServidor(d, "Otro");
+            d.Guide(("RTP 1", "Otro"));
             string grid = d.Run(new[] { "row listado 0", "wait 1" }.Concat(Parrilla).Append("show").ToArray());
 
             Assert.Contains("RTP 1 | https://127.0.0.1:", grid);
@@ -88,14 +74,14 @@ namespace PrineTor.Tests
             await using var s = await d.Servers();
             using var http = Xmltv(out string url, new int[1]);
             Assert.True(await DatosBBDD.AddEPGExterno("Mi guia", url));
-            GuiaServidor(d, "Programa de dia");
+            d.Guide(("RTP 1", "Programa de dia"));
 
             string p = d.Run(Paises.Concat(Parrilla).Concat(new[] { "menu listamain 0 Programa de dia", "show", "menu listamain 1 Cine", "show",
                 "menu listamain 1 Cine", "Aceptar", "menu listamain 0 Programa de dia", "menu listamain 0 Programa de dia", "wait 1", "show", "back", "show" }).ToArray());
 
             string[] pasos = p.Split("== EPG (EPGPage) ==");
             Assert.Contains("epgTitulo Label: Programa de dia(RTP 1)", pasos[1]);
-            Assert.Contains("epgFecha Label: 00:00 - 00:00", pasos[1]);
+            Assert.Contains("epgFecha Label: 0:00 - 0:00", pasos[1]);
             Assert.Contains("epgDescripcion Label: Todo el dia.", pasos[1]);
             Assert.Contains("epgTitulo Label: Cine(dos.es)", pasos[2]);
             Assert.Contains("epgDescripcion Label: De dos", pasos[2]);
@@ -109,15 +95,20 @@ namespace PrineTor.Tests
         {
             using var d = new Device();
             await using var s = await d.Servers();
-            GuiaServidor(d, "Programa de dia");
+            d.Guide(("RTP 1", "Programa de dia"));
+            Environment.SetEnvironmentVariable("TZ", "Europe/Madrid");//the phone's time is not UTC
+            DateTime Hoy() => TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "Europe/Madrid").Date;
+            var dias = new[] { Hoy(), Hoy() };
 
             d.Run(Paises.Concat(Parrilla).Concat(new[] { "menu listamain 0 Programa de dia", "tap " + AppResources.btaddcalendar, "Aceptar", "wait 1",
                 "back", "menu listado 0 menu.png", AppResources.GuiadeProgramacion, "wait 1", "row epgcanal 1", "Aceptar", "wait 1" }).ToArray());
+            Environment.SetEnvironmentVariable("TZ", null);
+            dias[1] = Hoy();//the run may have crossed midnight
 
             var citas = Directory.GetFiles(Path.Combine(d.Home, "calendar"), "*.ics").Select(File.ReadAllText).ToList();
             Assert.Equal(2, citas.Count);
-            Assert.Contains(citas, c => c.Contains("DTSTART:" + DateTime.Today.ToString("yyyyMMdd") + "T000000") && c.Contains("LOCATION:RTP 1"));
-            Assert.Contains(citas, c => c.Contains("DTSTART:" + DateTime.Today.AddDays(1).ToString("yyyyMMdd") + "T000000") && c.Contains("SUMMARY:Programa de dia"));
+            Assert.Contains(citas, c => dias.Any(dia => c.Contains("DTSTART:" + dia.ToString("yyyyMMdd") + "T000000")) && c.Contains("LOCATION:RTP 1"));
+            Assert.Contains(citas, c => dias.Any(dia => c.Contains("DTSTART:" + dia.AddDays(1).ToString("yyyyMMdd") + "T000000")) && c.Contains("SUMMARY:Programa de dia"));
         }
     }
 }

@@ -33,18 +33,25 @@ namespace PrineTor.Tests
         }
 
         [Fact]
-        public async Task The_EPG_channels_open_a_schedule_only_with_EPG_days_and_the_toolbar_opens_on_air_now()
+        public async Task The_EPG_channels_and_a_tiles_guide_open_a_schedule_only_with_EPG_days_and_the_toolbar_opens_on_air_now()
         {
-            using var d = new Device();
+            string sin;
+            using (var gastado = new Device())
+            {
+                await using var servidores = await gastado.Servers();
+                await CanalConGuia("La 1");
+                Settings.dias_epg = 0;//where the app is once its free days are spent, on a later day
+                sin = gastado.Run("tap Aceptar", "row listado 0", "Cancelar", "flyout", "row listado 15", "wait 5", "show", "row listado 0", "Aceptar",
+                    "back", "menu listado 0 menu.png", AppResources.GuiadeProgramacion, "show");
+            }
+            using var d = new Device();//a new install, with the free days the app grants
             await using var s = await d.Servers();
             await CanalConGuia("La 1");
-            Settings.dias_epg = 0;
-            string sin = d.Run("tap Aceptar", "row listado 0", "Cancelar", "flyout", "row listado 15", "wait 5", "show", "row listado 0");
-            Settings.dias_epg = 1;
-            string con = d.Run("row listado 0", "flyout", "row listado 15", "wait 5", "row listado 0", "wait 3", "show", "back", "tap " + AppResources.ahora, "show");
+            string con = d.Run("tap Aceptar", "row listado 0", "Cancelar", "flyout", "row listado 15", "wait 5", "row listado 0", "wait 3", "show", "back", "tap " + AppResources.ahora, "show");
 
             Assert.Contains("| La 1", sin);
-            Assert.Contains(AppResources.AccesoEPGCanal, sin);
+            Assert.Equal(2, sin.Split(AppResources.AccesoEPGCanal).Length - 1);//from the EPG list and from the tile's menu
+            Assert.DoesNotContain("(ListaEPGCanal)", sin);
             Assert.Contains("== La 1 (ListaEPGCanal) ==", con);
             Assert.Contains("Telediario 1", con);
             Assert.Contains("== " + AppResources.ahora + " (ListaEPGCanal) ==", con);
@@ -96,6 +103,13 @@ namespace PrineTor.Tests
             try
             {
                 using var d = new Device();
+                bool Refrescando(GrabacionesRemotas p) => ((Grid)p.Content).Children.OfType<ListView>().Single().IsRefreshing;
+                var sinDispositivo = new GrabacionesRemotas();
+                d.Start(() => sinDispositivo);
+                d.Do("Aceptar");
+                Assert.Contains(AppResources.seleccionarDispositivo, d.Do("refresh listado"));
+                d.Do("Aceptar");
+                Assert.False(Refrescando(sinDispositivo));//no device: the pull stops
                 string grabaciones = Path.Combine(FileSystem.AppDataDirectory, "grabaciones");
                 Directory.CreateDirectory(grabaciones);
                 File.WriteAllText(Path.Combine(grabaciones, "noticias.ts"), "grabacion");
@@ -112,11 +126,11 @@ namespace PrineTor.Tests
                 Assert.Contains("[0] grabacion.png | Noticias", Ver(d, "Noticias"));
                 d.Do("refresh listado");
                 Assert.Contains("[0] grabacion.png | Noticias", Ver(d, "Noticias"));
-                Assert.False(((Grid)pagina.Content).Children.OfType<ListView>().Single().IsRefreshing);
+                Assert.False(Refrescando(pagina));
 
-                string jugado = d.Do("row listado 0");
+                string jugado = d.Do("row listado 0") + d.Do("show") + d.Do("back") + d.Do("row listado 0") + d.Do("show");
 
-                Assert.Contains("play: http://127.0.0.10:11003/records/item/noticias.ts", jugado + d.Do("show"));
+                Assert.Equal(2, jugado.Split("play: http://127.0.0.10:11003/records/item/noticias.ts").Length - 1);//the same row twice
             }
             finally
             {

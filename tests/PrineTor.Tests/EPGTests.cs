@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using TVOnlinePlatform.DataModel;
 using Xamarin.DataModel;
@@ -15,11 +12,6 @@ namespace PrineTor.Tests
 {
     public class EPGTests
     {
-        static string Xmltv(DateTimeOffset t)
-        {
-            return t.ToOffset(TimeSpan.FromHours(2)).ToString("yyyyMMddHHmmss") + " +0200";
-        }
-
         [Fact]
         public async Task An_external_XMLTV_guide_is_imported_and_answers_what_is_on_now_by_id_and_by_display_name()
         {
@@ -28,26 +20,13 @@ namespace PrineTor.Tests
             string xml = "<?xml version=\"1.0\"?><!DOCTYPE tv SYSTEM \"xmltv.dtd\"><tv>"
                 + "<channel id=\"uno.es\"><display-name>Canal Uno</display-name></channel>"
                 + "<channel id=\"dos.es\"><display-name>Canal Dos</display-name></channel>"
-                + $"<programme start=\"{Xmltv(ahora.AddMinutes(-30))}\" stop=\"{Xmltv(ahora.AddMinutes(30))}\" channel=\"uno.es\"><title>Noticias</title><desc>Hoy</desc></programme>"
-                + $"<programme start=\"{Xmltv(ahora.AddMinutes(-30))}\" stop=\"{Xmltv(ahora.AddMinutes(30))}\" channel=\"dos.es\"><title>Cine</title></programme>"
-                + $"<programme start=\"{Xmltv(ahora.AddMinutes(30))}\" stop=\"{Xmltv(ahora.AddMinutes(90))}\" channel=\"uno.es\"><title>Deportes</title></programme>"
+                + $"<programme start=\"{Device.Xmltv(ahora.AddMinutes(-30), 2)}\" stop=\"{Device.Xmltv(ahora.AddMinutes(30), 2)}\" channel=\"uno.es\"><title>Noticias</title><desc>Hoy</desc></programme>"
+                + $"<programme start=\"{Device.Xmltv(ahora.AddMinutes(-30), 2)}\" stop=\"{Device.Xmltv(ahora.AddMinutes(30), 2)}\" channel=\"dos.es\"><title>Cine</title></programme>"
+                + $"<programme start=\"{Device.Xmltv(ahora.AddMinutes(30), 2)}\" stop=\"{Device.Xmltv(ahora.AddMinutes(90), 2)}\" channel=\"uno.es\"><title>Deportes</title></programme>"
                 + "</tv>";
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            int port = ((IPEndPoint)libre.LocalEndpoint).Port;
-            libre.Stop();
-            using var http = new HttpListener();
-            http.Prefixes.Add($"http://127.0.0.1:{port}/");
-            http.Start();
-            _ = Task.Run(async () =>
-            {
-                var ctx = await http.GetContextAsync();
-                byte[] body = Encoding.UTF8.GetBytes(xml);
-                await ctx.Response.OutputStream.WriteAsync(body);
-                ctx.Response.Close();
-            });
+            using var http = Device.Serve(out string url, ruta => xml);
 
-            Assert.True(await DatosBBDD.AddEPGExterno("Mi guia", $"http://127.0.0.1:{port}/guia.xml"));
+            Assert.True(await DatosBBDD.AddEPGExterno("Mi guia", url + "guia.xml"));
 
             Assert.Equal("Mi guia", Assert.Single(await DatosBBDD.ReadEPGExterno()).Name);
             Assert.Equal("Noticias", (await DatosBBDD.ProgramaEPGReproductor("uno.es")).NombrePrograma);

@@ -55,7 +55,7 @@ namespace PrineTor.Tests
 
             string galeria = Ultima(d.Run(ElegirAlbum.Concat(new[] { "toggle Usar música de OneDrive", "back", "wait 3", "show" }).ToArray()), "ImageHome");
 
-            Assert.Matches(@"playa\.png \| \d+/\d+/\d{4} \d+:\d\d:\d\d", galeria);
+            Assert.Matches(@"playa\.png \| " + File.GetLastWriteTime(Path.Combine(d.Home, "Album", "playa.png")).ToString("dd/MM/yyyy") + @" \d+:\d\d:\d\d", galeria);//the phone's culture, es-ES: day first
             Assert.Contains("MONTE.JPG", galeria);
             Assert.Contains("paseo.mp4", galeria);
             Assert.Contains("nube.PNG", galeria);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using PrineTor.Resx;
 using TVOnlinePlatform.DataModel;
@@ -13,7 +14,6 @@ namespace PrineTor.Tests
     /// <summary>The managers of lists, channels and icons, each run in a start of its own on the channel grid.</summary>
     public class GestoresTests
     {
-        const string M3u = "#EXTM3U\n#EXTINF:-1 group-title=\"Noticias\",Canal Uno\nhttp://tv/uno.m3u8\n#EXTINF:-1,Canal Dos\nhttp://tv/dos.m3u8\n";
         static readonly string[] ToHub = { "tap Aceptar", "row listado 0", "Aceptar", "back" };
 
         static string Grid(string printed) => printed.Substring(printed.LastIndexOf("(HubPage)"));
@@ -33,18 +33,22 @@ namespace PrineTor.Tests
         {
             using var d = new Device();
             await using var s = await d.Servers();
-            await DatosBBDD.guardarListaM3UFile("mi.m3u", M3u);
-            await DatosBBDD.GuardarShare(new List<CanList> { new CanList { Nombre = "Canal Web", Alias = "Canal Web", Url = "http://tv/web", Categoria = "Web", EPG = "null", Visibilidad = true } }, "web", "http://listas/web.m3u");
+            await DatosBBDD.guardarListaM3UFile("mi.m3u", Device.M3u);
+            await DatosBBDD.GuardarShare(new List<CanList> { new CanList { Nombre = "Canal Web", Alias = "Canal Web", Url = "http://tv/web", Categoria = "Web", EPG = "null", Visibilidad = true } }, "web", "http://127.0.0.1:9/web.m3u");
 
-            string printed = d.Run(ToHub.Concat(new[] { "flyout", "row listado 10",
-                "row listado 1", AppResources.MenuFlyOcultarLista, "row listado 1", AppResources.MenuFlyConvert2LocalList,
+            string printed = d.Run(ToHub.Concat(new[] { "flyout", "row listado 10", "row listado 0", AppResources.MenuFlyOcultarLista, "back", "show",
+                "flyout", "row listado 10", "row listado 0", AppResources.MenuFlyMostrarLista, "back", "show",
+                "flyout", "row listado 10", "row listado 1", AppResources.MenuFlyConvert2LocalList, "show",
                 "row listado 0", AppResources.CompartirCorreo, "row listado 0", AppResources.BotonEliminar, "Aceptar", "back", "show" }).ToArray());
 
+            string[] grids = printed.Split("(HubPage)");
+            Assert.DoesNotContain("Canal Uno", grids[1]);//hidden
+            Assert.Contains("| Canal Uno |", grids[2]);//shown again
+            Assert.Contains("| web | file", printed.Substring(printed.IndexOf("(GestorListas)")));//converted
             Assert.Contains(AppResources.Compartir3 + "mi.m3u", printed);
             Assert.DoesNotContain("Canal", Grid(printed));
             Listas web = Assert.Single(await DatosBBDD.getListas());
             Assert.Equal(("web", "file"), (web.Nombre, web.Url));
-            Assert.False(Assert.Single(await DatosBBDD.getCanListas()).Visibilidad);
         }
 
         [Fact]
@@ -71,18 +75,21 @@ namespace PrineTor.Tests
         {
             using var d = new Device();
             await using var s = await d.Servers();
-            await DatosBBDD.guardarListaM3UFile("vieja.m3u", M3u);
-            await DatosBBDD.guardarListaM3UFile("mi.m3u", M3u);
+            await DatosBBDD.guardarListaM3UFile("vieja.m3u", Device.M3u);
+            await DatosBBDD.guardarListaM3UFile("mi.m3u", Device.M3u);
             await DatosBBDD.deleteListas((await DatosBBDD.getListas())[0].ID);//the channels' IDs are no longer their positions
+            await DatosBBDD.guardarListaM3UFile("otra.m3u", Device.M3u);//the same channels twice
             string[] gestor = { "menu listado 0 menu.png", AppResources.GestorCanalesPrivados };
 
             string printed = d.Run(ToHub.Concat(gestor).Concat(new[] { "row ListView 1", "1", AppResources.OK, "toggle ListView 1", "tap " + AppResources.save, "show" }).ToArray());
 
             Assert.Contains("Canal Dos", Grid(printed));
-            Assert.DoesNotContain("Canal Uno", Grid(printed));
-            Assert.Equal(new[] { "Canal Dos|True", "Canal Uno|False" }, (await DatosBBDD.getCanListas()).Select(c => c.Nombre + "|" + c.Visibilidad));
+            Assert.Single(Regex.Matches(Grid(printed), "Canal Uno"));
+            Assert.Equal(new[] { "Canal Dos|True", "Canal Uno|False", "Canal Uno|True", "Canal Dos|True" }, (await DatosBBDD.getCanListas()).Select(c => c.Nombre + "|" + c.Visibilidad));
 
-            Assert.Contains("FlowListView (0 rows)", Grid(d.Run(new[] { "row listado 0" }.Concat(gestor).Concat(new[] { "tap " + AppResources.BotonDesactivarTodos, "tap " + AppResources.save, "show" }).ToArray())));
+            printed = d.Run(new[] { "row listado 0" }.Concat(gestor).Concat(new[] { "tap " + AppResources.BotonDesactivarTodos, "show", "tap " + AppResources.save, "show" }).ToArray());
+            Assert.DoesNotContain("Switch: on", printed);
+            Assert.Contains("FlowListView (0 rows)", Grid(printed));
         }
 
         [Fact]

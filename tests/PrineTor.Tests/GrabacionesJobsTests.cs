@@ -1,9 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using PrineTor.Resx;
 using TV_Universal.Data;
@@ -16,40 +15,15 @@ namespace PrineTor.Tests
     /// <summary>Recording from the EPG grid, the timers, the local recordings and the transfers, through the host.</summary>
     public class GrabacionesJobsTests
     {
-        static string Xmltv(DateTimeOffset t) => t.ToUniversalTime().ToString("yyyyMMddHHmmss") + " +0000";
-
         /// <summary>A local server: the XMLTV guide at /guia.xml (programmes given in minutes from now), and an endless stream anywhere else.</summary>
         static HttpListener Emisora(out string url, params (string titulo, int desde, int hasta)[] programas)
         {
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            url = "http://127.0.0.1:" + ((IPEndPoint)libre.LocalEndpoint).Port + "/";
-            libre.Stop();
             var ahora = DateTimeOffset.UtcNow;
             ahora = ahora.AddTicks(-(ahora.Ticks % TimeSpan.TicksPerMinute));//on the minute, as the grid's record dialog counts
             string xml = "<?xml version=\"1.0\"?><tv><channel id=\"uno.es\"><display-name>Canal Uno</display-name></channel>"
-                + string.Concat(programas.Select(p => $"<programme start=\"{Xmltv(ahora.AddMinutes(p.desde))}\" stop=\"{Xmltv(ahora.AddMinutes(p.hasta))}\" channel=\"uno.es\"><title>{p.titulo}</title></programme>"))
+                + string.Concat(programas.Select(p => $"<programme start=\"{Device.Xmltv(ahora.AddMinutes(p.desde))}\" stop=\"{Device.Xmltv(ahora.AddMinutes(p.hasta))}\" channel=\"uno.es\"><title>{p.titulo}</title></programme>"))
                 + "</tv>";
-            var http = new HttpListener();
-            http.Prefixes.Add(url);
-            http.Start();
-            _ = Task.Run(async () =>
-            {
-                while (http.IsListening)
-                {
-                    var ctx = await http.GetContextAsync();
-                    _ = Task.Run(async () =>
-                    {
-                        try
-                        {
-                            if (ctx.Request.Url.AbsolutePath == "/guia.xml") { await ctx.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(xml)); ctx.Response.Close(); return; }
-                            while (true) { await ctx.Response.OutputStream.WriteAsync(Encoding.ASCII.GetBytes("TS;")); await Task.Delay(50); }
-                        }
-                        catch (Exception) { }
-                    });
-                }
-            });
-            return http;
+            return Device.Serve(out url, ruta => ruta == "/guia.xml" ? xml : null, "TS;");
         }
 
         // Home → TV (its first-visit country question dismissed) → flyout → Grabaciones
@@ -60,17 +34,17 @@ namespace PrineTor.Tests
         {
             using var d = new Device();
             await using var s = await d.Servers();
-            while (DateTime.UtcNow.Second >= 20) await Task.Delay(1000);//early in a minute: the programme on air then has 40-60 s left
-            using var http = Emisora(out string url, ("Noticias", -1, 1), ("Deportes", 1, 3));
+            using var http = Emisora(out string url, ("Noticias", -1, 2), ("Deportes", 2, 4));//on air, 60-120 s left; then the next, recorded at its start
             await DatosBBDD.GuardarCanal("Canal Uno", url + "uno.ts", "Noticias", "ES", "uno.es", "tv", null);
             Assert.True(await DatosBBDD.AddEPGExterno("Mi guia", url + "guia.xml"));
             string p = d.Run("tap Aceptar", "row listado 0", "Aceptar", "tap Cancelar", "flyout", "row listado 3", "wait 1",
                 "menu listamain 3 Noticias", "tap Añadir temporizador", "tap Grabar", "menu listamain 3 Deportes", "tap Añadir temporizador", "tap Grabar", "Aceptar",
-                "back", "flyout", "row listado 13", "wait 66", "refresh listado", "wait 1", "show", "row listado 0");
+                "back", "flyout", "row listado 13", "wait 126", "refresh listado", "wait 1", "show", "row listado 0");
             Assert.Contains(AppResources.timerlisto, p);
             Assert.Contains("| Deportes - ", p);//the timer recorded at its start
             Assert.Contains("play: file://", p);//the programme on air was recorded only until its end, so it plays
             Assert.DoesNotContain(AppResources.IsRecording, p);
+            Assert.Contains(Directory.GetFiles(TV_Universal.grabar.GestorGrabaciones.carpeta), f => File.ReadAllText(f).StartsWith("TS;TS;"));//what the channel sent
         }
 
         [Fact]
@@ -98,12 +72,16 @@ namespace PrineTor.Tests
             var db = DatosBBDD.getDb();//the timer is left for the app's start to run: a recording with no end
             await db.CreateTableAsync<TimerGrabacionFutura>();
             await db.InsertAsync(new TimerGrabacionFutura { Id = "t1", Titulo = "Directo", Url = url + "uno.ts", Start = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Duracion = 0 });
-            string p = d.Run(AGrabaciones.Concat(new[] { "row listado 1", "Aceptar", "Sí", "wait 1", "refresh listado", "row listado 1", "back",
+            string p = d.Run(AGrabaciones.Concat(new[] { "row listado 1", "Aceptar", "Sí", "wait 1", "row listado 1", "back", "show",
+                "menu listado 1 Cambiar nombre", "Parado", "wait 1", "show", "row listado 1", "back", "menu listado 0 Cambiar nombre", "Cancelar", "show",
                 "menu listado 0 Cambiar nombre", "Telediario", "show", "menu listado 1 Propiedades", "Aceptar", "menu listado 1 Exportar", "row listado 1", "back",
                 "menu listado 0 Eliminar", "Sí", "show" }).ToArray());
 
-            Assert.Contains(AppResources.seguroPararGrabacion, p);
-            Assert.Matches(@"play: file://\S+/grabaciones/\d{8}_\d{6}_\w{6}\.ts", p);//stopped, it plays
+            string[] vistas = p.Split("(ListadoGrabaciones) ==");
+            Assert.Equal(2, p.Split(AppResources.seguroPararGrabacion).Length);//asked once
+            Assert.Equal(2, Regex.Matches(p, @"play: file://\S+/grabaciones/\d{8}_\d{6}_\w{6}\.ts").Count);//stopped, it plays, and so it does once renamed
+            Assert.Contains("[1] grabacion.png | Parado", vistas[2]);
+            Assert.Contains("[0] grabacion.png | Noticias", vistas[3]);//a cancelled rename keeps the name
             Assert.Contains("[1] grabacion.png | Telediario", p);
             Assert.Contains("Grabación: Telediario - Tamaño: 3MB", p);
             Assert.Contains("grabaciones/noticias.ts (Telediario)", p);
@@ -124,6 +102,9 @@ namespace PrineTor.Tests
             d.Do("tap Transferencias de grabaciones");
             Assert.Contains("| Peli", d.Do("show"));
             d.Do("row listado 0");
+            d.Do("no");
+            Assert.False(transferencia.token.IsCancellationRequested);
+            d.Do("row listado 0");//the same row again
             d.Do("yes");
             Assert.True(transferencia.token.IsCancellationRequested);
         }

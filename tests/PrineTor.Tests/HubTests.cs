@@ -12,11 +12,13 @@ namespace PrineTor.Tests
         {
             using var d = new Device();
             await using var s = await d.Servers();
+            d.Guide(("RTP 1", "Telejornal"));
             string printed = d.Run("tap Aceptar", "row listado 0", "Aceptar", "toggle listado 1", "tap Guardar", "Aceptar", "show");
             Assert.Contains(AppResources.DialogoPaisesContenido, printed);
             string grid = printed.Substring(printed.LastIndexOf("(HubPage)"));
             Assert.Contains("RTP 1 | menu.png", grid);
             Assert.Contains("| Telejornal", grid);
+            Assert.Contains("RTP 2 | menu.png", grid);
             Assert.DoesNotContain("La 1", grid);
         }
 
@@ -25,18 +27,25 @@ namespace PrineTor.Tests
         {
             using var d = new Device();
             await using var s = await d.Servers();
+            d.Guide(("RTP 1", "Telejornal"));
             d.Run("tap Aceptar", "row listado 0", "Aceptar", "toggle listado 1", "tap Guardar", "Aceptar");
             string printed = d.Run("row listado 0", "row listado 0", "show");
             Assert.Contains("play: https://tv.example/pt/rtp1.m3u8", printed);
+            Assert.Contains("canal Label: RTP 1", printed);
             Assert.Contains("Ahora: Telejornal", printed);
         }
 
         [Fact]
-        public void A_failed_download_says_so()
+        public async Task A_failed_download_on_a_later_start_says_so_and_the_grid_shows_the_stored_channels()
         {
             using var d = new Device();
-            Helpers.Settings.ServidorApp = "https://127.0.0.1:9/";
-            Assert.Contains(AppResources.HubpageDescarga, d.Run("tap Aceptar", "row listado 0"));
+            await using (var s = await d.Servers())
+            {
+                d.Run("tap Aceptar", "row listado 0", "Aceptar", "toggle listado 1", "tap Guardar", "Aceptar");
+            }
+            string printed = d.Run("row listado 0", "Aceptar", "show");
+            Assert.Contains(AppResources.HubpageDescarga, printed);
+            Assert.Contains("RTP 1 | menu.png", printed.Substring(printed.LastIndexOf("(HubPage)")));
         }
     }
 }

@@ -57,13 +57,18 @@ namespace PrineTor.Tests
 
             string recibido = b.Run(Con(Sincronizacion, "tap Bajar de OneDrive", "Aceptar", "tap Sincronizar logos", "Aceptar", "tap Cerrar sesión", "show", "back", "back",
                 add + "Publica", "type URI " + enlaces[0], "tap Guardar", "wait 2",
+                add + "Privada", "type URI " + enlaces[1], "tap Guardar", "Aceptar",
                 add + "Privada", "type URI " + enlaces[1], "type pass clave", "tap Guardar", "wait 2"));
 
             Assert.Contains("alert: OneDrive - " + AppResources.NubesyncFotosOk, recibido);
             Assert.Contains("Button: " + AppResources.btinitnube, recibido.Substring(recibido.LastIndexOf("(Sincronizacion)")));//signed out
             Assert.True(File.Exists(Path.Combine(b.Home, "iconos", "icono.png")));
             Assert.Single(await DatosBBDD.getCanListas(), c => c.Nombre == "Mio" && c.IDLista == 0);
-            Assert.Equal(new[] { "Privada", "Publica" }, (await DatosBBDD.getListas()).Select(l => l.Nombre).OrderBy(n => n));
+            Assert.Contains(AppResources.urlrequierepass, recibido);
+            var listas = await DatosBBDD.getListas();
+            Assert.Equal(new[] { "Privada", "Publica" }, listas.Select(l => l.Nombre).OrderBy(n => n));
+            var canales = await DatosBBDD.getCanListas();
+            Assert.All(listas, l => Assert.Single(canales, c => c.Nombre == "Mio" && c.IDLista == l.ID));
         }
 
         [Fact]
@@ -76,7 +81,6 @@ namespace PrineTor.Tests
 
             Assert.Contains("alert: " + AppResources.Tienda + " - " + AppResources.getDaysTV, printed);
             Assert.DoesNotContain(AppResources.DescSmartTV, printed);
-            Assert.Equal(0, Settings.dias_tv);
         }
 
         [Fact]

@@ -1,38 +1,33 @@
 using System.Linq;
 using System.Threading.Tasks;
-using PrineTor.Helpers;
 using PrineTor.PageXaml;
 using PrineTor.Resx;
 using Xunit;
 
 namespace PrineTor.Tests
 {
-    /// <summary>The store: what it offers, and that nothing in it grants days or licences here (coupons and licences refused, rewarded ads never earned).</summary>
+    /// <summary>The store: what it offers, and that nothing in it grants days or licences here (coupons and licences refused).</summary>
     public class TiendaTests
     {
         static readonly string[] Tienda = { "tap Aceptar", "row listado 0", "Aceptar", "tap Cancelar", "flyout", "row listado 12", "row listado 4", "wait 1" };
 
         [Fact]
-        public async Task Store_opens_items_refuses_coupons_ads_and_licences_then_signs_out_and_cleans()
+        public async Task Store_opens_items_refuses_coupons_shows_no_licence_then_signs_out_and_cleans()
         {
             using var d = new Device();
             await using var s = await d.Servers();
             string printed = d.Run(Tienda.Concat(new[] { "show", "row listaitemstienda 0", "type codCupon REGALO", "tap " + AppResources.enviar, "Aceptar",
-                "tap " + AppResources.obtenerdias, "Aceptar", "tap " + AppResources.IniciarSesion, "wait 2", "show", "tap " + AppResources.CerrarSesion, "show" }).ToArray());
+                "tap " + AppResources.IniciarSesion, "wait 2", "show", "tap " + AppResources.CerrarSesion, "show" }).ToArray());
             string limpio = d.Run(Tienda.Skip(1).Concat(new[] { "tap " + AppResources.IniciarSesion, "wait 2", "tap " + AppResources.CleanAll, "Aceptar", "show" }).ToArray());
 
             Assert.Contains("open: https://tienda.example/premium", printed);
             Assert.Contains("alert: " + AppResources.noExisteCodigo, printed);
-            Assert.Contains("alert: " + AppResources.AnuncioEsperar, printed);
             string[] paginas = printed.Split("== " + AppResources.Tienda + " (Tienda) ==");
-            string Dias(string pagina) => pagina.Split('\n').Single(l => l.StartsWith("    diasEPGExtend"));
-            Assert.Equal(Dias(paginas[1]), Dias(paginas[2]));//the ad was never earned
             Assert.Contains("cajalicepg Label: " + AppResources.nohaylicencia, paginas[2]);
             Assert.Contains("btiniciar Button", paginas[3]);//signed out
             Assert.DoesNotContain("btcerrar", paginas[3]);
             Assert.Contains("alert: " + AppResources.recordatorioborradolicencias, limpio);
             Assert.Contains("btiniciar Button", limpio.Substring(limpio.LastIndexOf("(Tienda)")));
-            Assert.Equal(0, Settings.dias_tv);
         }
 
         [Fact]

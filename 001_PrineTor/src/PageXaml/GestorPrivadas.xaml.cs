@@ -124,6 +124,7 @@ namespace PrineTor.PageXaml
                         linkOriginal.Visibilidad = b.Visibilidad;
                         lista.Add(linkOriginal);
                         cont++;
+                        original.Remove(linkOriginal);
                         break;
                     }
                 }
@@ -142,9 +143,10 @@ namespace PrineTor.PageXaml
 
         private void btdesactivar_Click(object sender, EventArgs e)
         {
-            foreach (CanList a in Items)
+            for (int i = 0; i < Items.Count; i++)
             {
-                a.Visibilidad = false;
+                Items[i].Visibilidad = false;
+                Items[i] = Items[i];//la fila vuelve a leer el canal
             }
         }
     }

@@ -69,7 +69,10 @@ namespace PrineTor.PageXaml
 				Utilidades.ShowDialog(AppResources.IsRecording, "TV Online Univ");
 				var result = await Utilidades.ShowDialog(AppResources.seguroPararGrabacion, "TV Online Univ", AppResources.si, AppResources.no);
 				if (result)
+				{
 					GestorGrabaciones.detenerGrabacion(video.NameFile);
+					video.isLive = false;
+				}
 				return;
 			}
 			RedP2P.paquete = new mensajeP2P();
@@ -133,9 +136,10 @@ namespace PrineTor.PageXaml
 			try
 			{
 				ArchivosVideo grabacion = (sender as MenuItem).CommandParameter as ArchivosVideo;
-				grabacion.Alias = await DisplayPromptAsync("TV Online Univ", AppResources.NewNameRecording, AppResources.OK, AppResources.Cancelar);
-				if (grabacion.Alias == null || grabacion.Alias.Equals(""))
+				string nombre = await DisplayPromptAsync("TV Online Univ", AppResources.NewNameRecording, AppResources.OK, AppResources.Cancelar);
+				if (nombre == null || nombre.Equals(""))
 					return;
+				grabacion.Alias = nombre;
 				await DatosBBDD.ActualizarGrabacion(grabacion);
 				refrescar = false;
 				await Refrescar();

@@ -199,11 +199,13 @@ namespace PrineTor.PageXaml
                 if (service == null)
                 {
                     await Utilidades.ShowDialog(AppResources.ListaDVBINoDisponible, "DVBI");
+                    ((Switch)sender).IsToggled = false;
                     return;
                 }
                 if(service.Service.Count((x) => x.ServiceInstance.DASHDeliveryParameters != null) == 0)
                 {
                     await Utilidades.ShowDialog(AppResources.ListaDVBINoDisponiblePorInternet, "DVBI");
+                    ((Switch)sender).IsToggled = false;
                     return;
                 }
 

@@ -171,7 +171,7 @@ namespace PrineTor.PageXaml
         {
             try
             {
-                addRecordatorio(new EPGCanal { Fecha = ToDateTimeFromEpoch(datapre.HoraInicio).ToString("d"), Hora = ToDateTimeFromEpoch(datapre.HoraInicio).TimeOfDay.ToString(), originalhora = datapre.HoraInicio, originalhoraFin = datapre.HoraFin, NombreCanal = datapre.NombreCanal, NombrePrograma = datapre.NombrePrograma }, datapre.NombreCanal);
+                addRecordatorio(new EPGCanal { Fecha = CalcularHora(datapre.HoraInicio).ToString("d"), Hora = CalcularHora(datapre.HoraInicio).TimeOfDay.ToString(), originalhora = datapre.HoraInicio, originalhoraFin = datapre.HoraFin, NombreCanal = datapre.NombreCanal, NombrePrograma = datapre.NombrePrograma }, datapre.NombreCanal);
             }
             catch(Exception)
             {

@@ -32,7 +32,7 @@ namespace TV_Universal
         {
             if (Settings.Hablar)
             {
-                Xamarin.Forms.TextHost.Print("speak: " + texto);
+                TextToSpeech.SpeakAsync(texto);
             }
         }
 

@@ -68,7 +68,7 @@ namespace TV_Universal
 
         public static void crearTostada(string texto)
         {
-            TextHost.Print("toast: " + texto);
+            DependencyService.Get<IToast>().Mostrar(texto);
         }
 
         #endregion

@@ -86,7 +86,9 @@ namespace PrineTor.PageXaml
             {
                 try
                 {
-                    DatosBBDD.updateVisibilidadListas(true, objeto.ID);
+                    await DatosBBDD.updateVisibilidadListas(true, objeto.ID);
+                    await TV_Universal.Data.SampleDataSource.Actualizar2();
+                    HubPage.actualizarVista();
                 }
                 catch (Exception exc)
                 {
@@ -97,7 +99,9 @@ namespace PrineTor.PageXaml
             {
                 try
                 {
-                    DatosBBDD.updateVisibilidadListas(false, objeto.ID);
+                    await DatosBBDD.updateVisibilidadListas(false, objeto.ID);
+                    await TV_Universal.Data.SampleDataSource.Actualizar2();
+                    HubPage.actualizarVista();
                 }
                 catch (Exception exc)
                 {
@@ -113,7 +117,7 @@ namespace PrineTor.PageXaml
                         await Utilidades.ShowDialog(AppResources.ListIsJustPrivate, AppResources.GestorListas);
                     }
                     else 
-                        DatosBBDD.updateList2Local(objeto.ID);
+                        await DatosBBDD.updateList2Local(objeto.ID);
                 }
                 catch (Exception exc)
                 {

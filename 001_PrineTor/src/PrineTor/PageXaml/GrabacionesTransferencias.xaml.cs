@@ -16,7 +16,12 @@ namespace PrineTor.PageXaml
         }
         private async void Listado_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            var item = (Transferencias)e.SelectedItem; if (item == null) return;
+            var item = (Transferencias)e.SelectedItem;
+            if (item == null)
+            {
+                return;
+            }
+            listado.SelectedItem = null;
             bool opcion = await TV_Universal.Utilidades.ShowDialog(AppResources.seguroPararTransferencia, "TV Online Univ", AppResources.si, AppResources.no);
             if (opcion)
             {

@@ -135,6 +135,7 @@ namespace PrineTor.PageXaml
             }
             catch (Exception e)
             {
+                ActualizarInterfaz2();
                 await Utilidades.ShowDialog(AppResources.HubpageDescarga, "");
                 Estadisticas.updateUltimaFecha(-1);
             }
@@ -378,7 +379,13 @@ namespace PrineTor.PageXaml
                 if (Estadisticas.leerServerEPG() == null) { Utilidades.ShowDialog(AppResources.EPGNoDisponible, ""); return; }
                   else  if (Estadisticas.leerServerEPG().Equals("null")) { Utilidades.ShowDialog(AppResources.EPGNoDisponible, ""); return; }
                     if (canal.EPG.ToString().Equals("null")) { await Utilidades.ShowDialog(AppResources.DialogoSinEPG, ""); return; }
-                    await Navigation.PushAsync(new ListaEPGCanal(canal.EPG));
+                    if (Estadisticas.diasEPG() || Utilidades.AccesoEPG)
+                    {
+                        Utilidades.AccesoEPG = false;
+                        await Navigation.PushAsync(new ListaEPGCanal(canal.EPG));
+                    }
+                    else
+                        await Utilidades.ShowDialog(AppResources.AccesoEPGCanal, "");
                  }
                 else if (action.Equals(AppResources.BotonEliminar))
                 {

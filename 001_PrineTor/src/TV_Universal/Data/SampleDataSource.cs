@@ -16,15 +16,16 @@ namespace TV_Universal.Data
         private static List<DatosCanal> canales;
 
         /// <summary>
-        /// Actualiza las listas (publicas si el servidor lo indica, y las privadas) y recarga los canales; falla si no se pudieron descargar.
+        /// Actualiza las listas (publicas si el servidor lo indica, y las privadas) y recarga los canales; falla, con los canales guardados ya cargados, si no se pudieron descargar.
         /// </summary>
         public static async Task Actualizar()
         {
-            if (!await DatosBBDD.ActualizarListaPublica() && PrineTor.Helpers.Settings.accesoListaPublica)
+            bool descargada = await DatosBBDD.ActualizarListaPublica();
+            await Actualizar2();
+            if (!descargada && PrineTor.Helpers.Settings.accesoListaPublica)
             {
                 throw new System.Net.Http.HttpRequestException(PrineTor.Resx.AppResources.HubpageDescarga);
             }
-            await Actualizar2();
         }
 
         /// <summary>

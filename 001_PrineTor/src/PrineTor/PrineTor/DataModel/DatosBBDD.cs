@@ -41,7 +41,14 @@ namespace TVOnlinePlatform.DataModel
                     if (lista == null) return;
                     foreach (EPGExterno unit in lista)
                     {
-                        await GetEPGExtern(unit.Url);
+                        try
+                        {
+                            await GetEPGExtern(unit.Url);
+                        }
+                        catch (Exception)
+                        {
+                            //una fuente caida no impide guardar las demas
+                        }
                     }
 
                     if (resultado) Estadisticas.updateFechaServerEPG(System.DateTimeOffset.Now);

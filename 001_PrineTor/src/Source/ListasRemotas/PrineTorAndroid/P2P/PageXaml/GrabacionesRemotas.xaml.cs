@@ -50,6 +50,7 @@ namespace PrineTor.PageXaml
             if (RedP2P.servidor == null || RedP2P.servidor.direccion == null)
             {
                 Utilidades.ShowDialog(AppResources.seleccionarDispositivo, AppResources.remote);
+                listado.IsRefreshing = false;
                 return;
             }
 
@@ -83,6 +84,7 @@ namespace PrineTor.PageXaml
         {
             var item = (ArchivosVideo)e.SelectedItem;
             if (item == null) return;
+            listado.SelectedItem = null;
             if (item.isLive)
             {
                 Utilidades.ShowDialog(AppResources.IsRecording, "TV Online Univ");
