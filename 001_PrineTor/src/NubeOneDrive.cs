@@ -62,6 +62,7 @@ namespace Xamarin.DataModel
                 userId = user.Id;
                 email = user.UserPrincipalName;
                 iniciado = true;
+                await actualizarDispositivo();
                 return true;
             }
             catch (Exception)
@@ -778,6 +779,30 @@ namespace Xamarin.DataModel
             }
         }
 
+        /// <summary>
+        /// Apunta este dispositivo (nombre, IP y fecha en segundos desde 1970) en la lista de dispositivos de la cuenta, o renueva su fecha, y la sube.
+        /// </summary>
+        async Task<bool> actualizarDispositivo()
+        {
+            try
+            {
+                List<DevicesForWeb> dispositivos = await getDevice();
+                if (dispositivos == null)
+                {
+                    return false;
+                }
+                dataphone telefono = DependencyService.Get<dataphone>();
+                dispositivos.RemoveAll(d => d.Name == telefono.deviceName() && d.Ip == telefono.getIP());
+                dispositivos.Add(new DevicesForWeb { Name = telefono.deviceName(), Ip = telefono.getIP(), LastDate = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString() });
+                File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "devices.prinetor"), DatosBBDD.writeXMLDevices(dispositivos));
+                return await sendDevice();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         internal async Task<bool> sendDevice()
         {
             if (graphClient == null)
@@ -872,7 +897,7 @@ namespace Xamarin.DataModel
                     }
                     else
                     {
-                        string extension = "." + itemEmpty.Name.Split('.').Last();
+                        string extension = "." + itemEmpty.Name.Split('.').Last().ToLower();
                         if ((CoreMusic.audioExtensions).Contains(extension))
                         {
                             Archivo archivoFile = new Archivo()
@@ -900,7 +925,7 @@ namespace Xamarin.DataModel
                             }
                             else
                             {
-                                string extension = "." + item2.Name.Split('.').Last();
+                                string extension = "." + item2.Name.Split('.').Last().ToLower();
                                 if ((CoreMusic.audioExtensions).Contains(extension))
                                 {
                                     Archivo archivoFile = new Archivo()
@@ -952,7 +977,7 @@ namespace Xamarin.DataModel
                     }
                     else 
                     {
-                        string extension = "."+itemEmpty.Name.Split('.').Last();
+                        string extension = "."+itemEmpty.Name.Split('.').Last().ToLower();
                         if ((CoreMusic.audioExtensions).Contains(extension))
                         {
                             Archivo archivoFile = new Archivo()

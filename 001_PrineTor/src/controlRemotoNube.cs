@@ -80,7 +80,10 @@ namespace Xamarin
         /// <summary>
         /// Este dispositivo se deja controlar mientras haya sesion en OneDrive: se anuncia y atiende sus peticiones
         /// </summary>
-        public static void escuchar() { Task.Run(escucharNube); }//fuera del hilo de la interfaz, que el bucle no ocupa
+        public static void escuchar()
+        {
+            Task.Run(escucharNube);//fuera del hilo de la interfaz, que el bucle no ocupa
+        }
 
         static async Task escucharNube()
         {

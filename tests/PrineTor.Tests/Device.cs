@@ -30,7 +30,7 @@ namespace PrineTor.Tests
         {
             Environment.SetEnvironmentVariable("PRINETOR_HOME", Home);
             TextHost.Out = TextWriter.Null;
-            // what a new process would not remember: the channels loaded, the OneDrive session, the open databases, the first-start country question and the TV section, the timers and recordings running,
+            // what a new process would not remember: the channels loaded, the OneDrive session and Microsoft account, the open databases, the first-start country question and the TV section, the timers and recordings running,
             // the device chosen, the LAN listeners and transfers
             Forget(typeof(TV_Universal.Data.SampleDataSource), "canales");
             Forget(typeof(Xamarin.DataModel.NubeOneDrive), "nubestatic");
@@ -39,6 +39,7 @@ namespace PrineTor.Tests
             Forget(typeof(PrineTor.MusicUniv.Services.CoreMusic), "item");
             Forget(typeof(PrineTor.PageXaml.HubPage), "ConfigurarPais");
             Forget(typeof(App), "main");
+            Forget(typeof(App), "PCA");
             Cancel(typeof(TVOnlinePlatform.DataModel.DatosBBDD), "timersGrabacion");
             Cancel(typeof(TV_Universal.grabar.GestorGrabaciones), "enCurso");
             Forget(typeof(TV_Universal.RedP2P), "servidor");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -32,16 +33,19 @@ namespace PrineTor.Tests
 
         static void En(Device d) { Environment.SetEnvironmentVariable("PRINETOR_HOME", d.Home); }
 
-        // B on the same back end as A, answering requests once its TV section has started
-        static async Task<Task<string>> Tele(Device b, Device a, int segundos)
+        // B on the same servers as A, answering requests once its TV section has started; with CUENTA, signed in to OneDrive in an earlier start
+        static async Task<Task<string>> Tele(Device b, Device a, int segundos, bool cuenta = false)
         {
             En(a);
-            string servidor = Settings.ServidorApp;
+            string servidor = Settings.ServidorApp, graph = Settings.UrlGraph, login = Settings.UrlLogin;
             En(b);
             Settings.ServidorApp = servidor;
+            Settings.UrlGraph = graph;
+            Settings.UrlLogin = login;
             Settings.controlRemoto = true;
             Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.3");
-            var tele = Task.Run(() => b.Run("tap Aceptar", "row listado 0", "Aceptar", "Aceptar", "wait " + segundos, "show"));
+            if (cuenta) b.Run("tap Aceptar", "row listado 0", "Aceptar", "tap Cancelar", "flyout", "row listado 12", "row listado 1", "tap Iniciar sesión en OneDrive", "wait 2");
+            var tele = Task.Run(() => b.Run("tap Aceptar", "row listado 0", "Aceptar", "tap Cancelar", "wait " + segundos, "show"));
             for (int i = 0; i < 100; i++)
             {
                 try { using (var prueba = new TcpClient()) { await prueba.ConnectAsync("127.0.0.3", 11001); break; } }
@@ -52,17 +56,35 @@ namespace PrineTor.Tests
             return tele;
         }
 
+        static bool Atiende(string ip)
+        {
+            try
+            {
+                using (var prueba = new TcpClient()) prueba.Connect(ip, 11001);
+                return true;
+            }
+            catch (SocketException) { return false; }
+        }
+
         [Fact]
-        public async Task Conectividad_stores_its_switches_shows_this_code_and_a_typed_code_becomes_a_known_device_that_can_be_deleted()
+        public async Task Conectividad_stores_its_switches_shows_this_code_and_its_QR_takes_requests_only_while_allowed_and_a_typed_code_becomes_a_known_device()
         {
             using var d = new Device();
             await using var s = await d.Servers();
-            string printed = d.Run(Canales.Concat(new[] { "flyout", "row listado 12", "row listado 0", "toggle Permitir control remoto", "toggle Usar datos móviles", "show",
-                "type \"Escriba el código\" tvonlineunivlocal127.0.0.3#tele", "tap Guardar", "Aceptar", "tap Dispositivos conocidos", "show", "row listado 0", "Aceptar", "wait 1", "show" }).ToArray());
+            d.StartApp();
+            string Hacer(params string[] ordenes) => string.Concat(ordenes.Select(d.Do));
+            string printed = Hacer(Canales.Skip(1).Concat(new[] { "flyout", "row listado 12", "row listado 0", "toggle Permitir control remoto", "toggle Usar datos móviles", "show",
+                "tap " + AppResources.qrcode, "show", "back" }).ToArray());
+            bool atendia = Atiende("127.0.0.2");
+            printed += Hacer("toggle Permitir control remoto", "type \"Escriba el código\" tvonlineunivlocal127.0.0.3#tele", "tap Guardar", "Aceptar",
+                "tap Dispositivos conocidos", "show", "row listado 0", "Aceptar", "wait 1", "show");
+            Assert.True(atendia);
+            Assert.False(Atiende("127.0.0.2"));//switched off: no more requests
             Assert.Contains("Label: tvonlineunivlocal127.0.0.2#", printed);
+            Assert.Contains("ZXingBarcodeImageView: qr:tvonlineunivlocal127.0.0.2#", printed);
             Assert.Contains("] icon.png | tele", printed);
             Assert.EndsWith("listado ListView (0 rows)", printed.Substring(0, printed.LastIndexOf("publi")).Trim());
-            Assert.True(Settings.controlRemoto);
+            Assert.False(Settings.controlRemoto);
             Assert.False(Settings.Conexion);
             Assert.Equal("127.0.0.3", Settings.RecordarUltimoRemotoD);
         }
@@ -73,22 +95,23 @@ namespace PrineTor.Tests
             using var b = new Device();
             using var a = new Device();
             await using var s = await a.Servers();
-            Directory.CreateDirectory(Path.Combine(a.Home, "servers", "onedrive", "TVOnlineUniv"));
-            File.WriteAllText(Path.Combine(a.Home, "servers", "onedrive", "TVOnlineUniv", "devices.prinetor"),
-                "<devices><device><name>salon</name><ip>127.0.0.2</ip><lastdate>1700000000</lastdate></device></devices>");
             App.PCA = MicrosoftAccount.Build();
-            var tele = await Tele(b, a, 15);
+            var tele = await Tele(b, a, 15, cuenta: true);
             a.StartApp();
             foreach (string orden in Canales.Skip(1)) a.Do(orden);
             a.Do("menu listado 0 menu.png");
             a.Do(AppResources.playremote);
             string lista = "";
-            for (int i = 0; i < 100 && !(lista.Contains("salon | 127.0.0.2") && lista.Contains("| 127.0.0.3")); i++) { await Task.Delay(100); lista = a.Do("show"); }
+            for (int i = 0; i < 100 && !(lista.Contains("| 127.0.0.2") && lista.Contains("| 127.0.0.3")); i++) { await Task.Delay(100); lista = a.Do("show"); }
             string fila = lista.Split('\n').First(l => l.Contains("| 127.0.0.3"));
             a.Do("row listado " + fila.Substring(fila.IndexOf('[') + 1, fila.IndexOf(']') - fila.IndexOf('[') - 1));
 
             Assert.Contains("play: https://tv.example/pt/rtp1.m3u8", await tele);
             Assert.Equal("127.0.0.3", Settings.RecordarUltimoRemotoD);
+            Assert.Contains("| 127.0.0.2", lista);//this device, listed only through the account
+            string cuenta = File.ReadAllText(Path.Combine(a.Home, "servers", "onedrive", "TVOnlineUniv", "devices.prinetor"));
+            Assert.Contains("<ip>127.0.0.2</ip>", cuenta);
+            Assert.Contains("<ip>127.0.0.3</ip>", cuenta);
         }
 
         [Fact]
@@ -136,16 +159,18 @@ namespace PrineTor.Tests
             Settings.RecordarUltimoRemotoN = "tele";
             Settings.RecordarUltimoRemotoD = "127.0.0.3";
             var tele = await Tele(b, a, 25);
-            string printed = a.Run(Canales.Concat(new[] { "flyout", "row listado 12", "row listado 1", "tap Recibir copia de seguridad", "Aceptar" }).ToArray());
+            string printed = a.Run(Canales.Concat(new[] { "flyout", "row listado 12", "row listado 1", "tap Recibir copia de seguridad", "Aceptar", "back", "back", "show" }).ToArray());
             Assert.Contains(AppResources.OperacionCorrecta, printed);
+            Assert.Contains("| Canal de B |", printed.Substring(printed.LastIndexOf("(HubPage)")));
             Assert.Contains(await DatosBBDD.getCanListas(), c => c.Nombre == "Canal de B");
 
             await DatosBBDD.GuardarCanal("Canal de A", "http://127.0.0.1:9/a.m3u8", "Private", "Unknown", "null", "tv", "Private");
             printed = a.Run("row listado 0", "flyout", "row listado 12", "row listado 1", "tap Enviar copia de seguridad", "Aceptar");
             Assert.Contains(AppResources.OperacionCorrecta, printed);
-            await tele;
+            string recibido = await tele;
             En(b);
             Assert.Contains(await DatosBBDD.getCanListas(), c => c.Nombre == "Canal de A");
+            Assert.Contains("| Canal de A |", recibido.Substring(recibido.LastIndexOf("(HubPage)")));
         }
 
         [Fact]
@@ -159,9 +184,12 @@ namespace PrineTor.Tests
                 File.WriteAllBytes(Path.Combine(d.Home, tema + ".mp3"), new byte[100_000]);
                 CoreMusic.Instance.listaCancionesEnviar.Add(new SendCancion { cancion = new Cancion { Path = Path.Combine(d.Home, tema + ".mp3"), NombreArchivo = tema + ".mp3", Titulo = tema }, IP = "127.0.0.3", Status = AppResources.MusicPending });
             }
+            var elegida = new List<Cancion> { new Cancion { Titulo = "tres" } };
+            RedP2P.itemSendShare3 = elegida;//chosen meanwhile, for the device picker
             d.Start(() => new SendSong());
             Assert.Contains("dos | " + AppResources.MusicPending, d.Do("show"));
 
+            Assert.DoesNotContain("crash", d.Do("row lista 1") + d.Do("fuera"));//the sheet dismissed: nothing changes
             _ = CoreMusic.Instance.ProcesarSend();
             d.Do("row lista 0");
             d.Do(AppResources.si);
@@ -172,6 +200,7 @@ namespace PrineTor.Tests
             Assert.False(File.Exists(Path.Combine(musica, "dos.mp3")));
             Assert.Empty(CoreMusic.Instance.listaCancionesEnviar);
             Assert.Empty(RedP2P.transferencias);
+            Assert.Same(elegida, RedP2P.itemSendShare3);//sending does not drop it
         }
 
         [Fact]

@@ -46,33 +46,42 @@ namespace PrineTor.Tests
         static string Ultima(string printed, string pagina) { return printed.Substring(printed.LastIndexOf("(" + pagina + ")")); }
 
         [Fact]
-        public async Task The_gallery_lists_the_photos_and_videos_of_the_chosen_folder_and_of_OneDrive_with_names_and_dates()
+        public async Task The_gallery_lists_the_photos_and_videos_of_the_chosen_folder_and_of_OneDrive_with_names_and_dates_and_those_available_offline()
         {
             using var d = new Device();
             await using var s = await d.Servers();
             Fotos(d, "Album", "playa.png", "MONTE.JPG", "paseo.mp4", "nota.txt");
-            Fotos(d, Path.Combine("servers", "onedrive", "Pictures", "Camera Roll"), "nube.PNG");
+            Fotos(d, Path.Combine("servers", "onedrive", "Pictures", "Camera Roll"), "nube.PNG", "playa.png");
 
-            string galeria = Ultima(d.Run(ElegirAlbum.Concat(new[] { "toggle Usar música de OneDrive", "back", "wait 3", "show" }).ToArray()), "ImageHome");
+            string[] galerias = d.Run(ElegirAlbum.Concat(new[] { "toggle Usar música de OneDrive", "back", "wait 3", "show",
+                "tap filter.png", "pick Origen 3", "wait 1", "show" }).ToArray()).Split("(ImageHome)");
+            string galeria = galerias[1];
 
             Assert.Matches(@"playa\.png \| " + File.GetLastWriteTime(Path.Combine(d.Home, "Album", "playa.png")).ToString("dd/MM/yyyy") + @" \d+:\d\d:\d\d", galeria);//the phone's culture, es-ES: day first
             Assert.Contains("MONTE.JPG", galeria);
             Assert.Contains("paseo.mp4", galeria);
             Assert.Contains("nube.PNG", galeria);
             Assert.DoesNotContain("nota.txt", galeria);
+            Assert.Contains("ItemsListView ListView (1 rows)\n  [0] playa.png", galerias[2]);//available offline: the OneDrive photo with a copy here
         }
 
         [Fact]
-        public void The_pickers_filter_and_sort_and_pull_to_refresh_shows_the_photos_of_a_folder_added_since()
+        public void The_pickers_filter_and_sort_and_pull_to_refresh_shows_the_photos_of_a_folder_added_and_rescans_the_folders()
         {
             using var d = new Device();
             Fotos(d, "Album", "b.png", "c.png", "a.png");
             Fotos(d, "Bosque", "nuevo.png");
+            d.StartApp();
 
-            string printed = d.Run(ElegirAlbum.Concat(new[] { "back", "wait 2", "tap filter.png", "pick Ordenar por 1", "show", "pick Origen 2", "show", "pick Origen 0",
-                "flyout", "row menu 2", "tap Añadir", "row ll 1", "tap Seleccionar", "back", "refresh ItemsListView", "wait 3", "show" }).ToArray());
+            string printed = string.Concat(ElegirAlbum.Skip(1).Concat(new[] { "back", "wait 2", "tap filter.png", "pick Ordenar por 1", "wait 1", "show", "pick Origen 2", "wait 1", "show", "pick Origen 0",
+                "flyout", "row menu 2", "tap Añadir", "row ll 1", "tap Seleccionar", "back", "refresh ItemsListView", "wait 3", "show" }).Select(d.Do));
+            Fotos(d, "Album", "d.png");
+            File.Delete(Path.Combine(d.Home, "Album", "c.png"));
+            string rescan = d.Do("refresh ItemsListView") + d.Do("wait 3") + d.Do("show");
 
             string[] vistas = printed.Split("== Mis fotos (ImageHome) ==");
+            Assert.Contains("] d.png", rescan);
+            Assert.DoesNotContain("c.png", rescan);
             Assert.Matches(@"\[0\] a\.png[^\n]*\n *\[1\] b\.png[^\n]*\n *\[2\] c\.png", vistas[1]);
             Assert.Contains("ItemsListView ListView (0 rows)", vistas[2]);
             Assert.Contains("[3] nuevo.png", vistas[3]);
@@ -96,24 +105,26 @@ namespace PrineTor.Tests
         }
 
         [Fact]
-        public async Task Play_on_shows_the_photo_on_the_other_device_and_the_viewer_follows_there()
+        public async Task Play_on_shows_the_photo_on_the_other_device_and_the_viewer_follows_there_also_to_a_OneDrive_photo()
         {
             using var b = new Device();
             await using var sb = await b.Servers();
             using var a = new Device();
             await using var sa = await a.Servers();
             Fotos(a, "Album", "a.png", "b.png");
+            Fotos(a, Path.Combine("servers", "onedrive", "Pictures", "Camera Roll"), "c.png");
 
             Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.9");
             var otro = Task.Run(() => b.Run(new[] { "tap Aceptar" }.Concat(Atender).Concat(new[] { "wait 40", "show" }).ToArray()));
             await Atiende("127.0.0.9");
             Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.8");
-            a.Run(ElegirAlbum.Concat(new[] { "back", "back" }).Concat(ElegirOtro).Concat(new[] { "row listado 1", "wait 2", "tap filter.png", "pick Ordenar por 1",
-                "menu ItemsListView 0 Opciones", "Reproducir en...", "wait 2", "tap Siguiente", "wait 2" }).ToArray());
+            a.Run(ElegirAlbum.Concat(new[] { "toggle Usar música de OneDrive", "back", "back" }).Concat(ElegirOtro).Concat(new[] { "row listado 1", "wait 3", "tap filter.png", "pick Ordenar por 1",
+                "menu ItemsListView 0 Opciones", "Reproducir en...", "wait 2", "tap Siguiente", "wait 2", "tap Siguiente", "wait 3" }).ToArray());
 
             string alli = await otro;
             Assert.True(File.Exists(Path.Combine(b.Home, "files", "ImageUniv", "a.png")));
-            Assert.Contains("imagen Image: " + Path.Combine(b.Home, "files", "ImageUniv", "b.png"), Ultima(alli, "ViewImgVideos"));
+            Assert.True(File.Exists(Path.Combine(b.Home, "files", "ImageUniv", "b.png")));
+            Assert.Contains("imagen Image: " + Path.Combine(b.Home, "files", "ImageUniv", "c.png"), Ultima(alli, "ViewImgVideos"));//a OneDrive photo, fetched here and sent
         }
 
         [Fact]
@@ -144,9 +155,10 @@ namespace PrineTor.Tests
             await using var s = await d.Servers();
             Fotos(d, "Album", "local.png");
             Fotos(d, Path.Combine("servers", "onedrive", "Viajes"), "viaje.jpeg");
+            Directory.CreateDirectory(Path.Combine(d.Home, "servers", "onedrive", "TVOnlineUniv"));//the app's own folder, first in the drive
 
             string printed = d.Run(ElegirAlbum.Concat(new[] { "toggle Permitir duplicados", "toggle Usar música de OneDrive",
-                "tap Añadir 1", "row ll 0", "tap Seleccionar", "tap Añadir 1", "row ll 0", "tap Seleccionar", "show", "back", "wait 3", "show",
+                "tap Añadir 1", "row ll 1", "tap Seleccionar", "tap Añadir 1", "row ll 1", "tap Seleccionar", "show", "back", "wait 3", "show",
                 "flyout", "row menu 2", "row llocal 0", "Aceptar", "back", "refresh ItemsListView", "wait 3", "show" }).ToArray());
 
             Assert.DoesNotContain("crash", printed);

@@ -88,7 +88,7 @@ namespace PrineTor.Tests
             Assert.Equal(new[] { "Canal Dos|True", "Canal Uno|False", "Canal Uno|True", "Canal Dos|True" }, (await DatosBBDD.getCanListas()).Select(c => c.Nombre + "|" + c.Visibilidad));
 
             printed = d.Run(new[] { "row listado 0" }.Concat(gestor).Concat(new[] { "tap " + AppResources.BotonDesactivarTodos, "show", "tap " + AppResources.save, "show" }).ToArray());
-            Assert.DoesNotContain("Switch: on", printed);
+            Assert.DoesNotContain("| on", printed.Substring(0, printed.LastIndexOf("(HubPage)")));//the rows show them off
             Assert.Contains("FlowListView (0 rows)", Grid(printed));
         }
 

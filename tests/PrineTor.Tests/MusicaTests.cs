@@ -105,8 +105,8 @@ namespace PrineTor.Tests
             App.PCA = MicrosoftAccount.Build();
             Preferences.Set("MusicConectarOneDrive", true);
             Tema(Musica(d, "uno.mp3"), "Uno");
-            Tema(Musica(d, "dos.mp3"), "Dos", "Artista B", "Album Y", "Pop");
-            Tema(Nube(d, "nube.mp3"), "Nube", "Artista N", "Album N", "Jazz");
+            Tema(Musica(d, "DOS.MP3"), "Dos", "Artista B", "Album Y", "Pop");//upper-case extensions
+            Tema(Nube(d, "NUBE.Mp3"), "Nube", "Artista N", "Album N", "Jazz");
             d.StartApp();
             foreach (string c in AMusica.Skip(1)) d.Do(c);
             d.Do("tap filter.png");
@@ -146,7 +146,7 @@ namespace PrineTor.Tests
         }
 
         [Fact]
-        public void Shuffle_never_repeats_the_song_playing_and_repeat_starts_the_list_over()
+        public void Shuffle_never_repeats_the_song_playing_repeat_starts_the_list_over_and_previous_on_the_last_song_goes_back()
         {
             using var d = new Device();
             Tema(Musica(d, "uno.mp3"), "Uno", segundos: 2);
@@ -156,11 +156,16 @@ namespace PrineTor.Tests
             string repetir = d.Run(AMusica.Concat(new[] { "row ItemsListView 1", "wait 4" }).ToArray());
             Preferences.Set("MusicAleatorio", true);
             string aleatorio = d.Run(AMusica.Concat(new[] { "row ItemsListView 0", "wait 7" }).ToArray());
+            Preferences.Set("MusicRepetir", false);
+            Preferences.Set("MusicAleatorio", false);
+            string atras = d.Run(AMusica.Concat(new[] { "row ItemsListView 1", "tap first.png", "wait 1" }).ToArray());
 
             Assert.Equal(new[] { "play dos.mp3", "play uno.mp3" }, Reproductor(repetir).Take(2));
             string[] seguidas = Reproductor(aleatorio);
             Assert.True(seguidas.Length >= 3);
             Assert.Equal(seguidas.Select((c, i) => i % 2 == 0 ? "play uno.mp3" : "play dos.mp3"), seguidas);
+            Assert.DoesNotContain("crash", atras);
+            Assert.Equal(new[] { "play dos.mp3", "play uno.mp3" }, Reproductor(atras));
         }
 
         [Fact]
@@ -203,13 +208,16 @@ namespace PrineTor.Tests
         }
 
         [Fact]
-        public void A_pending_download_is_cancelled_from_Descargas()
+        public void A_pending_download_is_kept_when_the_sheet_is_dismissed_and_cancelled_from_Descargas()
         {
             using var d = new Device();
             CoreMusic.Instance.listaCancionesDescargar.Add(new DescargarArchivo { Can = new Cancion { Titulo = "Nube" }, Archivo = new Archivo { Name = "nube.mp3" }, Status = AppResources.MusicPending });
             d.Start(() => new Descargas());
 
             Assert.Contains("[0] nube.mp3 | " + AppResources.MusicPending, d.Do("show"));
+            d.Do("row lista 0");
+            Assert.DoesNotContain("crash", d.Do("fuera"));//the sheet dismissed: nothing changes
+            Assert.Single(CoreMusic.Instance.listaCancionesDescargar);
             d.Do("row lista 0");
             d.Do(AppResources.si);
 
@@ -237,24 +245,28 @@ namespace PrineTor.Tests
         }
 
         [Fact]
-        public async Task Editing_a_playlist_keeps_the_order_moved_and_removes_a_song()
+        public async Task Editing_a_playlist_keeps_the_order_moved_removes_a_song_and_passes_over_one_gone()
         {
             using var d = new Device();
             var fiesta = new Lista { ID = "fiesta", NombreLista = "Fiesta" };
             await BBDD.Instance.addNuevoListaReproduccion(fiesta);
-            foreach (var (nombre, titulo) in new[] { ("uno.mp3", "Uno"), ("dos.mp3", "Dos"), ("tres.mp3", "Tres") })
+            foreach (var (nombre, titulo) in new[] { ("uno.mp3", "Uno"), ("dos.mp3", "Dos"), ("ido.mp3", "Ido"), ("tres.mp3", "Tres") })
                 await BBDD.Instance.addListarItemListaReproduccion(fiesta, await Guardada(d, nombre, titulo));
+            File.Delete(Musica(d, "ido.mp3"));//gone from the device: the scan forgets it, the playlist still names it
 
             string vista = d.Run(AMusica.Concat(new[] { "flyout", "row ListViewMenu 1", "wait 1", "menu ItemsListView 0 " + AppResources.MusicEditar, "wait 1",
-                "menu ItemsListView 0 " + AppResources.MusicOptions, AppResources.MusicBajar, "wait 1", "back",
-                "menu ItemsListView 0 " + AppResources.MusicEditar, "wait 1", "show", "menu ItemsListView 2 " + AppResources.MusicOptions, AppResources.MusicBorrar, "wait 1" }).ToArray());
+                "menu ItemsListView 0 " + AppResources.MusicOptions, "fuera", "menu ItemsListView 0 " + AppResources.MusicOptions, AppResources.MusicBajar, "wait 1", "back",
+                "menu ItemsListView 0 " + AppResources.MusicEditar, "wait 1", "show", "menu ItemsListView 2 " + AppResources.MusicOptions, AppResources.MusicBorrar, "wait 1",
+                "back", "row ItemsListView 0", "wait 1" }).ToArray());
 
             Assert.Contains("(3 rows)\n  [0] Dos | Artista A | - | Album X  (menu: Opciones)\n  [1] Uno |", vista);
+            Assert.DoesNotContain("crash", vista);
             Assert.Equal(new[] { "Dos", "Uno" }, (await BBDD.Instance.getListaReproducirCanciones("fiesta")).Select(c => c.Titulo));
+            Assert.Equal("play dos.mp3", Reproductor(vista).Last());//the list plays
         }
 
         [Fact]
-        public async Task Music_settings_store_the_switches_and_the_library_follows_the_folders_added_and_deleted()
+        public async Task Music_settings_store_the_switches_and_the_library_follows_the_folders_added_twice_overlapping_and_deleted()
         {
             using var d = new Device();
             await using var s = await d.Servers();
@@ -262,17 +274,20 @@ namespace PrineTor.Tests
             Tema(Path.Combine(d.Home, "Aparte", "otra.mp3"), "Otra", "Artista E");
             Tema(Path.Combine(d.Home, "servers", "onedrive", "Otros", "lejos.mp3"), "Lejos", "Artista L");
             Directory.CreateDirectory(Path.Combine(d.Home, "servers", "onedrive", "Music"));
+            Directory.CreateDirectory(Path.Combine(d.Home, "servers", "onedrive", "TVOnlineUniv"));//the app's own folder, last in the drive
             string[] ajustes = { "flyout", "row ListViewMenu 4", "row listado 11", "wait 2" };
             string[] biblioteca = { "back", "back", "flyout", "row ListViewMenu 0", "wait 6", "show" };
 
             string vista = d.Run(AMusica.Concat(ajustes).Concat(new[] { "toggle " + AppResources.MusicOnlywifi, "toggle " + AppResources.MusicDuplicados,
                 "toggle " + AppResources.MusicAleatorios, "toggle " + AppResources.MusicRepeat, "toggle " + AppResources.MusictOnedrive, "wait 3",
-                "tap " + AppResources.MusicAdd, "wait 1", "row ll 0", "wait 1", "tap " + AppResources.MusicSeleccionar, "wait 1",
+                "tap " + AppResources.MusicAdd, "wait 1", "tap " + AppResources.MusicSeleccionar, "wait 1", "tap " + AppResources.MusicAdd, "wait 1", "tap " + AppResources.MusicSeleccionar, "wait 1",
+                "tap " + AppResources.MusicAdd + " 1", "wait 3", "row ll 1", "wait 2", "tap " + AppResources.MusicSeleccionar, "wait 2",
                 "tap " + AppResources.MusicAdd + " 1", "wait 3", "row ll 1", "wait 2", "tap " + AppResources.MusicSeleccionar, "wait 2", "show" })
                 .Concat(biblioteca).Concat(ajustes).Concat(new[] { "row llocal 0", "yes", "wait 1", "row ll 0", "yes", "wait 1" }).Concat(biblioteca).ToArray());
 
             string[] paginas = vista.Split("== ");
-            Assert.Contains(paginas, p => p.Contains("llocal ListView (1 rows)\n  [0] " + Path.Combine(d.Home, "Aparte")) && p.Contains("ll ListView (1 rows)\n  [0] OneDrive://Otros/"));
+            Assert.DoesNotContain("crash", vista);
+            Assert.Contains(paginas, p => p.Contains("llocal ListView (1 rows)\n  [0] " + d.Home) && p.Contains("ll ListView (1 rows)\n  [0] OneDrive://Otros/"));//each chosen twice
             Assert.Contains(paginas, p => p.Contains("BrowseItemsPage MiMusica") && p.Contains("] Otra | Artista E") && p.Contains("] Lejos | Artista L"));
             Assert.Contains("ItemsListView ListView (1 rows)\n      [0] Uno | Artista A", paginas.Last());
             foreach (string ajuste in new[] { "MusicSoloWifi", "MusicDuplicados", "MusicAleatorio", "MusicRepetir", "MusicConectarOneDrive" })

@@ -55,13 +55,14 @@ namespace PrineTor.Tests
             Assert.Equal(2, enlaces.Length);
             string add = "flyout\nrow listado 0\npick asunto 4\ntype Nombre ";
 
-            string recibido = b.Run(Con(Sincronizacion, "tap Bajar de OneDrive", "Aceptar", "tap Sincronizar logos", "Aceptar", "tap Cerrar sesión", "show", "back", "back",
+            string recibido = b.Run(Con(Sincronizacion, "tap Bajar de OneDrive", "Aceptar", "tap Sincronizar logos", "Aceptar", "tap Cerrar sesión", "show", "back", "back", "show",
                 add + "Publica", "type URI " + enlaces[0], "tap Guardar", "wait 2",
                 add + "Privada", "type URI " + enlaces[1], "tap Guardar", "Aceptar",
                 add + "Privada", "type URI " + enlaces[1], "type pass clave", "tap Guardar", "wait 2"));
 
             Assert.Contains("alert: OneDrive - " + AppResources.NubesyncFotosOk, recibido);
             Assert.Contains("Button: " + AppResources.btinitnube, recibido.Substring(recibido.LastIndexOf("(Sincronizacion)")));//signed out
+            Assert.Contains("| Mio |", recibido.Substring(recibido.IndexOf("(HubPage)")));//the grid follows the backup brought down
             Assert.True(File.Exists(Path.Combine(b.Home, "iconos", "icono.png")));
             Assert.Single(await DatosBBDD.getCanListas(), c => c.Nombre == "Mio" && c.IDLista == 0);
             Assert.Contains(AppResources.urlrequierepass, recibido);

@@ -12,12 +12,13 @@ namespace PrineTor.Tests
         static readonly string[] Tienda = { "tap Aceptar", "row listado 0", "Aceptar", "tap Cancelar", "flyout", "row listado 12", "row listado 4", "wait 1" };
 
         [Fact]
-        public async Task Store_opens_items_refuses_coupons_shows_no_licence_then_signs_out_and_cleans()
+        public async Task Store_opens_items_refuses_coupons_shows_no_licence_signs_out_and_in_again_and_cleans()
         {
             using var d = new Device();
             await using var s = await d.Servers();
             string printed = d.Run(Tienda.Concat(new[] { "show", "row listaitemstienda 0", "type codCupon REGALO", "tap " + AppResources.enviar, "Aceptar",
-                "tap " + AppResources.IniciarSesion, "wait 2", "show", "tap " + AppResources.CerrarSesion, "show" }).ToArray());
+                "tap " + AppResources.IniciarSesion, "wait 2", "show", "tap " + AppResources.CerrarSesion, "show",
+                "tap " + AppResources.IniciarSesion, "wait 2", "show" }).ToArray());
             string limpio = d.Run(Tienda.Skip(1).Concat(new[] { "tap " + AppResources.IniciarSesion, "wait 2", "tap " + AppResources.CleanAll, "Aceptar", "show" }).ToArray());
 
             Assert.Contains("open: https://tienda.example/premium", printed);
@@ -26,6 +27,7 @@ namespace PrineTor.Tests
             Assert.Contains("cajalicepg Label: " + AppResources.nohaylicencia, paginas[2]);
             Assert.Contains("btiniciar Button", paginas[3]);//signed out
             Assert.DoesNotContain("btcerrar", paginas[3]);
+            Assert.Contains("btcerrar StackLayout", paginas[4]);//signed in again
             Assert.Contains("alert: " + AppResources.recordatorioborradolicencias, limpio);
             Assert.Contains("btiniciar Button", limpio.Substring(limpio.LastIndexOf("(Tienda)")));
         }

@@ -23,7 +23,8 @@ namespace PrineTor.PageXaml {
             Title = AppResources.dispositivosTitle;
             RedP2P.minombre = DependencyService.Get<dataphone>().deviceName();
             RedP2P.listado = new ObservableCollection<mensajeAnuncio>();
-            listado.ItemsSource = RedP2P.listado; RedP2P.ActivarAnuncio();
+            listado.ItemsSource = RedP2P.listado;
+            RedP2P.ActivarAnuncio();
             load();
         }
 
@@ -40,14 +41,8 @@ namespace PrineTor.PageXaml {
                 if (NubeOneDrive.Instance.userId != null) {
                     var temp = await NubeOneDrive.Instance.getDevice();
                     foreach (var i in temp) {
-                        try {
-                            i.LastDate = Utilidades.ToDateTimeFromEpoch(Convert.ToInt64(i.LastDate)).ToLocalTime().ToString();
-                        } catch (System.Exception) {
-                            i.LastDate = "";
-                        }
+                        RedP2P.listado.Add(new mensajeAnuncio { NombreDispositivo = i.Name, direccion = i.Ip });
                     }
-
-                    foreach (var i in temp) RedP2P.listado.Add(new mensajeAnuncio { NombreDispositivo = i.Name, direccion = i.Ip });
                 }
             } catch (System.Exception) {
             }
@@ -116,6 +111,7 @@ namespace PrineTor.PageXaml {
                     CoreMusic.Instance.ProcesarSend();
                 } catch (Exception) {
                 }
+                RedP2P.itemSendShare3 = null;
             }
 
             if (RedP2P.itemSendShare2 != null) {
@@ -125,7 +121,7 @@ namespace PrineTor.PageXaml {
                     CoreImage.Instance.origenPosition = "list";
                     App.mainNav.Navigation.PopAsync();
                     App.mainNav.PushAsync(new ViewImgVideos());
-                    RedP2P.conectarFoto(RedP2P.itemSendShare2); return;
+                    return;
                 } catch (Exception) {
                 }
             }

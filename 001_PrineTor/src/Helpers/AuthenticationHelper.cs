@@ -9,6 +9,7 @@ using Microsoft.Identity.Client.Extensibility;
 using Microsoft.Kiota.Abstractions.Authentication;
 using PrineTor;
 using PrineTor.Helpers;
+using Xamarin.DataModel;
 using Xamarin.Forms;
 
 namespace Xamarin.Helpers
@@ -50,6 +51,10 @@ namespace Xamarin.Helpers
                     await App.PCA.RemoveAsync(user);
                 }
             }).Wait();
+            //sin cuenta no queda nadie con la sesion iniciada, como tras un fallo de login()
+            NubeOneDrive.Instance.graphClient = null;
+            NubeOneDrive.Instance.userId = null;
+            NubeOneDrive.Instance.folder = null;
         }
 
         public AllowedHostsValidator AllowedHostsValidator { get; } = new AllowedHostsValidator();

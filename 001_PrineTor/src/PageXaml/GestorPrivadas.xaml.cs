@@ -143,10 +143,9 @@ namespace PrineTor.PageXaml
 
         private void btdesactivar_Click(object sender, EventArgs e)
         {
-            for (int i = 0; i < Items.Count; i++)
+            foreach (CanList a in Items)
             {
-                Items[i].Visibilidad = false;
-                Items[i] = Items[i];//la fila vuelve a leer el canal
+                a.Visibilidad = false;
             }
         }
     }

@@ -52,7 +52,9 @@ namespace PrineTor.PageXaml
 			}
 
 			barra.IsRunning = false;
-			barra.IsVisible = refrescar = listado.IsRefreshing = false;
+			barra.IsVisible = false;
+			refrescar = false;
+			listado.IsRefreshing = false;
 
 		}
 		async void Listado_ItemSelected(object sender, SelectedItemChangedEventArgs e)

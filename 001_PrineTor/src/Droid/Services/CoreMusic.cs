@@ -338,7 +338,7 @@ namespace PrineTor.MusicUniv.Services
         {
             if((position - 1) >= 0)
             {
-                if(positionNext != -1)
+                if(positionNext != -1 && siguiente != null)
                     limpiarOnedrive(siguiente, siguienteArchivo);
                 positionNext = position--;
                 siguiente = actual;
@@ -367,7 +367,7 @@ namespace PrineTor.MusicUniv.Services
                 }
                 foreach(FileInfo audioFilenames in audiofiles)
                 {
-                    if(audioExtensions.Contains(audioFilenames.Extension))
+                    if(audioExtensions.Contains(audioFilenames.Extension.ToLower()))
                     {
                         lisTemp.Add(new Archivo
                         {
@@ -627,7 +627,7 @@ namespace PrineTor.MusicUniv.Services
             }
             foreach(FileInfo audioFilenames in audiofiles)
             {
-                if(audioExtensions.Contains(audioFilenames.Extension))
+                if(audioExtensions.Contains(audioFilenames.Extension.ToLower()))
                 {
                     lis.Add(new Archivo
                     {

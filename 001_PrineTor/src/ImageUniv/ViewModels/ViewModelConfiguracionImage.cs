@@ -1,5 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using PrineTor.ImageUniv.Services;
 using PrineTor.MusicUniv.Models;
@@ -11,24 +10,17 @@ using Xamarin.DataModel;
 
 namespace PrineTor.ImageUniv.ViewModel
 {
-    public class ViewModelConfiguracionImage : BaseViewModel
+    /// <summary>
+    /// Configuracion de las fotos: las opciones de reproduccion son las de la musica (CoreMusic), que tambien lee el listado de fotos (Duplicados);
+    /// las carpetas y OneDrive son los de las fotos.
+    /// </summary>
+    public class ViewModelConfiguracionImage : ViewModelConfiguracion
     {
-        public ObservableCollection<Carpetas> Rutas = new ObservableCollection<Carpetas>();
-        public ObservableCollection<CarpetasOneDrive> RutasOneDrive = new ObservableCollection<CarpetasOneDrive>();
-        string rutaOneDrive = "";
-
         public ViewModelConfiguracionImage()
         {
         }
 
-        //las opciones de reproduccion son las de CoreMusic, que tambien lee el listado de fotos (Duplicados)
-        public bool StateWiFi
-        {
-            get { return CoreMusic.Instance.SoloWifi; }
-            set { CoreMusic.Instance.SoloWifi = value; OnPropertyChanged("StateWiFi"); }
-        }
-
-        public bool Duplicados
+        public override bool Duplicados
         {
             get { return CoreMusic.Instance.Duplicados; }
             set
@@ -40,19 +32,7 @@ namespace PrineTor.ImageUniv.ViewModel
             }
         }
 
-        public bool Aleatorios
-        {
-            get { return CoreMusic.Instance.Aleatorio; }
-            set { CoreMusic.Instance.Aleatorio = value; OnPropertyChanged("Aleatorios"); }
-        }
-
-        public bool Repetir
-        {
-            get { return CoreMusic.Instance.Repetir; }
-            set { CoreMusic.Instance.Repetir = value; OnPropertyChanged("Repetir"); }
-        }
-
-        public bool StateOneDrive
+        public override bool StateOneDrive
         {
             get { return CoreImage.Instance.ConectarOneDrive; }
             set
@@ -62,12 +42,6 @@ namespace PrineTor.ImageUniv.ViewModel
                 OnPropertyChanged("StateOneDrive");
                 _ = load();
             }
-        }
-
-        public string RutaOneDrive
-        {
-            get { return rutaOneDrive; }
-            set { rutaOneDrive = value; OnPropertyChanged("RutaOneDrive"); }
         }
 
         internal async Task load()
@@ -98,7 +72,7 @@ namespace PrineTor.ImageUniv.ViewModel
             }
         }
 
-        internal async Task BorrarCarpeta(Carpetas ruta)
+        internal override async Task BorrarCarpeta(Carpetas ruta)
         {
             if (await Utilidades.ShowDialog(AppResources.MusicSeguroEliminarCarpeta, ruta.Ruta, AppResources.OK, AppResources.Cancelar))
             {
@@ -108,7 +82,7 @@ namespace PrineTor.ImageUniv.ViewModel
             }
         }
 
-        internal async Task BorrarCarpetaOneDrive(CarpetasOneDrive ruta)
+        internal override async Task BorrarCarpetaOneDrive(CarpetasOneDrive ruta)
         {
             if (await Utilidades.ShowDialog(AppResources.MusicSeguroEliminarCarpeta, ruta.Ruta, AppResources.OK, AppResources.Cancelar))
             {

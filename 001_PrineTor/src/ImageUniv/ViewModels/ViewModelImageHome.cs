@@ -72,7 +72,7 @@ namespace PrineTor.ImageUniv.ViewModel
         public ICommand FiltroShow { get; }
         public ViewModelImageHome ()
         {
-            Actualizar = new Command(() => { _ = load(); });
+            Actualizar = new Command(() => { CoreImage.Instance.Sincronizar = true; _ = load(); });
             FiltroShow =new Command(() => { ChangeFilter(); });
 
             ListOrigen.Add(AppResources.MusicAll);
@@ -184,7 +184,6 @@ namespace PrineTor.ImageUniv.ViewModel
                         CoreImage.Instance.position = index;
                         CoreImage.Instance.origenPosition = "list";
                         App.mainNav.PushAsync(new ViewImgVideos());
-                        RedP2P.conectarFoto(tmp);
 
                     }
                     else

@@ -83,9 +83,14 @@ namespace PrineTor.ImageUniv.ViewModel
             IsBusy = true;
             try
             {
-                await Utilidades.getLastDevice(); if (RedP2P.servidor == null)
+                await Utilidades.getLastDevice();
+                if (RedP2P.servidor == null)
                 {
-                    if (iniciado) App.mainNav.PopAsync(); else App.mainNav.PushAsync(new AllDevicesRemotes()); iniciado = true;
+                    if (iniciado)
+                        App.mainNav.PopAsync();
+                    else
+                        App.mainNav.PushAsync(new AllDevicesRemotes());
+                    iniciado = true;
                     IsBusy = false;
                     return;
                 }
@@ -144,7 +149,11 @@ namespace PrineTor.ImageUniv.ViewModel
                     }
                     else
                     {
-                        if (iniciado) App.mainNav.PopAsync(); else App.mainNav.PushAsync(new AllDevicesRemotes()); iniciado = true;
+                        if (iniciado)
+                            App.mainNav.PopAsync();
+                        else
+                            App.mainNav.PushAsync(new AllDevicesRemotes());
+                        iniciado = true;
 
                     }
                     

@@ -15,7 +15,7 @@ namespace PrineTor.ImageUniv.Views
 {
     /// <summary>
     /// Muestra la foto (o el video) CoreImage.position de la galeria ("list") o de la lista remota ("viewremote"), con anterior y siguiente;
-    /// con sendFoto, cada foto a la que se pasa se envia tambien al dispositivo elegido.
+    /// con sendFoto, cada foto que muestra se envia tambien al dispositivo elegido.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewImgVideos : ContentPage
@@ -69,6 +69,8 @@ namespace PrineTor.ImageUniv.Views
                     await CrossMediaManager.Current.Play(ruta);
                 else
                     imagen.Source = ruta;
+                if (CoreImage.Instance.sendFoto && RedP2P.servidor != null)
+                    await RedP2P.conectarFoto(foto, ruta);//el archivo ya esta en el dispositivo, tambien el de OneDrive
             }
             catch (Exception)
             {
@@ -85,8 +87,6 @@ namespace PrineTor.ImageUniv.Views
                 CrossMediaManager.Current.Stop();
             CoreImage.Instance.position = nueva;
             mostrar();
-            if (CoreImage.Instance.sendFoto && RedP2P.servidor != null)
-                RedP2P.conectarFoto(fotos()[nueva]);
         }
 
         void Anterior_Clicked(object sender, EventArgs e)

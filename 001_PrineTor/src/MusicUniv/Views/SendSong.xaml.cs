@@ -32,8 +32,8 @@ namespace PrineTor.MusicUniv.Views
                 Models.SendCancion arc = lista.SelectedItem as Models.SendCancion;
                 lista.SelectedItem = null;
                 if (!arc.Status.Equals(AppResources.MusicPending)) { return; }
-                if ((await Application.Current.MainPage.DisplayActionSheet(AppResources.MusicTransferCancel,
-                       AppResources.no, AppResources.si)).Equals(AppResources.si))
+                if (AppResources.si.Equals(await Application.Current.MainPage.DisplayActionSheet(AppResources.MusicTransferCancel,
+                       AppResources.no, AppResources.si)))
                 {
                     try
                     {

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 namespace PrineTor.Controls
 {
     /// <summary>
-    /// The ad banner at the foot of the pages.
+    /// El banner de anuncios al pie de las paginas.
     /// </summary>
     public class AddRotator : ContentView
     {

@@ -53,7 +53,7 @@ namespace PrineTor.MusicUniv.Services
         {
             var db = getSQL();
             await db.CreateTableAsync<Cancion>().ConfigureAwait(false);
-            await db.InsertAllAsync(canciones, true).ConfigureAwait(false);
+            await db.InsertAllAsync(canciones, "OR REPLACE", true).ConfigureAwait(false);
         }
 
 
@@ -111,7 +111,7 @@ namespace PrineTor.MusicUniv.Services
         {
             var db = getSQL();
             await db.CreateTableAsync<Carpetas>().ConfigureAwait(false);
-            await db.InsertAsync(canciones).ConfigureAwait(false);
+            await db.InsertOrReplaceAsync(canciones).ConfigureAwait(false);
         }
 
 
@@ -140,7 +140,7 @@ namespace PrineTor.MusicUniv.Services
         {
             var db = getSQL();
             await db.CreateTableAsync<CarpetasOneDrive>().ConfigureAwait(false);
-            await db.InsertAsync(canciones).ConfigureAwait(false);
+            await db.InsertOrReplaceAsync(canciones).ConfigureAwait(false);
         }
 
 
@@ -278,7 +278,11 @@ namespace PrineTor.MusicUniv.Services
 
             foreach (var a in lstCanciones)
             {
-                lista.Add(await getCancion(a.IDCancion));
+                Cancion cancion = await getCancion(a.IDCancion);
+                if (cancion != null)
+                {
+                    lista.Add(cancion);
+                }
             }
             return lista;
         }
@@ -288,7 +292,7 @@ namespace PrineTor.MusicUniv.Services
             var db = getSQL();
             await db.CreateTableAsync<Cancion>().ConfigureAwait(false);
             var res = await db.Table<Cancion>().Where(x => x.ID.Equals(id)).ToListAsync().ConfigureAwait(false);
-            return res[0];
+            return res.FirstOrDefault();
         }        
         #endregion
     }

@@ -1,12 +1,17 @@
+using System.ComponentModel;
 using SQLite;
 
 namespace Xamarin.DataModel
 {
     /// <summary>
     /// Canal de la lista: IDLista 0 = añadido a mano, mayor que 0 = Listas.ID; EPG "null" = sin guia.
+    /// Avisa cuando cambia su visibilidad, que los gestores muestran y cambian.
     /// </summary>
-    public class CanList
+    public class CanList : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+
         [PrimaryKey, AutoIncrement]
         public int ID { get; set; }
         public string Nombre { get; set; }
@@ -21,7 +26,16 @@ namespace Xamarin.DataModel
         public string Tipo { get; set; }
         public string UrlCarta { get; set; }
         public string DescCarta { get; set; }
-        public bool Visibilidad { get; set; }
+        bool visibilidad;
+        public bool Visibilidad
+        {
+            get { return visibilidad; }
+            set
+            {
+                visibilidad = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Visibilidad"));
+            }
+        }
         public bool Favorito { get; set; }
         public bool Public { get; set; }
         public int IDLista { get; set; }

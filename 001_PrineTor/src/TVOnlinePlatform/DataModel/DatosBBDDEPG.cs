@@ -322,6 +322,12 @@ namespace TVOnlinePlatform.DataModel
             }).ToList();
         }
 
+        public static string writeXMLDevices(List<DevicesForWeb> dispositivos)
+        {
+            return new XElement("devices", dispositivos.Select(d => new XElement("device",
+                new XElement("name", d.Name), new XElement("ip", d.Ip), new XElement("lastdate", d.LastDate)))).ToString();
+        }
+
         /// <summary>
         /// Lee la carta de un canal que no es de YouTube: una pagina HTML cuyos videos son enlaces con su miniatura (a href con img).
         /// La pagina N (desde 0) se alcanza siguiendo N veces el enlace rel="next". Devuelve null si no hay esa pagina o falla la descarga.

@@ -4,7 +4,7 @@ using PrineTor.Resx;
 namespace TV_Universal.DataModel
 {
     /// <summary>
-    /// A question of the FAQ with its answer.
+    /// Una pregunta de las FAQ con su respuesta.
     /// </summary>
     public class listafaqs
     {

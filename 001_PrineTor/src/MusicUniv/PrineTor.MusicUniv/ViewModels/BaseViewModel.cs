@@ -1,24 +1,11 @@
-using System.ComponentModel;
+using TVOnlinePlatform.ViewModel;
 
 namespace PrineTor.MusicUniv.ViewModels
 {
     /// <summary>
-    /// Base de los view models de musica y fotos: aviso de cambios y estado de carga (IsBusy).
+    /// Base de los view models de musica y fotos: la de la app (aviso de cambios y estado de carga, IsBusy).
     /// </summary>
-    public class BaseViewModel : INotifyPropertyChanged
+    public class BaseViewModel : viewModelBase
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-
-        bool isBusy = false;
-        public bool IsBusy
-        {
-            get { return isBusy; }
-            set { isBusy = value; OnPropertyChanged("IsBusy"); }
-        }
     }
 }

@@ -92,7 +92,9 @@ namespace PrineTor.MusicUniv.ViewModels
         {
             if (IsBusy) return;
             IsBusy = true;
-            var elegir = new AllDevicesRemotes(); elegir.Disappearing += (s, e) => refresh(); await App.mainNav.Navigation.PushAsync(elegir);
+            var elegir = new AllDevicesRemotes();
+            elegir.Disappearing += (s, e) => refresh();
+            await App.mainNav.Navigation.PushAsync(elegir);
             IsBusy = false;
         }
         internal async void pause()
@@ -134,7 +136,8 @@ namespace PrineTor.MusicUniv.ViewModels
         {
             if (Busy) return;
             Busy = true;
-            if (repe = !repe)
+            repe = !repe;
+            if (repe)
             {
                 await Xamarin.controlRemotoNube.sendRequest("repetiron");
             }
@@ -149,7 +152,8 @@ namespace PrineTor.MusicUniv.ViewModels
         {
             if (Busy) return;
             Busy = true;
-            if (alea = !alea)
+            alea = !alea;
+            if (alea)
             {
                 await Xamarin.controlRemotoNube.sendRequest("aleatorioon");
             }

@@ -37,15 +37,17 @@ namespace PrineTor.MusicUniv.ViewModels
             string[] options = { AppResources.MusicSubir, AppResources.MusicBajar, AppResources.MusicBorrar };
             Selected = can;
             string action = await App.Current.MainPage.DisplayActionSheet(AppResources.MusicOptions, AppResources.Cancelar, null, options);
-            if (action.Equals(AppResources.MusicSubir))
+            if (AppResources.MusicSubir.Equals(action))
             {
-                MoverArriba(); await savedItems();
+                MoverArriba();
+                await savedItems();
             }
-            else if (action.Equals(AppResources.MusicBajar))
+            else if (AppResources.MusicBajar.Equals(action))
             {
-                MoverAbajo(); await savedItems();
+                MoverAbajo();
+                await savedItems();
             }
-            else if (action.Equals(AppResources.MusicBorrar))
+            else if (AppResources.MusicBorrar.Equals(action))
             {
                 await eliminarCancion(can);
                 await loadItems();
@@ -61,6 +63,10 @@ namespace PrineTor.MusicUniv.ViewModels
                     listado.Add(item);
                     CancionesListaReproduccion sss = new CancionesListaReproduccion();
                     Cancion c = await BBDD.Instance.getCancion(item.IDCancion);
+                    if (c == null)
+                    {
+                        continue;
+                    }
                     sss.Album = c.Album;
                     sss.Artista = c.Artista;
                     sss.Duration = c.Duration;

@@ -24,7 +24,7 @@ namespace PrineTor.MusicUniv.ViewModels
             set { CoreMusic.Instance.SoloWifi = value; OnPropertyChanged("StateWiFi"); }
         }
 
-        public bool Duplicados
+        public virtual bool Duplicados
         {
             get { return CoreMusic.Instance.Duplicados; }
             set
@@ -48,7 +48,7 @@ namespace PrineTor.MusicUniv.ViewModels
             set { CoreMusic.Instance.Repetir = value; OnPropertyChanged("Repetir"); }
         }
 
-        public bool StateOneDrive
+        public virtual bool StateOneDrive
         {
             get { return CoreMusic.Instance.ConectarOneDrive; }
             set
@@ -105,7 +105,7 @@ namespace PrineTor.MusicUniv.ViewModels
             }
         }
 
-        internal async Task BorrarCarpeta(Carpetas ruta)
+        internal virtual async Task BorrarCarpeta(Carpetas ruta)
         {
             if (await CoreMusic.Instance.ShowDialog(AppResources.MusicSeguroEliminarCarpeta, ruta.Ruta, AppResources.OK, AppResources.Cancelar))
             {
@@ -115,7 +115,7 @@ namespace PrineTor.MusicUniv.ViewModels
             }
         }
 
-        internal async Task BorrarCarpetaOneDrive(CarpetasOneDrive ruta)
+        internal virtual async Task BorrarCarpetaOneDrive(CarpetasOneDrive ruta)
         {
             if (await CoreMusic.Instance.ShowDialog(AppResources.MusicSeguroEliminarCarpeta, ruta.Ruta, AppResources.OK, AppResources.Cancelar))
             {

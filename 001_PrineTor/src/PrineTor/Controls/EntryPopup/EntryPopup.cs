@@ -4,7 +4,7 @@ using Xamarin.Forms;
 namespace PrineTor.Controls
 {
     /// <summary>
-    /// A popup with one text entry and its buttons, shown by the platform's IEntryPopupLoader.
+    /// Ventana con un campo de texto y sus botones, que muestra el IEntryPopupLoader de la plataforma.
     /// </summary>
     public class EntryPopup
     {

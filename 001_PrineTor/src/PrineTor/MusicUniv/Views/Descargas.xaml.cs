@@ -31,7 +31,7 @@ namespace PrineTor.MusicUniv.Views
                 this.lista.SelectedItem = null;
                 if (!arc.Status.Equals(AppResources.MusicPending)) return;
                 var ans = await Application.Current.MainPage.DisplayActionSheet(AppResources.MusicDescargas, AppResources.no, AppResources.si);
-                if (ans.Equals(AppResources.si))
+                if (AppResources.si.Equals(ans))
                 {
                     try
                     {

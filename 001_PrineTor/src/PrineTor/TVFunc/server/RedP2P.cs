@@ -75,16 +75,16 @@ namespace TV_Universal
                 UdpClient emisor = new UdpClient(new IPEndPoint(IPAddress.Parse(ip), 0)) { EnableBroadcast = true };
                 escuchaUDP = escucha;
                 Task.Run(() => escucharAnuncios(escucha, ip));
-                Task.Run(() => anunciar(emisor, ip));
+                Task.Run(() => anunciar(emisor, ip, escucha));
             }
             catch (Exception)
             {
             }
         }
 
-        static async Task anunciar(UdpClient emisor, string ip)
+        static async Task anunciar(UdpClient emisor, string ip, UdpClient escucha)
         {
-            while (true)
+            while (escuchaUDP == escucha)
             {
                 try
                 {
@@ -96,6 +96,7 @@ namespace TV_Universal
                 }
                 await Task.Delay(5000);
             }
+            emisor.Dispose();
         }
 
         static async Task escucharAnuncios(UdpClient escucha, string ip)
@@ -148,6 +149,17 @@ namespace TV_Universal
             ActivarServidorHttp();
         }
 
+        /// <summary>
+        /// Deja de atender peticiones y de anunciarse (lo que ActivarServidor y ActivarAnuncio pusieron en marcha).
+        /// </summary>
+        public static void DesactivarServidor()
+        {
+            escuchaTCP?.Stop();
+            escuchaTCP = null;
+            escuchaUDP?.Close();
+            escuchaUDP = null;
+        }
+
         public static void ActivarServidorHttp()
         {
             if (web != null)
@@ -184,10 +196,10 @@ namespace TV_Universal
                 await enviarServidor(servidor.direccion, mensaje, null, CancellationToken.None);
         }
 
-        public async static Task conectarFoto(Foto foto)
+        public async static Task conectarFoto(Foto foto, string archivo)
         {
             itemSendShare2 = null;
-            await enviarServidor(servidor.direccion, new mensajeP2P { peticion = "foto", otherContent = foto }, foto.Path, CancellationToken.None);
+            await enviarServidor(servidor.direccion, new mensajeP2P { peticion = "foto", otherContent = foto }, archivo, CancellationToken.None);
         }
 
         public async static Task conectarGrabar(CanList canal, TimeSpan tiempo)
@@ -203,7 +215,6 @@ namespace TV_Universal
 
         public async static Task conectarTransferencia(SendCancion envio)
         {
-            itemSendShare3 = null;
             await transferir(envio.IP, new mensajeP2P { peticion = "cancion", cancion = envio.cancion }, envio.cancion.Path, envio.cancion.Titulo);
         }
 

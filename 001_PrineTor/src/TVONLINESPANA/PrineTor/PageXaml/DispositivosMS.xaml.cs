@@ -53,7 +53,7 @@ namespace PrineTor.PageXaml
             if (RedP2P.itemSendShare3 != null)
             {
                 await Utilidades.ShowDialog(AppResources.IncompatibleNube, "TV Online Univ");
-               
+                RedP2P.itemSendShare3 = null;
             }
             Navigation.PopAsync();
         }

@@ -165,8 +165,15 @@ namespace PrineTor.PageXaml
                 canal.EPG = epg;
             }
 
-            if (!string.IsNullOrEmpty(urllogo.Text) && urllogo.Text != (canal.UrlLogo ?? canal.Imagen)) canal.Imagen = canal.UrlLogo = urllogo.Text;
-            else canal.Imagen = (await DatosBBDD.getCanListas(canal.ID)).Imagen;
+            if (!string.IsNullOrEmpty(urllogo.Text) && urllogo.Text != (canal.UrlLogo ?? canal.Imagen))
+            {
+                canal.UrlLogo = urllogo.Text;
+                canal.Imagen = urllogo.Text;
+            }
+            else
+            {
+                canal.Imagen = (await DatosBBDD.getCanListas(canal.ID)).Imagen;
+            }
             canal.Tipo = (String)selectorTipo.SelectedItem;
             await DatosBBDD.ActualizarCanalPrivado(canal);
             await SampleDataSource.Actualizar2();

@@ -144,7 +144,10 @@ namespace PrineTor.PageXaml
 
                         if (filtro.Contains(".prinetor"))
                         {
-                            if (!await DatosBBDD.cargarCopia(text)) throw new FormatException();
+                            if (!await DatosBBDD.cargarCopia(text))
+                            {
+                                throw new FormatException();
+                            }
                             HubPage.loadTax = true;
                             await TV_Universal.Data.SampleDataSource.Actualizar2();
                             HubPage.actualizarVista();
@@ -303,7 +306,10 @@ namespace PrineTor.PageXaml
                         {
                             return await DatosBBDD.GuardarLista(Nombre.Text, URI.Text);
                         });
-                        if (!result) throw new FormatException();
+                        if (!result)
+                        {
+                            throw new FormatException();
+                        }
                     }
                     else if (asunto.SelectedIndex == 4)
                     {

@@ -74,7 +74,7 @@ namespace PrineTor.ImageUniv.Services
                     var p = await NubeOneDrive.Instance.getListFilesFotos();
                     foreach (var item in p)
                     {
-                        if (fotosList.Where(x => x.Name.Equals(item.Name)).ToList().Count > 0)
+                        if (fotosList.Where(x => x.Lugar.Equals("Local") && x.Name.Equals(item.Name)).ToList().Count > 0)
                         {
                             item.IsDescargado = true;
                             fotosList.Add(item);
@@ -124,7 +124,12 @@ namespace PrineTor.ImageUniv.Services
         }
         internal Archivo GetArchivo(Foto item)
         {
-            int p = searchArchivo(item); return p < 0 ? null : listaFotos[p];
+            int p = searchArchivo(item);
+            if (p < 0)
+            {
+                return null;
+            }
+            return listaFotos[p];
 
         }
         private ObservableCollection<Archivo> listaFotos = new ObservableCollection<Archivo>();
@@ -203,11 +208,11 @@ namespace PrineTor.ImageUniv.Services
             }
             else if (i == 3)
             {
-                lis = lis.Where(x => !x.Origen.Equals("Local") && x.Path != null).ToList();
+                lis = lis.Where(x => !x.Origen.Equals("Local") && x.isLocal).ToList();
             }
             else if (i == 4)
             {
-                lis = lis.Where(x => !x.Origen.Equals("Local") && x.Path == null).ToList();
+                lis = lis.Where(x => !x.Origen.Equals("Local") && !x.isLocal).ToList();
             }
             if (!CoreMusic.Instance.Duplicados)
             {

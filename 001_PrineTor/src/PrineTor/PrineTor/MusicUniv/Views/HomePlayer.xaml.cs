@@ -24,7 +24,9 @@ namespace PrineTor.MusicUniv.Views
             CrossMediaManager.Current.StateChanged += Current_StateChanged;
           
             Instance = frame;
-            MiMusica mm = new MiMusica(); mm.OnLoad(); frame.Content = mm;
+            MiMusica mm = new MiMusica();
+            mm.OnLoad();
+            frame.Content = mm;
 
             try
             {

@@ -60,6 +60,9 @@ namespace TV_Universal.server
         public async Task<bool> PostBackup()
         {
             await DatosBBDD.saveXMLBackup(this.RequestBody());
+            PrineTor.PageXaml.HubPage.loadTax = true;
+            await TV_Universal.Data.SampleDataSource.Actualizar2();
+            PrineTor.PageXaml.HubPage.actualizarVista();
             return true;
         }
     }

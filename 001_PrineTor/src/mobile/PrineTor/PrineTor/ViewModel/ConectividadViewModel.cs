@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using PrineTor.Controls;
@@ -11,7 +10,7 @@ using Xamarin.Forms;
 using ZXing;
 using ZXing.Common;
 using ZXing.Mobile;
-using ZXing.QrCode;
+using ZXing.Net.Mobile.Forms;
 
 namespace PrineTor.ViewModel
 {
@@ -32,22 +31,12 @@ namespace PrineTor.ViewModel
         }
 
         ///<summary>
-        ///Muestra el codigo QR de este dispositivo (ZXing.Net)
+        ///Muestra el codigo QR de este dispositivo
         ///</summary>
         private async void goBTqr()
         {
             try
             {
-                BitMatrix matriz = new QRCodeWriter().encode(MyCode, BarcodeFormat.QR_CODE, 0, 0);
-                var dibujo = new StringBuilder();
-                for (int y = 0; y < matriz.Height; y++)
-                {
-                    for (int x = 0; x < matriz.Width; x++)
-                    {
-                        dibujo.Append(matriz[x, y] ? "██" : "  ");
-                    }
-                    dibujo.Append('\n');
-                }
                 var pagina = new ContentPage
                 {
                     Title = AppResources.qrcode,
@@ -55,7 +44,12 @@ namespace PrineTor.ViewModel
                     {
                         Children =
                         {
-                            new Label { Text = dibujo.ToString(), FontFamily = "monospace" },
+                            new ZXingBarcodeImageView
+                            {
+                                BarcodeFormat = BarcodeFormat.QR_CODE,
+                                BarcodeOptions = new EncodingOptions { Width = 300, Height = 300 },
+                                BarcodeValue = MyCode
+                            },
                             new Label { Text = MyCode }
                         }
                     }
@@ -146,6 +140,10 @@ namespace PrineTor.ViewModel
                 {
                     RedP2P.ActivarAnuncio();
                     RedP2P.ActivarServidor();
+                }
+                else if (!value)
+                {
+                    RedP2P.DesactivarServidor();
                 }
                 OnPropertyChanged("ControlRemoto");
             }

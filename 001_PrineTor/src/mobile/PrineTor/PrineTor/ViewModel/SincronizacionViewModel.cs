@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using PrineTor.PageXaml;
 using TVOnlinePlatform.DataModel;
 using TVOnlinePlatform.ViewModel;
 using Xamarin.DataModel;
@@ -79,6 +80,9 @@ namespace PrineTor.ViewModel
                 }
                 if (await ClientServer.Instance.GetRemoteBackup(TV_Universal.RedP2P.servidor.direccion))
                 {
+                    HubPage.loadTax = true;
+                    await TV_Universal.Data.SampleDataSource.Actualizar2();
+                    HubPage.actualizarVista();
                     await TV_Universal.Utilidades.ShowDialog(Resx.AppResources.OperacionCorrecta, "TV Online Univ");
                 }
                 else
@@ -177,6 +181,9 @@ namespace PrineTor.ViewModel
                 await estadoNube();
                 if (bOk)
                 {                    
+                    HubPage.loadTax = true;
+                    await TV_Universal.Data.SampleDataSource.Actualizar2();
+                    HubPage.actualizarVista();
                     await TV_Universal.Utilidades.ShowDialog(Resx.AppResources.OnedriveSubirExito, "OneDrive");
                 }
                 else
