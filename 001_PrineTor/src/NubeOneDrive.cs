@@ -792,8 +792,9 @@ namespace Xamarin.DataModel
                     return false;
                 }
                 dataphone telefono = DependencyService.Get<dataphone>();
-                dispositivos.RemoveAll(d => d.Name == telefono.deviceName() && d.Ip == telefono.getIP());
-                dispositivos.Add(new DevicesForWeb { Name = telefono.deviceName(), Ip = telefono.getIP(), LastDate = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString() });
+                string nombre = telefono.deviceName(), ip = telefono.getIP();
+                dispositivos.RemoveAll(d => d.Name == nombre && d.Ip == ip);
+                dispositivos.Add(new DevicesForWeb { Name = nombre, Ip = ip, LastDate = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString() });
                 File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "devices.prinetor"), DatosBBDD.writeXMLDevices(dispositivos));
                 return await sendDevice();
             }

@@ -46,11 +46,7 @@ namespace PrineTor.Tests
             Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.3");
             if (cuenta) b.Run("tap Aceptar", "row listado 0", "Aceptar", "tap Cancelar", "flyout", "row listado 12", "row listado 1", "tap Iniciar sesión en OneDrive", "wait 2");
             var tele = Task.Run(() => b.Run("tap Aceptar", "row listado 0", "Aceptar", "tap Cancelar", "wait " + segundos, "show"));
-            for (int i = 0; i < 100; i++)
-            {
-                try { using (var prueba = new TcpClient()) { await prueba.ConnectAsync("127.0.0.3", 11001); break; } }
-                catch (SocketException) { await Task.Delay(200); }
-            }
+            for (int i = 0; i < 100 && !Atiende("127.0.0.3"); i++) await Task.Delay(200);
             Environment.SetEnvironmentVariable("PRINETOR_IP", "127.0.0.2");
             En(a);
             return tele;

@@ -11,7 +11,6 @@ namespace Xamarin.DataModel
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-
         [PrimaryKey, AutoIncrement]
         public int ID { get; set; }
         public string Nombre { get; set; }
