@@ -943,7 +943,7 @@ namespace Xamarin.DataModel
                     else
                     {
                         List<Archivo> listaDentro = await getMusicFolder(item.ID);
-                        lista.AddRange(listaDentro);
+                        lista.AddRange(listaDentro ?? new List<Archivo>());
                     }
                 }
 

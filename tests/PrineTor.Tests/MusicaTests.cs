@@ -188,7 +188,8 @@ namespace PrineTor.Tests
             d.StartApp();
             foreach (string c in AMusica.Skip(1)) d.Do(c);
 
-            foreach (string c in new[] { "menu ItemsListView 1 " + AppResources.MusicOptions, AppResources.MusicDownload, "wait 3" }) d.Do(c);
+            string enNube = d.Do("menu ItemsListView 1 " + AppResources.MusicOptions);//not on the device: nothing to send yet
+            foreach (string c in new[] { AppResources.MusicDownload, "wait 3" }) d.Do(c);
             for (int i = 0; i < 2; i++)
                 foreach (string c in new[] { "menu ItemsListView 0 " + AppResources.MusicOptions, AppResources.MusicListasReproduccion, "Fiesta", "wait 1" }) d.Do(c);
             d.Do("menu ItemsListView 0 " + AppResources.MusicOptions);
@@ -201,6 +202,8 @@ namespace PrineTor.Tests
             await otro;
             await BBDD.Instance.addListarItemListaReproduccion(fiesta, (await BBDD.Instance.getListarCanciones()).Single(c => c.Titulo == "Uno"));//once more: already there
 
+            Assert.Contains(AppResources.MusicDownload, enNube);
+            Assert.DoesNotContain(AppResources.MusicTransfer, enNube);
             Assert.True(File.Exists(Musica(d, "nube.mp3")));
             Assert.Equal(Musica(d, "nube.mp3"), (await BBDD.Instance.getListarCanciones()).Single(c => c.Origen == "OneDrive").Path);
             Assert.Equal("Uno", Assert.Single(await BBDD.Instance.getListaReproducirCanciones("fiesta")).Titulo);
@@ -273,7 +276,7 @@ namespace PrineTor.Tests
             Tema(Musica(d, "uno.mp3"), "Uno");
             Tema(Path.Combine(d.Home, "Aparte", "otra.mp3"), "Otra", "Artista E");
             Tema(Path.Combine(d.Home, "servers", "onedrive", "Otros", "lejos.mp3"), "Lejos", "Artista L");
-            Directory.CreateDirectory(Path.Combine(d.Home, "servers", "onedrive", "Music"));
+            Tema(Nube(d, "nube.mp3"), "Nube", "Artista N");
             Directory.CreateDirectory(Path.Combine(d.Home, "servers", "onedrive", "TVOnlineUniv"));//the app's own folder, last in the drive
             string[] ajustes = { "flyout", "row ListViewMenu 4", "row listado 11", "wait 2" };
             string[] biblioteca = { "back", "back", "flyout", "row ListViewMenu 0", "wait 6", "show" };
@@ -283,13 +286,16 @@ namespace PrineTor.Tests
                 "tap " + AppResources.MusicAdd, "wait 1", "tap " + AppResources.MusicSeleccionar, "wait 1", "tap " + AppResources.MusicAdd, "wait 1", "tap " + AppResources.MusicSeleccionar, "wait 1",
                 "tap " + AppResources.MusicAdd + " 1", "wait 3", "row ll 1", "wait 2", "tap " + AppResources.MusicSeleccionar, "wait 2",
                 "tap " + AppResources.MusicAdd + " 1", "wait 3", "row ll 1", "wait 2", "tap " + AppResources.MusicSeleccionar, "wait 2", "show" })
-                .Concat(biblioteca).Concat(ajustes).Concat(new[] { "row llocal 0", "yes", "wait 1", "row ll 0", "yes", "wait 1" }).Concat(biblioteca).ToArray());
+                .Concat(biblioteca).ToArray());
+            Directory.Delete(Path.Combine(d.Home, "servers", "onedrive", "Otros"), true);//gone from OneDrive: only its own songs go
+            string sinOtros = d.Run(AMusica.Concat(ajustes).Concat(new[] { "row llocal 0", "yes", "wait 1", "row ll 0", "yes", "wait 1" }).Concat(biblioteca).ToArray());
 
             string[] paginas = vista.Split("== ");
             Assert.DoesNotContain("crash", vista);
             Assert.Contains(paginas, p => p.Contains("llocal ListView (1 rows)\n  [0] " + d.Home) && p.Contains("ll ListView (1 rows)\n  [0] OneDrive://Otros/"));//each chosen twice
             Assert.Contains(paginas, p => p.Contains("BrowseItemsPage MiMusica") && p.Contains("] Otra | Artista E") && p.Contains("] Lejos | Artista L"));
-            Assert.Contains("ItemsListView ListView (1 rows)\n      [0] Uno | Artista A", paginas.Last());
+            Assert.DoesNotContain("Lejos", sinOtros);
+            Assert.Contains("ItemsListView ListView (3 rows)\n      [0] Uno | Artista A | - | Album X  (menu: Opciones)\n      [1] Nube | Artista N", sinOtros.Split("== ").Last());//Nube from OneDrive, and the stand-in's copy once found in the chosen data folder (kept by its name)
             foreach (string ajuste in new[] { "MusicSoloWifi", "MusicDuplicados", "MusicAleatorio", "MusicRepetir", "MusicConectarOneDrive" })
                 Assert.True(Preferences.Get(ajuste, false), ajuste);
         }

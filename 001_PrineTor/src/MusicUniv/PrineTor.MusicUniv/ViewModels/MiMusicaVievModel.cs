@@ -133,7 +133,10 @@ namespace PrineTor.MusicUniv.ViewModels
                 acciones.Add(AppResources.MusicDownload);
             }
             acciones.Add(AppResources.MusicListasReproduccion);
-            acciones.Add(AppResources.MusicTransfer);
+            if (tmp.Path != null || tmp.Origen.Equals("Local"))
+            {
+                acciones.Add(AppResources.MusicTransfer);
+            }
 
             var r = await App.Current.MainPage.DisplayActionSheet(AppResources.MusicOptions, AppResources.Cancelar, null, acciones.ToArray());
             try
