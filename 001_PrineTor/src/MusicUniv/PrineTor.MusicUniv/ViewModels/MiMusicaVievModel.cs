@@ -128,12 +128,13 @@ namespace PrineTor.MusicUniv.ViewModels
         {
             if (tmp == null) return;
             List<string> acciones = new List<string>();
-            if (tmp.Path == null && !tmp.Origen.Equals("Local"))
+            bool enDispositivo = tmp.Path != null || tmp.Origen.Equals("Local");
+            if (!enDispositivo)
             {
                 acciones.Add(AppResources.MusicDownload);
             }
             acciones.Add(AppResources.MusicListasReproduccion);
-            if (tmp.Path != null || tmp.Origen.Equals("Local"))
+            if (enDispositivo)
             {
                 acciones.Add(AppResources.MusicTransfer);
             }
