@@ -103,7 +103,7 @@ namespace Xamarin.DataModel
                         Name = key, // Nombre de la carpeta que deseas crear
                         Folder = new Folder()               // Indica que es una carpeta
                     };
-                  var result= await graphClient.Drives[userDriveId].Items[folderOld].Children.PostAsync(newFolder);
+                  var result= await graphClient.Drives[userDriveId].Items["root"].Children.PostAsync(newFolder);
                     folder = result.Id;
                     return result;
                 }
@@ -249,7 +249,7 @@ namespace Xamarin.DataModel
                     string userDriveId = drive.Id;
 
                     // Leer el contenido del archivo y enviarlo a OneDrive
-                    var fileStream = new FileStream(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "backup.prinetor"), FileMode.Open);
+                    using var fileStream = new FileStream(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "backup.prinetor"), FileMode.Open);
                     var reader = new StreamReader(fileStream);
                     await graphClient.Drives[userDriveId].Items[folder].ItemWithPath("backup.prinetor").Content.PutAsync(reader.BaseStream);
 
@@ -279,14 +279,14 @@ namespace Xamarin.DataModel
                 {
                     await searchFolder();
                 }
-                Drive drive = await graphClient.Me.Drive.GetAsync();
-                string userDriveId = drive.Id;
                 try
                 {
+                    Drive drive = await graphClient.Me.Drive.GetAsync();
+                    string userDriveId = drive.Id;
                     if (await crearArchivoShare())
                     {
                         // Leer el contenido del archivo y enviarlo a OneDrive
-                        var fileStream = new FileStream(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "shareall.prinetor"), FileMode.Open);
+                        using var fileStream = new FileStream(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "shareall.prinetor"), FileMode.Open);
                         var reader = new StreamReader(fileStream);
                         await graphClient.Drives[userDriveId].Items[folder].ItemWithPath("sharedall.prinetor").Content.PutAsync(reader.BaseStream);                    
                         return true;
@@ -310,10 +310,10 @@ namespace Xamarin.DataModel
                 {
                     await searchFolder();
                 }
-                Drive drive = await graphClient.Me.Drive.GetAsync();
-                string userDriveId = drive.Id;
                 try
                 {
+                    Drive drive = await graphClient.Me.Drive.GetAsync();
+                    string userDriveId = drive.Id;
                     await graphClient.Drives[userDriveId].Items[folder].ItemWithPath("sharedall.prinetor").DeleteAsync();
                     return true;
                 }
@@ -820,7 +820,7 @@ namespace Xamarin.DataModel
                 Drive drive = await graphClient.Me.Drive.GetAsync();
                 string userDriveId = drive.Id;
 
-                var fs = new FileStream(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "devices.prinetor"), FileMode.Open);
+                using var fs = new FileStream(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "devices.prinetor"), FileMode.Open);
                 var reader = new StreamReader(fs);
                 await graphClient.Drives[userDriveId].Items[folder].ItemWithPath("devices.prinetor").Content.PutAsync(fs);
                 return true;

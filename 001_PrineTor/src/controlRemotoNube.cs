@@ -110,7 +110,7 @@ namespace Xamarin
                         foreach (var item in peticiones.Value.OrderBy(x => x.Name))
                         {
                             var peticion = root.ItemWithPath(carpeta + "/" + Settings.IdRemoto + "/" + item.Name);
-                            var reader = new StreamReader(await peticion.Content.GetAsync());
+                            using var reader = new StreamReader(await peticion.Content.GetAsync());
                             string command = await reader.ReadToEndAsync();
                             await peticion.DeleteAsync();
                             MainThread.BeginInvokeOnMainThread(() => ejecutar(command));
@@ -140,7 +140,16 @@ namespace Xamarin
                 case "aleatoriooff": musica.Aleatorio = false; break;
                 case "repetiron": musica.Repetir = true; break;
                 case "repetiroff": musica.Repetir = false; break;
-                default: _ = RedP2P.atender(Newtonsoft.Json.JsonConvert.DeserializeObject<mensajeP2P>(command), null); break;//canal enviado por el control remoto
+                default:
+                    try
+                    {
+                        _ = RedP2P.atender(Newtonsoft.Json.JsonConvert.DeserializeObject<mensajeP2P>(command), null);//canal enviado por el control remoto
+                    }
+                    catch (Newtonsoft.Json.JsonException)
+                    {
+                        //una peticion que esta version no conoce
+                    }
+                    break;
             }
         }
     }

@@ -27,7 +27,7 @@ namespace PrineTor.Droid.Services
 
         public string obtenerPais()
         {
-            return new RegionInfo(GetCurrent()).TwoLetterISORegionName;
+            return new RegionInfo(CultureInfo.CreateSpecificCulture(GetCurrent()).Name).TwoLetterISORegionName;
         }
     }
 }

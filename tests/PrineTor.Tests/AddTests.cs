@@ -31,7 +31,7 @@ namespace PrineTor.Tests
 
             string printed = d.Run("tap Aceptar", "row listado 0", "Aceptar", "tap Guardar", "Aceptar",
                 add + "3", copia, "wait 1", add + "3", mala, "Aceptar", "back", add + "5", icono, "wait 1",
-                add + "0", "type Nombre Mio", "type URI http://tv/mio", "pick selectorEPG 0", "tap Guardar", "wait 1",
+                add + "0", "type Nombre Mio", "type URI http://tv/mio", "pick selectorEPG 0", "pick selectorModo 1", "tap Guardar", "wait 1",
                 add + "1", "type Nombre Red", "type URI " + web + "l.m3u", "tap Guardar", "wait 1",
                 add + "1", "type Nombre Mala", "type URI esto-no", "tap Guardar", "Aceptar", "back",
                 add + "2", w3u, "wait 1",
@@ -43,7 +43,7 @@ namespace PrineTor.Tests
             string grid = printed.Substring(printed.LastIndexOf("== "));
             Assert.StartsWith("== TV Online Univ (HubPage) ==", grid);//the EPG's save pops the Add page only
             foreach (string canal in new[] { "| Copia |", "| Mio |", "| Canal Uno |", "| Radio A |" }) Assert.Contains(canal, grid);
-            Assert.Equal("null", (await DatosBBDD.getCanListas()).Single(c => c.Nombre == "Mio").EPG);
+            Assert.Equal(("null", "tvonlineunivweb://http://tv/mio"), (await DatosBBDD.getCanListas()).Where(c => c.Nombre == "Mio").Select(c => (c.EPG, c.Url)).Single());//searched in the web
             Assert.Equal("Noticias", (await DatosBBDD.ProgramaEPGReproductor("uno.es")).NombrePrograma);
             Assert.True(File.Exists(DependencyService.Get<IFile>().rutaIconPrivado("icono.png")));
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using PrineTor.Droid.Services;
@@ -167,6 +168,26 @@ namespace PrineTor.Tests
             En(b);
             Assert.Contains(await DatosBBDD.getCanListas(), c => c.Nombre == "Canal de A");
             Assert.Contains("| Canal de A |", recibido.Substring(recibido.LastIndexOf("(HubPage)")));
+        }
+
+        [Fact]
+        public async Task A_backup_sent_to_a_device_that_takes_no_requests_leaves_its_channels()
+        {
+            using var a = new Device();
+            await DatosBBDD.GuardarCanal("Canal de A", "http://127.0.0.1:9/a.m3u8", "Private", "Unknown", "null", "tv", "Private");
+            string copia = (await DatosBBDD.crearXMLBackup()).OuterXml;
+            using var b = new Device();//127.0.0.2, remote control off
+            RedP2P.ActivarServidorHttp();
+            using var http = new HttpClient();
+            HttpResponseMessage respuesta = null;
+            for (int i = 0; i < 50 && respuesta == null; i++)
+            {
+                try { respuesta = await http.PostAsync("http://127.0.0.2:11003/backup", new StringContent(copia)); }
+                catch (HttpRequestException) { await Task.Delay(100); }
+            }
+
+            Assert.False(respuesta.IsSuccessStatusCode);
+            Assert.Empty(await DatosBBDD.getCanListas());
         }
 
         [Fact]

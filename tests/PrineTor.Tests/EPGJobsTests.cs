@@ -65,6 +65,11 @@ namespace PrineTor.Tests
             File.WriteAllText(Path.Combine(d.Home, "servers", "epg.xml"), "<epg></epg>");
 
             Assert.Contains("alert: TV Online Univ - " + AppResources.SinCanalesConEPGTxt, d.Run(Paises.Concat(Parrilla).ToArray()));
+
+            d.Start(() => new PrineTor.PageXaml.EPGPage());
+            Assert.DoesNotContain("unknown command", d.Do("Aceptar"));//the alert of its first appearance
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.Navigation.PushAsync(new ContentPage()));
+            Assert.DoesNotContain(AppResources.SinCanalesConEPGTxt, d.Do("back"));//back on it, the guide is not loaded again
         }
 
         [Fact]

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using PrineTor.ImageUniv.Models;
+using PrineTor.ImageUniv.Services;
 using Xunit;
 
 namespace PrineTor.Tests
@@ -102,6 +104,9 @@ namespace PrineTor.Tests
             Assert.Contains("play: " + Path.Combine(d.Home, "Album", "b.mp4"), visor[1]);
             Assert.Contains("nombre Label: b.mp4", visor[2]);
             Assert.Contains("imagen Image: " + Path.Combine(d.Home, "Album", "a.png"), visor[3]);
+            //not among the files found (none yet in this process)
+            Assert.Null(CoreImage.Instance.GetArchivo(new Foto { Origen = "Local", ID = Path.Combine(d.Home, "Album", "a.png") }));
+            Assert.Null(CoreImage.Instance.GetArchivo(new Foto { Origen = "OneDrive", ID = "nube" }));
         }
 
         [Fact]

@@ -68,6 +68,11 @@ namespace PrineTor.Tests
             Assert.Equal(("Mi canal", "Noticias", "null", "icono.png"), (canal.Alias, canal.Categoria, canal.EPG, canal.Imagen));
 
             Assert.Contains("http://logos/mio.png | Mi canal", Grid(d.Run(new[] { "row listado 0" }.Concat(editar).Concat(new[] { "type urllogo http://logos/mio.png", "tap " + AppResources.save, "show" }).ToArray())));
+
+            await Xamarin.Forms.DependencyService.Get<ISQLite>().GetConnection("tvonline.bbdd").InsertAsync(new CanList { Nombre = "Viejo", Alias = "Viejo", Url = "http://tv/viejo", Categoria = "Cine", Pais = "Spain", Tipo = "tv", Visibilidad = true });//no logo and no guide
+            string viejo = d.Run(new[] { "row listado 0", "menu listado 1 menu.png", AppResources.Editar, "type Alias Antiguo", "tap " + AppResources.save, "show" });
+            Assert.DoesNotContain("crash", viejo);
+            Assert.Equal(("Antiguo", "null"), (await DatosBBDD.getCanListas()).Where(c => c.Nombre == "Viejo").Select(c => (c.Alias, c.EPG)).Single());
         }
 
         [Fact]
@@ -98,11 +103,12 @@ namespace PrineTor.Tests
             using var d = new Device();
             await Pack("espana", "la1.png", "la2.png");
 
-            string printed = d.Run("tap Aceptar", "row listado 0", "Aceptar", "flyout", "row listado 12", "row listado 7", "show",
+            string printed = d.Run("tap Aceptar", "row listado 0", "Aceptar", "flyout", "row listado 12", "row listado 7", "show", "row listado 0", "fuera",
                 "row listado 0", AppResources.MenuDetalle, "show", "row listado 0", AppResources.MenuEliminar, "Aceptar", "show",
                 "back", "row listado 0", AppResources.MenuEliminar, "Aceptar", "show");
 
             Assert.Contains("[0] privadas.png | espana", printed);
+            Assert.DoesNotContain("crash", printed);//the sheet dismissed
             Assert.Contains("| la2.png | espana", printed);
             Assert.Contains(AppResources.Eliminarfotos1 + ": la1.png", printed);
             Assert.Contains(AppResources.Eliminarpackfotos1 + ": espana", printed);

@@ -208,6 +208,7 @@ namespace PrineTor.Tests
             Assert.Equal(Musica(d, "nube.mp3"), (await BBDD.Instance.getListarCanciones()).Single(c => c.Origen == "OneDrive").Path);
             Assert.Equal("Uno", Assert.Single(await BBDD.Instance.getListaReproducirCanciones("fiesta")).Titulo);
             Assert.Equal(File.ReadAllBytes(Musica(d, "uno.mp3")), File.ReadAllBytes(recibida));
+            Assert.Null(CoreMusic.Instance.GetArchivo(new Cancion { Origen = "OneDrive", ID = "borrada" }));//not among the files found
         }
 
         [Fact]

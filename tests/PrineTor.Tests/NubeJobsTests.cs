@@ -73,6 +73,20 @@ namespace PrineTor.Tests
         }
 
         [Fact]
+        public async Task Sharing_turned_on_with_OneDrive_gone_leaves_the_page_working()
+        {
+            using var d = new Device();
+            var s = await d.Servers();
+            d.Run(Sincronizacion);
+            await s.DisposeAsync();//signed in, then the cloud can't be reached
+
+            string printed = d.Run("row listado 0", "tap Cancelar", "flyout", "row listado 12", "row listado 1", "toggle Compartir canales", "wait 2", "show");
+
+            Assert.DoesNotContain("crash", printed);
+            Assert.Contains("Button: " + AppResources.btSharePublic, printed);
+        }
+
+        [Fact]
         public async Task Smart_TV_pairing_without_a_licence_sends_to_the_store()
         {
             using var d = new Device();

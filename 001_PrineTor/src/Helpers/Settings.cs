@@ -739,7 +739,7 @@ namespace PrineTor.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("TiempoOnedrive", 0);
+                return AppSettings.GetValueOrDefault("TiempoOnedrive", 0L);
             }
             set
             {
@@ -859,7 +859,7 @@ namespace PrineTor.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("LastUpdateDB", 0);
+                return AppSettings.GetValueOrDefault("LastUpdateDB", 0L);
             }
             set
             {

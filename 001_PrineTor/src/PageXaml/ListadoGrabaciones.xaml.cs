@@ -42,19 +42,24 @@ namespace PrineTor.PageXaml
 			barra.IsVisible = true;
 			barra.IsRunning = true;
 
-			List<ArchivosVideo> l = await DatosBBDD.ListarGrabacionGrupos(true);
-
-			if (lista.Count() != 0)
-				lista.Clear();
-			foreach (ArchivosVideo v in l)
+			try
 			{
-				lista.Add(v);
-			}
+				List<ArchivosVideo> l = await DatosBBDD.ListarGrabacionGrupos(true);
 
-			barra.IsRunning = false;
-			barra.IsVisible = false;
-			refrescar = false;
-			listado.IsRefreshing = false;
+				if (lista.Count() != 0)
+					lista.Clear();
+				foreach (ArchivosVideo v in l)
+				{
+					lista.Add(v);
+				}
+			}
+			finally
+			{
+				barra.IsRunning = false;
+				barra.IsVisible = false;
+				refrescar = false;
+				listado.IsRefreshing = false;
+			}
 
 		}
 		async void Listado_ItemSelected(object sender, SelectedItemChangedEventArgs e)

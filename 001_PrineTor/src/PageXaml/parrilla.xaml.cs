@@ -46,7 +46,7 @@ namespace PrineTor.PageXaml
 
                     try
                     {
-                        lista.Clear();
+                        lista = new List<EPGFullParent>();
                         lista.AddRange(dat);
                         listamain.ItemsSource = lista;
                         listamain.IsEnabled = true;

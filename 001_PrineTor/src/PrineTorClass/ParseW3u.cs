@@ -39,7 +39,7 @@ namespace Xamarin.DataModel
                             m3u.seturl(stat["url"].ToString());
                             if (checkServer(m3u.getUrl()))
                             {
-                                lisStri.Add(new string[] { m3u.getTitulo(), stat["image"].ToString() });
+                                lisStri.Add(new string[] { m3u.getTitulo(), stat["image"]?.ToString() });
                                 list.Add(m3u);
                             }
 

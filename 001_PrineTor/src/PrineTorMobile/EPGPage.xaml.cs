@@ -45,7 +45,7 @@ namespace PrineTor.PageXaml
                     }
                     parri.loadData(r);
                 }
-                firstTime = true;
+                firstTime = false;
                 parri.canaldetalles += parri_canaldetalles;
                 parri.canalpulsado += parri_canalpulsado;
             }

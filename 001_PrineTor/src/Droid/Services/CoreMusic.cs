@@ -49,11 +49,13 @@ namespace PrineTor.MusicUniv.Services
             if(item.Origen.Equals("Local"))
             {
                 var i = listaCanciones.Where(x => x.Lugar.Equals("Local") && x.file.Equals(item.ID)).ToList();
-                return listaCanciones.IndexOf(i[0]);
+                return listaCanciones.IndexOf(i.FirstOrDefault());
             }
             else
             {
                 var i = listaCanciones.Where(x => !x.Lugar.Equals("Local") && x.fileOnedrive.Id.Equals(item.ID)).ToList();
+                if(i.Count == 0)
+                    return -1;
                 if(i[0].IsDescargado)
                 {
                     var i2 = listaCanciones.Where(x => x.Name.Equals(i[0].Name) && x.Lugar.Equals("Local")).ToList();
@@ -68,7 +70,8 @@ namespace PrineTor.MusicUniv.Services
 
         internal Archivo GetArchivo(Cancion item)
         {
-            return Instance.listaCanciones[searchArchivo(item)];
+            int p = searchArchivo(item);
+            return p < 0 ? null : Instance.listaCanciones[p];
         }
 
         internal static CoreMusic Instance
@@ -611,7 +614,7 @@ namespace PrineTor.MusicUniv.Services
             }
             if(listaNuevos.Count > 0)
             {
-                BBDD.Instance.addNuevasCanciones(listaNuevos);
+                await BBDD.Instance.addNuevasCanciones(listaNuevos);
             }
             Sincronizar = false;
             return resync;
@@ -804,7 +807,7 @@ namespace PrineTor.MusicUniv.Services
                 {
                     listaCancionesDescargar[0].Status = Resx.AppResources.MusicDownloading;
                     int i = listaCanciones.IndexOf(listaCancionesDescargar[0].Archivo);
-                    string s = await descargarCancion(i);
+                    string s = i < 0 ? null : await descargarCancion(i);
                     if(s != null)
                     {
                         Cancion c = listaCancionesDescargar[0].Can;

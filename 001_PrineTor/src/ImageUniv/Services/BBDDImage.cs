@@ -173,7 +173,7 @@ namespace PrineTor.ImageUniv.Services
             var db = getSQL();
             await db.CreateTableAsync<Foto>().ConfigureAwait(false);
             var aa = await db.Table<Foto>().Where(x => x.ID.Equals(id)).ToListAsync().ConfigureAwait(false);
-            return aa[0];
+            return aa.FirstOrDefault();
         }
 
     }

@@ -189,7 +189,7 @@ namespace PrineTor.PageXaml
             }
         }
 
-        void Listado_ItemSelected(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
+        async void Listado_ItemSelected(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
         {
             if (isBusy)
                 return;
@@ -197,7 +197,7 @@ namespace PrineTor.PageXaml
             if (item != null)
             {
                 isBusy = true;
-                Navigation.PushAsync(new ItemPage(item.UniqueId));
+                await Navigation.PushAsync(new ItemPage(item.UniqueId));
                 listado.SelectedItem = null;
              if (Settings.startFullScreen)
                     contador++;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
@@ -35,7 +36,7 @@ namespace PrineTor.PageXaml
             bool ask = false;
             ask = false;
             ask = false;
-            while (ask == false) try { App.mainNav.Navigation.RemovePage(this); ask = true; } catch (Exception) { await Task.Delay(300); }
+            while (ask == false && App.mainNav.Navigation.NavigationStack.Contains(this)) try { App.mainNav.Navigation.RemovePage(this); ask = true; } catch (Exception) { await Task.Delay(300); }
         }
 
 

@@ -55,6 +55,11 @@ namespace PrineTor.PageXaml
 					var email = CrossMessaging.Current.EmailMessenger;
 					if (email.CanSendEmail)
 						email.SendEmail("support@tvapp.example", subject, body);
+					else
+					{
+						await Utilidades.ShowDialog(AppResources.FalloEmail, "");
+						return;
+					}
 					await Utilidades.ShowDialog(AppResources.GraciasReporte, "");
 					await Navigation.PopAsync();
 				}

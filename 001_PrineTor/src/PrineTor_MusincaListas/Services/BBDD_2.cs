@@ -49,7 +49,7 @@ namespace PrineTor.MusicUniv.Services
         #region Canciones
 
 
-        public async void addNuevasCanciones(List<Cancion> canciones)
+        public async Task addNuevasCanciones(List<Cancion> canciones)
         {
             var db = getSQL();
             await db.CreateTableAsync<Cancion>().ConfigureAwait(false);

@@ -29,6 +29,11 @@ namespace PrineTor.PageXaml
                 {
                     emailMessenger.SendEmail("soporte@tvapp.example", "TV Online", mens);
                 }
+                else
+                {
+                    await Utilidades.ShowDialog(AppResources.FalloEmail, "");
+                    return;
+                }
                 await Utilidades.ShowDialog(AppResources.Sobregracias, "");
             }
             catch (Exception)

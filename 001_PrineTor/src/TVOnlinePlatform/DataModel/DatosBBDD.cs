@@ -645,8 +645,8 @@ namespace TVOnlinePlatform.DataModel
                             return;
                         }
 
-                        var streamRead = await fileZip.OpenReadAsync();
-                        var fileDestination = File.OpenWrite(rutFile);
+                        using var streamRead = await fileZip.OpenReadAsync();
+                        using var fileDestination = File.OpenWrite(rutFile);
                         streamRead.CopyTo(fileDestination);
                         fileDestination.Flush();
                         fileDestination.Dispose();

@@ -83,9 +83,9 @@ namespace TVOnlinePlatform.DataModel
             try
             {
                 DateTimeOffset inicio = DateTimeOffset.FromUnixTimeSeconds(timer.Start);
-                if (inicio > DateTimeOffset.UtcNow)
+                while (inicio > DateTimeOffset.UtcNow)//Task.Delay tiene un limite de espera: se espera de dia en dia
                 {
-                    await Task.Delay(inicio - DateTimeOffset.UtcNow, espera.Token);
+                    await Task.Delay(TimeSpan.FromTicks(Math.Min((inicio - DateTimeOffset.UtcNow).Ticks, TimeSpan.TicksPerDay)), espera.Token);
                 }
                 TimeSpan duracion = TimeSpan.Zero;
                 if (timer.Duracion > 0)

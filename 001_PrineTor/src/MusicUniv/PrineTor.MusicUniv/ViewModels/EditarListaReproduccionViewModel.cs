@@ -58,6 +58,7 @@ namespace PrineTor.MusicUniv.ViewModels
             if (IDLista != null)
             {
                 Items.Clear();
+                listado.Clear();
                 foreach (ItemLista item in await BBDD.Instance.getListarItemListaReproduccion(IDLista))
                 {
                     listado.Add(item);

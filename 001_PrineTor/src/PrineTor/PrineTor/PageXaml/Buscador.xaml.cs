@@ -15,7 +15,7 @@ namespace PrineTor.PageXaml
         void busqueda(object sender, TextChangedEventArgs e)
         {
             string text = e.NewTextValue;
-            if (string.IsNullOrEmpty(text) && string.IsNullOrWhiteSpace(text))
+            if (string.IsNullOrEmpty(text) || string.IsNullOrWhiteSpace(text))
             {
                 listado.ItemsSource = null;
                 return;

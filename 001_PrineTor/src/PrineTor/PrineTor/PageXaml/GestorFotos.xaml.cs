@@ -33,7 +33,7 @@ namespace PrineTor.PageXaml
             };
 
             var results = await DisplayActionSheet(Resx.AppResources.opciones, Resx.AppResources.Cancelar, Resx.AppResources.Cancelar, buttons);
-            if (results.Equals(Resx.AppResources.MenuEliminar))
+            if (Resx.AppResources.MenuEliminar.Equals(results))
             {
                 barra.IsRunning = true;
                 barra.IsVisible = true;
@@ -62,7 +62,7 @@ namespace PrineTor.PageXaml
                 barra.IsRunning = false;
                 barra.IsVisible = false;
             }
-            else if (results.Equals(Resx.AppResources.MenuDetalle))
+            else if (Resx.AppResources.MenuDetalle.Equals(results))
             {
                 App.mainNav.Navigation.PushAsync(new GestorFotosDetalle(objeto.IDPaquete));
             }

@@ -171,9 +171,12 @@ namespace PrineTor.PageXaml
                     List<VoDGeneric> lvod = await youtube2.Instance.GetByUserMore(TV_Universal.RedP2P.ChannelVoD.Public, TV_Universal.RedP2P.ChannelVoD.Tipo.Equals("tv"));
                     if (lvod == null)
                     {
-                        barra.IsRunning = false;
-                        barra.IsVisible = false;
-                        isRunning = false;
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            barra.IsRunning = false;
+                            barra.IsVisible = false;
+                            isRunning = false;
+                        });
                         return;
                     }
                     Device.BeginInvokeOnMainThread(() =>

@@ -37,6 +37,7 @@ namespace TV_Universal
         internal const int puertoUDP = 11002;
         const string clave = "TVOnlineUnivP2P";
         const string sal = "RedP2PPrineTor";
+        const int largoMaximo = 1 << 20;//un mensaje (sin el archivo que le sigue) nunca pasa de 1 MB
 
         public static string minombre;
         public static mensajeAnuncio servidor;
@@ -283,6 +284,8 @@ namespace TV_Universal
                     NetworkStream red = cliente.GetStream();
                     byte[] largo = new byte[4];
                     await red.ReadExactlyAsync(largo);
+                    if (BitConverter.ToInt32(largo) > largoMaximo)
+                        return;
                     byte[] datos = new byte[BitConverter.ToInt32(largo)];
                     await red.ReadExactlyAsync(datos);
                     await atender(JsonConvert.DeserializeObject<mensajeP2P>(EncryptionHelper.Decrypt(datos, clave, sal)), red);

@@ -60,7 +60,7 @@ namespace PrineTor.PageXaml
                         urllogo.Text = canal.Imagen;
                     }
 
-                    if (urllogo.Text.Equals("/logos/privadas.png"))
+                    if ("/logos/privadas.png".Equals(urllogo.Text))
                     {
                         urllogo.Text = "";
                     }
@@ -123,6 +123,8 @@ namespace PrineTor.PageXaml
 
             if (Alias.Text.ToString().Equals(""))
             {
+                barra.IsRunning = false;
+                barra.IsVisible = false;
                 await Utilidades.ShowDialog(AppResources.RellenarAlias, "");
                 return;
             }
@@ -155,7 +157,7 @@ namespace PrineTor.PageXaml
             {
                 canal.EPG = "null";
             }
-            if ((canal.EPG.Equals(selectorEPG.SelectedItem.ToString()) == false))
+            if (selectorEPG.SelectedItem != null && (canal.EPG.Equals(selectorEPG.SelectedItem.ToString()) == false))
             {
                 String epg = selectorEPG.SelectedItem.ToString();
                 if (epg.Equals(" "))

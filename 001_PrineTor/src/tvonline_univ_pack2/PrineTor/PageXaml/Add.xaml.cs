@@ -78,7 +78,7 @@ namespace PrineTor.PageXaml
                     }
                     String filtro = result.FileName;
                     
-                    var stream = await result.OpenReadAsync();
+                    using var stream = await result.OpenReadAsync();
                     StreamReader reader = new StreamReader(stream);
                     string text = await reader.ReadToEndAsync();
                         if (filtro.Contains(".m3u"))
@@ -138,7 +138,7 @@ namespace PrineTor.PageXaml
                         }
                         String filtro = result.FileName;
 
-                        var stream = await result.OpenReadAsync();
+                        using var stream = await result.OpenReadAsync();
                         StreamReader reader = new StreamReader(stream);
                         string text = await reader.ReadToEndAsync();
 
@@ -236,7 +236,8 @@ namespace PrineTor.PageXaml
                         String filtro = result.FileName;
                         if (filtro.Contains(".zip"))
                         {
-                            await SaveNewPackageFotos(new System.IO.Compression.ZipArchive(await result.OpenReadAsync()), filtro);
+                            using (var zip = new System.IO.Compression.ZipArchive(await result.OpenReadAsync()))
+                                await SaveNewPackageFotos(zip, filtro);
                             await this.Navigation.PopAsync();
                             barra.IsRunning = false;
                             barra.IsVisible = false;
@@ -280,11 +281,11 @@ namespace PrineTor.PageXaml
                     barra.IsVisible = true;
                     if (asunto.SelectedIndex == 0)
                     {
-                        if (selectorModo.SelectedIndex == 1)
+                        if (selectorModo.SelectedIndex == 2)
                         {
                             URI.Text = "tvonlineuniv://" + URI.Text;
                         }
-                        if (selectorModo.SelectedIndex == 2)
+                        if (selectorModo.SelectedIndex == 1)
                         {
                             URI.Text = "tvonlineunivweb://" + URI.Text;
                         }
@@ -422,7 +423,7 @@ namespace PrineTor.PageXaml
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
         }

@@ -101,11 +101,15 @@ namespace PrineTor.ImageUniv.Services
             if (item.Origen.Equals("Local"))
             {
                 var l1 = listaFotos.Where(x => x.Lugar.Equals("Local") && x.file.FullName.Equals(item.ID)).ToList();
-                return listaFotos.IndexOf(l1[0]);
+                return listaFotos.IndexOf(l1.FirstOrDefault());
             }
             else
             {
                 var l1 = listaFotos.Where(x => !x.Lugar.Equals("Local") && x.fileOnedrive.Id.Equals(item.ID)).ToList();
+                if (l1.Count == 0)
+                {
+                    return -1;
+                }
                 if (l1[0].IsDescargado)
                 {
                     var l2 = listaFotos.Where(x => x.Name.Equals(l1[0].Name) && x.Lugar.Equals("Local")).ToList();

@@ -56,9 +56,12 @@ namespace TV_Universal.server
             return await this.BinaryResponseAsync(new MemoryStream(Encoding.UTF8.GetBytes(backup.OuterXml)));
         }
 
+        /// <summary>La copia de otro dispositivo sustituye a la de este solo si este atiende peticiones (control remoto activado).</summary>
         [WebApiHandler(HttpVerbs.Post, "/backup")]
         public async Task<bool> PostBackup()
         {
+            if (!Estadisticas.leerControlRemoto())
+                return false;
             await DatosBBDD.saveXMLBackup(this.RequestBody());
             PrineTor.PageXaml.HubPage.loadTax = true;
             await TV_Universal.Data.SampleDataSource.Actualizar2();

@@ -100,14 +100,20 @@ namespace PrineTor.ViewModel
         {
             if (TV_Universal.Estadisticas.leerDiasTV() > 0 && TV_Universal.Estadisticas.leerSTV() != null)
             {
-                await NubeOneDrive.Instance.login();
-                TV_Universal.RedP2P.ActivarServidorHttp();
+                try
+                {
+                    await NubeOneDrive.Instance.login();
+                    TV_Universal.RedP2P.ActivarServidorHttp();
 
-                Email = "email: " + NubeOneDrive.Instance.email;
-                ID1 = "id1: " + NubeOneDrive.Instance.userId;
-                ID2 = "id2: " + TV_Universal.Estadisticas.leerSTV();
-                CajaTV = true;
+                    Email = "email: " + NubeOneDrive.Instance.email;
+                    ID1 = "id1: " + NubeOneDrive.Instance.userId;
+                    ID2 = "id2: " + TV_Universal.Estadisticas.leerSTV();
+                    CajaTV = true;
+                }
+                catch (Exception)
+                {
 
+                }
             }
             else
             {
@@ -184,11 +190,11 @@ namespace PrineTor.ViewModel
                     HubPage.loadTax = true;
                     await TV_Universal.Data.SampleDataSource.Actualizar2();
                     HubPage.actualizarVista();
-                    await TV_Universal.Utilidades.ShowDialog(Resx.AppResources.OnedriveSubirExito, "OneDrive");
+                    await TV_Universal.Utilidades.ShowDialog(Resx.AppResources.OperacionCorrecta, "OneDrive");
                 }
                 else
                 {                    
-                    await TV_Universal.Utilidades.ShowDialog(Resx.AppResources.OnedriveSubirFallo, "OneDrive");
+                    await TV_Universal.Utilidades.ShowDialog(Resx.AppResources.OperacionFallida, "OneDrive");
                 }
             }
             catch (Exception)
