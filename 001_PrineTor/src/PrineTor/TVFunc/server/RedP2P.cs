@@ -284,9 +284,10 @@ namespace TV_Universal
                     NetworkStream red = cliente.GetStream();
                     byte[] largo = new byte[4];
                     await red.ReadExactlyAsync(largo);
-                    if (BitConverter.ToInt32(largo) > largoMaximo)
+                    int tam = BitConverter.ToInt32(largo);
+                    if (tam > largoMaximo)
                         return;
-                    byte[] datos = new byte[BitConverter.ToInt32(largo)];
+                    byte[] datos = new byte[tam];
                     await red.ReadExactlyAsync(datos);
                     await atender(JsonConvert.DeserializeObject<mensajeP2P>(EncryptionHelper.Decrypt(datos, clave, sal)), red);
                 }
