@@ -17,12 +17,8 @@ public static class EncryptionHelper
         var key2 = pbkdf2.CreateKey(pwBuffer);
         var ivMaterial = PCLCrypto.WinRTCrypto.CryptographicEngine.DeriveKeyMaterial(key2, pbkdfParams, 16);
 
-        var keyString = PCLCrypto.WinRTCrypto.CryptographicBuffer.EncodeToBase64String(keyMaterial);
-        var ivString = PCLCrypto.WinRTCrypto.CryptographicBuffer.EncodeToBase64String(ivMaterial);
-
         // Using derived key and IV, encrypt plain text
         var aes = PCLCrypto.WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(PCLCrypto.SymmetricAlgorithm.AesCbcPkcs7);
-        aes.CreateSymmetricKey(keyMaterial);
         var symetricKey = aes.CreateSymmetricKey(keyMaterial);
         var encryptedByteArray = PCLCrypto.WinRTCrypto.CryptographicEngine.Encrypt(symetricKey, plainTextBuffer, ivMaterial);
         PCLCrypto.WinRTCrypto.CryptographicBuffer.CopyToByteArray(encryptedByteArray, out byte[] encryptedData);
@@ -42,9 +38,6 @@ public static class EncryptionHelper
         var keyMaterial = PCLCrypto.WinRTCrypto.CryptographicEngine.DeriveKeyMaterial(key, pbkdfParams, 32);
         var key2 = pbkdf2.CreateKey(pwBuffer);
         var ivMaterial = PCLCrypto.WinRTCrypto.CryptographicEngine.DeriveKeyMaterial(key2, pbkdfParams, 16);
-
-        var keyString = PCLCrypto.WinRTCrypto.CryptographicBuffer.EncodeToBase64String(keyMaterial);
-        var ivString = PCLCrypto.WinRTCrypto.CryptographicBuffer.EncodeToBase64String(ivMaterial);
 
         // Using derived key and IV, decrypt encrypted data
         var aes = PCLCrypto.WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(PCLCrypto.SymmetricAlgorithm.AesCbcPkcs7);

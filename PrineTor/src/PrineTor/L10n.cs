@@ -36,7 +36,7 @@ namespace PrineTor
     /// </summary>
     public class L10n
     {
-        static ResourceManager temp;
+        static ResourceManager resourceManager;
         static string netLanguage = null;
 
         /// <summary>
@@ -59,13 +59,13 @@ namespace PrineTor
         {
             try
             {
-                if (temp == null || netLanguage == null)
+                if (resourceManager == null || netLanguage == null)
                 {
                     netLanguage = Locale();
 
-                    temp = new ResourceManager("PrineTor.Resx.AppResources", typeof(L10n).GetTypeInfo().Assembly);
+                    resourceManager = new ResourceManager("PrineTor.Resx.AppResources", typeof(L10n).GetTypeInfo().Assembly);
                 }
-                return temp.GetString(key, new CultureInfo(netLanguage));
+                return resourceManager.GetString(key, new CultureInfo(netLanguage));
 
             }
             catch

@@ -35,9 +35,9 @@ namespace TV_Universal
                 pl = new plugin();
             }
             await pl.liberar();
-            int flags = plugin.CanalEspecial(await pl.procesar(url), 0);
+            int tipo = plugin.CanalEspecial(await pl.procesar(url), 0);
 
-            if ((flags == 2) || (flags == 3) || (flags == 1))
+            if ((tipo == 2) || (tipo == 3) || (tipo == 1))
             {
                  Utilidades.enviarVideo(idweb, url);
             }

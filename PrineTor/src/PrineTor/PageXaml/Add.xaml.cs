@@ -23,11 +23,11 @@ namespace PrineTor.PageXaml
             {
                 asunto.Items.Add(options);
             }
-            String[] viewSelect = new String[] { "tv", "radio" };
-            selectorTipo.ItemsSource = viewSelect;
+            String[] tipos = new String[] { "tv", "radio" };
+            selectorTipo.ItemsSource = tipos;
             selectorTipo.SelectedItem = "tv";
-            String[] viewSelect2 = new String[] { AppResources.Reproductor, AppResources.buscarEnWeb };
-            selectorModo.ItemsSource = viewSelect2;
+            String[] modos = new String[] { AppResources.Reproductor, AppResources.buscarEnWeb };
+            selectorModo.ItemsSource = modos;
             selectorModo.SelectedIndex = 0;
 
 
@@ -399,21 +399,21 @@ namespace PrineTor.PageXaml
 
                         urllimpia = Base64Encode(urllimpia);
                         urllimpia = "https://api.onedrive.com/v1.0/shares/u!"+urllimpia+"/root";
-                        string rseultadoweb = await WebShareOneDrive(urllimpia);
-                        if (rseultadoweb == null)
+                        string resultadoWeb = await WebShareOneDrive(urllimpia);
+                        if (resultadoWeb == null)
                         {
 
                             await ShowDialog(AppResources.elemtoborrado, "");
                             return;
                         }
-                        var lista1 = saveXMLBackupShare(rseultadoweb);
-                        if (lista1 == null || lista1.Count == 0)
+                        var canales = saveXMLBackupShare(resultadoWeb);
+                        if (canales == null || canales.Count == 0)
                         {
 
                             await ShowDialog(AppResources.elemtoborrado, "");
                             return;
                         }
-                        await DatosBBDD.GuardarShare(lista1, Nombre.Text, urllimpia);
+                        await DatosBBDD.GuardarShare(canales, Nombre.Text, urllimpia);
 
                     }
                 }else 

@@ -27,9 +27,9 @@ namespace PrineTor.PageXaml
         {
             if (e.SelectedItem == null)
                 return;
-            var navigationService = (TV_Universal.Data.DatosCanal)e.SelectedItem;
+            var canal = (TV_Universal.Data.DatosCanal)e.SelectedItem;
             ((ListView)sender).SelectedItem = null;
-            Navigation.PushAsync(new ItemPage(navigationService.UniqueId, null, null));
+            Navigation.PushAsync(new ItemPage(canal.UniqueId, null, null));
         }
     }
 }

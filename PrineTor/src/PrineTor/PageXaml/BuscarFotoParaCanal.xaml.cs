@@ -56,7 +56,7 @@ namespace PrineTor.PageXaml
             var PrvPaq = await DatosBBDD.ReadFotosFromPack();
             foreach (var item in PrvPaq)
             {
-                var imgLogo = DependencyService.Get<IFile>().rutaIconPrivado(item.NameFile); ;
+                var imgLogo = DependencyService.Get<IFile>().rutaIconPrivado(item.NameFile);
                 var o = new LogoPaqueteB()
                 {
                     IDPaquete = item.IDPaquete,

@@ -39,8 +39,8 @@ namespace PrineTor.PageXaml {
                 if (NubeOneDrive.Instance.userId == null)
                     await NubeOneDrive.Instance.login();
                 if (NubeOneDrive.Instance.userId != null) {
-                    var temp = await NubeOneDrive.Instance.getDevice();
-                    foreach (var i in temp) {
+                    var dispositivos = await NubeOneDrive.Instance.getDevice();
+                    foreach (var i in dispositivos) {
                         RedP2P.listado.Add(new mensajeAnuncio { NombreDispositivo = i.Name, direccion = i.Ip });
                     }
                 }
@@ -91,11 +91,11 @@ namespace PrineTor.PageXaml {
         }
 
         private void Listado_ItemSelected(object sender, SelectedItemChangedEventArgs e) {
-            var foto = e.SelectedItem as mensajeAnuncio;
-            if (foto == null)
+            var dispositivo = e.SelectedItem as mensajeAnuncio;
+            if (dispositivo == null)
                 return;
             RedP2P.servidor = new mensajeAnuncio {
-                direccion = foto.direccion, NombreDispositivo = foto.NombreDispositivo
+                direccion = dispositivo.direccion, NombreDispositivo = dispositivo.NombreDispositivo
             };
             Utilidades.setLastDevice();
             if (RedP2P.itemSendShare != null)

@@ -25,8 +25,8 @@ namespace PrineTor.PageXaml
             barra.IsRunning = true;
             try
             {
-                List<MSRemoto> sort = await controlRemotoNube.getDevicesMsCuenta();
-                listado2.ItemsSource = sort;
+                List<MSRemoto> dispositivos = await controlRemotoNube.getDevicesMsCuenta();
+                listado2.ItemsSource = dispositivos;
             }
             catch(Exception ex)
             {

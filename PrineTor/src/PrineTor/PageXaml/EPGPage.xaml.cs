@@ -183,18 +183,18 @@ namespace PrineTor.PageXaml
         {
             try
             {
-                DatosCanal y = await SampleDataSource.GetItemAsync(await DatosBBDD.buscarCanal(datapre.NombreCanal));
-                if (y == null)
+                DatosCanal datosCanal = await SampleDataSource.GetItemAsync(await DatosBBDD.buscarCanal(datapre.NombreCanal));
+                if (datosCanal == null)
                 {
                     return;
                 }
-               CanList ppp= await DatosBBDD.ProcesadoCanalID(y.UniqueId);
-                if (ppp != null)
+               CanList canal= await DatosBBDD.ProcesadoCanalID(datosCanal.UniqueId);
+                if (canal != null)
                 {
-                    ppp.Alias = datapre.NombrePrograma;
+                    canal.Alias = datapre.NombrePrograma;
                     programaGrabar = new ProgramaGrabar();
                     programaGrabar.isLocal = true;
-                    programaGrabar.canal = ppp;
+                    programaGrabar.canal = canal;
 
                     relojgrabar.Time = new TimeSpan(0, 0, 0);
                     DateTime dt = CalcularHora(datapre.HoraInicio);
@@ -250,19 +250,19 @@ namespace PrineTor.PageXaml
                     else if (horalocalnow < dt)
                     {
                         long epoch = CalcularHora(dt);
-                        TimerGrabacionFutura cuj = new TimerGrabacionFutura();
-                        cuj.Datos = programaGrabar.canal.Datos;
-                        cuj.Duracion = Convert.ToInt64(relojgrabar.Time.TotalSeconds);
-                        cuj.Id = Guid.NewGuid().ToString();
-                        cuj.player = programaGrabar.canal.Player;
-                        cuj.Publico = programaGrabar.canal.IDLista == -1 ? true : false;
-                        cuj.Start = epoch;
-                        String ddos = "";
-                        ddos = programaGrabar.canal.Alias + " - " + dt.ToString("HH:mm dd/MM/yyyy") + " - " + dt2.ToString("HH:mm dd/MM/yyyy");
-                        cuj.Titulo = ddos;
+                        TimerGrabacionFutura timer = new TimerGrabacionFutura();
+                        timer.Datos = programaGrabar.canal.Datos;
+                        timer.Duracion = Convert.ToInt64(relojgrabar.Time.TotalSeconds);
+                        timer.Id = Guid.NewGuid().ToString();
+                        timer.player = programaGrabar.canal.Player;
+                        timer.Publico = programaGrabar.canal.IDLista == -1 ? true : false;
+                        timer.Start = epoch;
+                        String titulo = "";
+                        titulo = programaGrabar.canal.Alias + " - " + dt.ToString("HH:mm dd/MM/yyyy") + " - " + dt2.ToString("HH:mm dd/MM/yyyy");
+                        timer.Titulo = titulo;
 
-                        cuj.Url = programaGrabar.canal.Url;
-                        await DatosBBDD.addTimer(cuj);
+                        timer.Url = programaGrabar.canal.Url;
+                        await DatosBBDD.addTimer(timer);
 
                         ShowDialog(AppResources.timerlisto, "TV Online Univ");
                     }

@@ -29,7 +29,7 @@ namespace PrineTor.PageXaml
 			{// esto impide que se ejecute doble vez el evento
 				return;
 			}
-			(this.listado as ListView).SelectedItem = null;
+			this.listado.SelectedItem = null;
 			var action = await DisplayActionSheet(AppResources.opciones, AppResources.Cancelar, AppResources.Cancelar, AppResources.BotonEliminar);
 
 			if (action == AppResources.BotonEliminar)
@@ -48,14 +48,14 @@ namespace PrineTor.PageXaml
 				Items.Remove(objeto);
 				if (Items.Count() == 0)
 				{
-					(this.listado as ListView).IsVisible = false;
-					(this.msg as Label).IsVisible = true;
+					this.listado.IsVisible = false;
+					this.msg.IsVisible = true;
 
 				}
 				else
 				{
-					(this.listado as ListView).IsVisible = true;
-					(this.msg as Label).IsVisible = false;
+					this.listado.IsVisible = true;
+					this.msg.IsVisible = false;
 				}
 				await SampleDataSource.Actualizar2();
 				HubPage.actualizarVista();
@@ -63,7 +63,7 @@ namespace PrineTor.PageXaml
 				barra.IsVisible = false;
 
 			}
-			(this.listado as ListView).SelectedItem = null;
+			this.listado.SelectedItem = null;
 			load();
 		}
 		async void load()

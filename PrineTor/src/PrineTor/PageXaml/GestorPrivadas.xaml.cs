@@ -38,7 +38,7 @@ namespace PrineTor.PageXaml
         {
             List< CanList> lista = await DatosBBDD.getCanListas();
             int cont = 1;
-            var a = await DatosBBDD.getListaServidor();
+            var servidores = await DatosBBDD.getListaServidor();
             foreach (CanList o in lista)
             {
                 CanList p = new CanList();
@@ -47,7 +47,7 @@ namespace PrineTor.PageXaml
                 p.IDLista = o.IDLista;
                 if (o.Public)
                 {
-                    p.Imagen = DatosBBDD.PeticionesImageners2Lista(o.Imagen, a[0].Nombre);
+                    p.Imagen = DatosBBDD.PeticionesImageners2Lista(o.Imagen, servidores[0].Nombre);
                 }
                 else
                 {

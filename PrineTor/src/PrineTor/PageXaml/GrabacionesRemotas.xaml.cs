@@ -11,7 +11,6 @@ using Xamarin.Server;
 using RedP2P = TV_Universal.RedP2P;
 using Utilidades = TV_Universal.Utilidades;
 using mensajeP2P = TV_Universal.mensajeP2P;
-using canListas = Xamarin.DataModel.CanList;
 using AppResources = PrineTor.Resx.AppResources;
 
 
@@ -92,12 +91,12 @@ namespace PrineTor.PageXaml
             }
             
             RedP2P.paquete = new mensajeP2P();
-            RedP2P.paquete.canal = new canListas()
+            RedP2P.paquete.canal = new CanList()
             {
                 Datos = "",
                 Alias = item.Alias,
                 Nombre = item.Alias,
-                Url = "http://"+RedP2P.servidor.direccion+":"+ 11003.ToString()+ "/records/item/"+ item.NameFile,
+                Url = "http://"+RedP2P.servidor.direccion+":"+ TV_Universal.ServerWeb.puerto.ToString()+ "/records/item/"+ item.NameFile,
                 ID = 0,
                 EPG = "",
                 IDLista = 0,

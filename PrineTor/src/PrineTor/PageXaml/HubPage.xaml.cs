@@ -106,7 +106,6 @@ namespace PrineTor.PageXaml
 
         private async Task ActualizarInterfaz() {
             barra.IsVisible = true;
-            barra.IsVisible = true;
             try
             {
 
@@ -170,9 +169,9 @@ namespace PrineTor.PageXaml
                 {
                     var auxPre = SampleDataSource.GetItemsList();
                   
-                    List<EPGCanal> gh = await DatosBBDD.LeerEPGAhora();
+                    List<EPGCanal> epgAhora = await DatosBBDD.LeerEPGAhora();
                   
-                    foreach (var item in gh)
+                    foreach (var item in epgAhora)
                     {
                         
                         foreach (var i in auxPre.Where(v => v.EPG == item.NombreCanal))
@@ -457,7 +456,7 @@ namespace PrineTor.PageXaml
 
         void TapGestureRecognizer_Tapped_1(System.Object sender, System.EventArgs e)
         {
-           var myPage = (FlyoutPage)App.main; 
+           var myPage = App.main; 
            myPage.IsPresented = ! myPage.IsPresented;
         }
 

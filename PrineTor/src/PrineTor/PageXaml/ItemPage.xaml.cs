@@ -31,11 +31,11 @@ namespace PrineTor.PageXaml
         {
         }
 
-        public ItemPage(string uniqueId, ArchivosVideo video, VoDGeneric vod)
+        public ItemPage(string uniqueId, ArchivosVideo grabacion, VoDGeneric vod)
         {
             InitializeComponent();
             this.uniqueId = uniqueId;
-            this.grabacion = video;
+            this.grabacion = grabacion;
             this.vod = vod;
             pantallaCompleta(Settings.startFullScreen);
         }

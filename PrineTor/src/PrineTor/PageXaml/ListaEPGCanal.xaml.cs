@@ -67,8 +67,7 @@ namespace PrineTor.PageXaml
                         this.Title = AppResources.ahora;
                         await TVOnlinePlatform.DataModel.DatosBBDD.ActualizarBBDDEPG();
                         epgcanal.IsVisible = false;
-                        List<EPGCanal> epg = await DatosBBDD.LeerEPGAhora();
-                        epgahora.ItemsSource = epg;
+                        epgahora.ItemsSource = await DatosBBDD.LeerEPGAhora();
                     }
                 }
                 else

@@ -34,8 +34,6 @@ namespace PrineTor.PageXaml
             Home home = new Home();
             await App.mainNav.Navigation.PushAsync(home);
             bool ask = false;
-            ask = false;
-            ask = false;
             while (ask == false && App.mainNav.Navigation.NavigationStack.Contains(this)) try { App.mainNav.Navigation.RemovePage(this); ask = true; } catch (Exception) { await Task.Delay(300); }
         }
 

@@ -71,7 +71,7 @@ namespace PrineTor.PageXaml
                 ServiceListEntryPoints root = await ServiceDVBI.Instance.GetRegistry(dir);
                 if (root != null)
                 {
-                    Estadisticas.setServerDVBI(dir.ToString());
+                    Estadisticas.setServerDVBI(dir);
 
                     ContactName contacto = root.ServiceListRegistryEntity.ContactName;
                     nameGlobal.Text = contacto.GivenName != null ? contacto.GivenName : contacto.FamilyName != null? contacto.FamilyName : "";
@@ -88,7 +88,7 @@ namespace PrineTor.PageXaml
                     if (root.ServiceListRegistryEntity.ElectronicAddress.Email != null) dirfi = root.ServiceListRegistryEntity.ElectronicAddress.Email;
                     if (root.ServiceListRegistryEntity.ElectronicAddress.Telephone != null)
                     {
-                        if (dirfi.Length == 0) dirfi += dirfi = root.ServiceListRegistryEntity.ElectronicAddress.Telephone;
+                        if (dirfi.Length == 0) dirfi += root.ServiceListRegistryEntity.ElectronicAddress.Telephone;
                         else dirfi = dirfi + " - " + root.ServiceListRegistryEntity.ElectronicAddress.Telephone;
                     }
                     virfiGolbal.Text = dirfi;

@@ -106,8 +106,7 @@ namespace PrineTor.PageXaml
             {
                 await Task.Run(async () =>
                 {
-                    List<VoDGeneric> lvod = null;
-                    lvod = await DatosBBDD.ParseDataVOD(url, page.ToString());
+                    List<VoDGeneric> lvod = await DatosBBDD.ParseDataVOD(url, page.ToString());
                     if (lvod == null)
                     {
                         return;
@@ -198,8 +197,7 @@ namespace PrineTor.PageXaml
             {
                 await Task.Run(async () =>
                 {
-                    List<VoDGeneric> lvod = null;
-                    lvod = await DatosBBDD.ParseDataVOD(url, page.ToString());
+                    List<VoDGeneric> lvod = await DatosBBDD.ParseDataVOD(url, page.ToString());
                     if (lvod == null)
                     {
                         Device.BeginInvokeOnMainThread(() =>

@@ -88,7 +88,6 @@ namespace Xamarin.DataModel
                 string id = "";
                 foreach (var item in items.Value)
                 {
-                   string s= item.Name;
                     if (item.Folder != null && item.Name.Equals(key))
                     {
                         id = item.Id;
@@ -191,7 +190,6 @@ namespace Xamarin.DataModel
                 string id = "";
                 foreach (var item in items.Value)
                 {
-                    string s = item.Name;
                     if (item.SpecialFolder != null && item.SpecialFolder.Name.Contains("apps"))
                     {
                         id = item.Id;

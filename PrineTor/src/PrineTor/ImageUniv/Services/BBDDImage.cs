@@ -64,15 +64,13 @@ namespace PrineTor.ImageUniv.Services
         {
             try
             {
-                var aa = await getSQL().Table<Foto>().ToListAsync().ConfigureAwait(false);
-                return aa;
+                return await getSQL().Table<Foto>().ToListAsync().ConfigureAwait(false);
             }
             catch (Exception e)
             {
                 var db = getSQL();
                 await db.CreateTableAsync<Foto>().ConfigureAwait(false);
-                var aa = await db.Table<Foto>().ToListAsync().ConfigureAwait(false);
-                return aa;
+                return await db.Table<Foto>().ToListAsync().ConfigureAwait(false);
             }
         }
 
@@ -129,8 +127,7 @@ namespace PrineTor.ImageUniv.Services
         {
             var db = getSQL();
             await db.CreateTableAsync<Carpetas>().ConfigureAwait(false);
-            var aa = await db.Table<Carpetas>().ToListAsync().ConfigureAwait(false);
-            return aa;
+            return await db.Table<Carpetas>().ToListAsync().ConfigureAwait(false);
         }
 
         public async Task RemoveCarpetas(Carpetas item)
@@ -153,8 +150,7 @@ namespace PrineTor.ImageUniv.Services
         {
             var db = getSQL();
             await db.CreateTableAsync<CarpetasOneDrive>().ConfigureAwait(false);
-            var aa = await db.Table<CarpetasOneDrive>().ToListAsync().ConfigureAwait(false);
-            return aa;
+            return await db.Table<CarpetasOneDrive>().ToListAsync().ConfigureAwait(false);
         }
 
         public async Task RemoveOneDrive(CarpetasOneDrive item)

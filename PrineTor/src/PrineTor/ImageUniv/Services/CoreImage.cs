@@ -347,7 +347,6 @@ namespace PrineTor.ImageUniv.Services
                         item3.Titulo = item.file.Name;
                         item3.isLocal = true;
                         item3.Path = item.file.FullName;
-                        var d1 = item.file.CreationTime;
                         item3.DateTaken = new DateTimeOffset(item.file.CreationTime).ToUnixTimeSeconds();
 
                     }
@@ -363,10 +362,7 @@ namespace PrineTor.ImageUniv.Services
                         item3.ID = item.fileOnedrive.Id;
                         if (item.fileOnedrive.LastModifiedDateTime.HasValue)
                         {
-                            if (item.fileOnedrive.LastModifiedDateTime.HasValue)
-                            {
-                                item3.DateTaken = ((DateTimeOffset)item.fileOnedrive.LastModifiedDateTime).ToUnixTimeSeconds();
-                            }
+                            item3.DateTaken = ((DateTimeOffset)item.fileOnedrive.LastModifiedDateTime).ToUnixTimeSeconds();
 
 
                         }

@@ -27,13 +27,13 @@ namespace PrineTor.MusicUniv.Services
 
         internal async Task cleanTemp()
         {
-            string folder1 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            folder1 += "/MusicUniv/";
-            if(!Directory.Exists(folder1))
+            string tempFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            tempFolder += "/MusicUniv/";
+            if(!Directory.Exists(tempFolder))
             {
-                Directory.CreateDirectory(folder1);
+                Directory.CreateDirectory(tempFolder);
             }
-            foreach(string fi in Directory.EnumerateFiles(folder1))
+            foreach(string fi in Directory.EnumerateFiles(tempFolder))
             {
                 try
                 {

@@ -93,8 +93,7 @@ namespace TV_Universal.DataModel.DVBI
                 var result = await response.Content.ReadAsStringAsync();
                 XmlSerializer serializer = new XmlSerializer(typeof(ServiceListEntryPoints));
                 System.IO.StringReader reader = new System.IO.StringReader(result);
-                var test = (ServiceListEntryPoints)serializer.Deserialize(XmlReader.Create(reader, safeSettings));
-                return test;
+                return (ServiceListEntryPoints)serializer.Deserialize(XmlReader.Create(reader, safeSettings));
             }
             catch (Exception)
             {
@@ -115,8 +114,7 @@ namespace TV_Universal.DataModel.DVBI
                 var result = await response.Content.ReadAsStringAsync();
                 XmlSerializer serializer = new XmlSerializer(typeof(ServiceList));
                 System.IO.StringReader reader = new System.IO.StringReader(result);
-                var test = (ServiceList)serializer.Deserialize(XmlReader.Create(reader, safeSettings));
-                return test;
+                return (ServiceList)serializer.Deserialize(XmlReader.Create(reader, safeSettings));
             }
             catch (Exception)
             {
