@@ -1,4 +1,4 @@
-// Stand-in for the PCLCrypto package: what EncryptionHelper (carcasaCrypto.cs) calls, handed on to System.Security.Cryptography.
+// Stand-in for the PCLCrypto package: what EncryptionHelper calls, handed on to System.Security.Cryptography.
 using System;
 using System.Security.Cryptography;
 using System.Text;

@@ -202,7 +202,7 @@ namespace PrineTor.Tests
                 CoreMusic.Instance.listaCancionesEnviar.Add(new SendCancion { cancion = new Cancion { Path = Path.Combine(d.Home, tema + ".mp3"), NombreArchivo = tema + ".mp3", Titulo = tema }, IP = "127.0.0.3", Status = AppResources.MusicPending });
             }
             var elegida = new List<Cancion> { new Cancion { Titulo = "tres" } };
-            RedP2P.itemSendShare3 = elegida;//chosen meanwhile, for the device picker
+            RedP2P.cancionesSendShare = elegida;//chosen meanwhile, for the device picker
             d.Start(() => new SendSong());
             Assert.Contains("dos | " + AppResources.MusicPending, d.Do("show"));
 
@@ -217,7 +217,7 @@ namespace PrineTor.Tests
             Assert.False(File.Exists(Path.Combine(musica, "dos.mp3")));
             Assert.Empty(CoreMusic.Instance.listaCancionesEnviar);
             Assert.Empty(RedP2P.transferencias);
-            Assert.Same(elegida, RedP2P.itemSendShare3);//sending does not drop it
+            Assert.Same(elegida, RedP2P.cancionesSendShare);//sending does not drop it
         }
 
         [Fact]
@@ -229,7 +229,7 @@ namespace PrineTor.Tests
             var foto = new Foto { ID = "1", NombreArchivo = "foto.png", Path = Path.Combine(d.Home, "foto.png") };
             CoreImage.Instance.fotosBuscador.Clear();
             CoreImage.Instance.fotosBuscador.Add(foto);
-            RedP2P.itemSendShare2 = foto;
+            RedP2P.fotoSendShare = foto;
             App.mainNav.PushAsync(new AllDevicesRemotes());
             RedP2P.listado.Insert(0, new mensajeAnuncio { NombreDispositivo = "tele", direccion = "127.0.0.2" });
 

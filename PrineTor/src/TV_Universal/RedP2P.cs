@@ -44,8 +44,8 @@ namespace TV_Universal
         public static ObservableCollection<mensajeAnuncio> listado = new ObservableCollection<mensajeAnuncio>();
         public static mensajeP2P paquete;
         public static CanList itemSendShare;
-        public static Foto itemSendShare2;
-        public static List<Cancion> itemSendShare3;
+        public static Foto fotoSendShare;
+        public static List<Cancion> cancionesSendShare;
         public static CanList ChannelVoD;
         public static ObservableCollection<Transferencias> transferencias = new ObservableCollection<Transferencias>();
 
@@ -199,7 +199,7 @@ namespace TV_Universal
 
         public async static Task conectarFoto(Foto foto, string archivo)
         {
-            itemSendShare2 = null;
+            fotoSendShare = null;
             await enviarServidor(servidor.direccion, new mensajeP2P { peticion = "foto", otherContent = foto }, archivo, CancellationToken.None);
         }
 

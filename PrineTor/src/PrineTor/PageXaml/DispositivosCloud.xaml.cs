@@ -100,9 +100,9 @@ namespace PrineTor.PageXaml {
             Utilidades.setLastDevice();
             if (RedP2P.itemSendShare != null)
                 RedP2P.conectar(RedP2P.itemSendShare);
-            if (RedP2P.itemSendShare3 != null) {
+            if (RedP2P.cancionesSendShare != null) {
                 try {
-                    foreach (var i in RedP2P.itemSendShare3) {
+                    foreach (var i in RedP2P.cancionesSendShare) {
                         CoreMusic.Instance.listaCancionesEnviar.Add(new SendCancion {
                             cancion = i, IP = RedP2P.servidor.direccion, Name = RedP2P.servidor.NombreDispositivo, Status = AppResources.MusicPending
                         });
@@ -111,12 +111,12 @@ namespace PrineTor.PageXaml {
                     CoreMusic.Instance.ProcesarSend();
                 } catch (Exception) {
                 }
-                RedP2P.itemSendShare3 = null;
+                RedP2P.cancionesSendShare = null;
             }
 
-            if (RedP2P.itemSendShare2 != null) {
+            if (RedP2P.fotoSendShare != null) {
                 try {
-                    int position = CoreImage.Instance.fotosBuscador.IndexOf(RedP2P.itemSendShare2);
+                    int position = CoreImage.Instance.fotosBuscador.IndexOf(RedP2P.fotoSendShare);
                     CoreImage.Instance.position = position;
                     CoreImage.Instance.origenPosition = "list";
                     App.mainNav.Navigation.PopAsync();

@@ -50,10 +50,10 @@ namespace PrineTor.PageXaml
             {
                 RedP2P.conectar(RedP2P.itemSendShare);
             }
-            if (RedP2P.itemSendShare3 != null)
+            if (RedP2P.cancionesSendShare != null)
             {
                 await Utilidades.ShowDialog(AppResources.IncompatibleNube, "TV Online Univ");
-                RedP2P.itemSendShare3 = null;
+                RedP2P.cancionesSendShare = null;
             }
             Navigation.PopAsync();
         }

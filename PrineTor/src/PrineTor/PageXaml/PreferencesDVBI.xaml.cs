@@ -193,7 +193,7 @@ namespace PrineTor.PageXaml
                 ServiceList service = null;
                 foreach(ServiceListURI uri in item.ServiceListURI)
                 {
-                    service = await ServiceDVBI.Instance.GetChannelsFromListDBVI(uri.URI);
+                    service = await ServiceDVBI.Instance.GetChannelsFromListDVBI(uri.URI);
                     if (service != null) break;
                 }
                 if (service == null)

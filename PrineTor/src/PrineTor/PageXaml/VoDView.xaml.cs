@@ -57,7 +57,7 @@ namespace PrineTor.PageXaml
             {
                 await Task.Run(async () =>
                 {
-                    List<VoDGeneric> lvod = await youtube2.Instance.GetByUser(url, TV_Universal.RedP2P.ChannelVoD.Public, TV_Universal.RedP2P.ChannelVoD.Tipo.Equals("tv"));
+                    List<VoDGeneric> lvod = await YoutubeVoD.Instance.GetByUser(url, TV_Universal.RedP2P.ChannelVoD.Public, TV_Universal.RedP2P.ChannelVoD.Tipo.Equals("tv"));
                     if (lvod == null)
                     {
                         return;
@@ -85,7 +85,7 @@ namespace PrineTor.PageXaml
             {
                 await Task.Run(async () =>
                 {
-                    List<VoDGeneric> lvod = await youtube2.Instance.GetByUser(url, TV_Universal.RedP2P.ChannelVoD.Public, TV_Universal.RedP2P.ChannelVoD.Tipo.Equals("tv"));
+                    List<VoDGeneric> lvod = await YoutubeVoD.Instance.GetByUser(url, TV_Universal.RedP2P.ChannelVoD.Public, TV_Universal.RedP2P.ChannelVoD.Tipo.Equals("tv"));
                     if (lvod == null)
                     {
                         return;
@@ -145,7 +145,7 @@ namespace PrineTor.PageXaml
             if (vod == null)
                 return;
             listado.SelectedItem = null; //limpiamos el tap...
-            youtube2.Instance.VoDGeneric = vod;
+            YoutubeVoD.Instance.VoDGeneric = vod;
             Navigation.PushAsync(new ItemPage(null, null, vod));
 
         }
@@ -167,7 +167,7 @@ namespace PrineTor.PageXaml
             {
                 await Task.Run(async () =>
                 {
-                    List<VoDGeneric> lvod = await youtube2.Instance.GetByUserMore(TV_Universal.RedP2P.ChannelVoD.Public, TV_Universal.RedP2P.ChannelVoD.Tipo.Equals("tv"));
+                    List<VoDGeneric> lvod = await YoutubeVoD.Instance.GetByUserMore(TV_Universal.RedP2P.ChannelVoD.Public, TV_Universal.RedP2P.ChannelVoD.Tipo.Equals("tv"));
                     if (lvod == null)
                     {
                         Device.BeginInvokeOnMainThread(() =>
@@ -242,7 +242,7 @@ namespace PrineTor.PageXaml
                 return;
             }
             listado.SelectedItem = null; //limpiamos el tap...
-            youtube2.Instance.VoDGeneric = vod;
+            YoutubeVoD.Instance.VoDGeneric = vod;
             Navigation.PushAsync(new ItemPage(null, null, vod));
         }
     }

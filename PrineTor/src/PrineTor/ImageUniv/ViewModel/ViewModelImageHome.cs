@@ -188,7 +188,7 @@ namespace PrineTor.ImageUniv.ViewModel
                     }
                     else
                     {
-                        RedP2P.itemSendShare2 = tmp;
+                        RedP2P.fotoSendShare = tmp;
                         App.mainNav.PushAsync(new AllDevicesRemotes());
                     }
                     #endregion

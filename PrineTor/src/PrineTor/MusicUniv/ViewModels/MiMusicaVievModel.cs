@@ -161,7 +161,7 @@ namespace PrineTor.MusicUniv.ViewModels
                 else if (AppResources.MusicTransfer.Equals(r))
                 {
                     //el dispositivo elegido recibe la cancion (DispositivosCloud la pone en la cola de envios)
-                    RedP2P.itemSendShare3 = new List<Cancion> { tmp };
+                    RedP2P.cancionesSendShare = new List<Cancion> { tmp };
                     await App.mainNav.PushAsync(new AllDevicesRemotes());
                 }
             }

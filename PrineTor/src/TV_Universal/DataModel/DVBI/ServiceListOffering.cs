@@ -101,7 +101,7 @@ namespace TV_Universal.DataModel.DVBI
             }
         }
 
-        internal async System.Threading.Tasks.Task<ServiceList> GetChannelsFromListDBVI(string url)
+        internal async System.Threading.Tasks.Task<ServiceList> GetChannelsFromListDVBI(string url)
         {
             try
             {

@@ -12,16 +12,16 @@ namespace PrineTor.DataModel
     /// <summary>
     /// Videos a la carta de un canal de YouTube (youtube.com/user/... o youtube.com/channel/...), de pagina en pagina.
     /// </summary>
-    internal class youtube2
+    internal class YoutubeVoD
     {
-        private static youtube2 instance;
-        public static youtube2 Instance
+        private static YoutubeVoD instance;
+        public static YoutubeVoD Instance
         {
             get
             {
                 if (instance == null)
                 {
-                    instance = new youtube2();
+                    instance = new YoutubeVoD();
                 }
                 return instance;
             }
