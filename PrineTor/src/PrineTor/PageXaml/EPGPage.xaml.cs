@@ -257,9 +257,7 @@ namespace PrineTor.PageXaml
                         timer.player = programaGrabar.canal.Player;
                         timer.Publico = programaGrabar.canal.IDLista == -1 ? true : false;
                         timer.Start = epoch;
-                        String titulo = "";
-                        titulo = programaGrabar.canal.Alias + " - " + dt.ToString("HH:mm dd/MM/yyyy") + " - " + dt2.ToString("HH:mm dd/MM/yyyy");
-                        timer.Titulo = titulo;
+                        timer.Titulo = programaGrabar.canal.Alias + " - " + dt.ToString("HH:mm dd/MM/yyyy") + " - " + dt2.ToString("HH:mm dd/MM/yyyy");
 
                         timer.Url = programaGrabar.canal.Url;
                         await DatosBBDD.addTimer(timer);
